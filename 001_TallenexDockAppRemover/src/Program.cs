@@ -1,0 +1,33 @@
+using Tallenex.Dock.AppRemover.Controllers;
+
+namespace Tallenex.Dock.AppRemover
+{
+    internal class Program
+    {
+        /// <summary>
+        /// Each argument is a folder searched for an install record. Every add-in is removed from
+        /// the current user hive, and each failure is skipped silently.
+        /// </summary>
+        private static void Main(string[] args)
+        {
+            try
+            {
+                string[] strArrays = args;
+                for (int i = 0; i < (int)strArrays.Length; i++)
+                {
+                    string str = strArrays[i];
+                    try
+                    {
+                        (new UninstallAppController(str, "")).UninstallApp(null, false);
+                    }
+                    catch
+                    {
+                    }
+                }
+            }
+            catch
+            {
+            }
+        }
+    }
+}

@@ -1,0 +1,61 @@
+using Tallenex.Dock.Package;
+using Dalsara.plus4revitDock16.Extensions.WPF.Extensions;
+using Dalsara.plus4revitDock16.Models.Activation;
+using Tallenex.Dock.Api.Model.Apps;
+
+namespace Dalsara.plus4revitDock16.Views.WPF.Extensions
+{
+    public static class ToolGroupUtils
+    {
+        /// <summary>
+        /// Plural localized group headings; unknown groups fall back to the Tools heading.
+        /// </summary>
+        public static string GetDisplayName(ToolGroup group)
+        {
+            switch (group)
+            {
+                case ToolGroup.BimSolutions:
+                    return Ac.Mui.Localization.GetString("groupBIMSolutions", "BIM Solutions");
+                case ToolGroup.Tools:
+                    return Ac.Mui.Localization.GetString("groupTools", "Tools");
+                case ToolGroup.BimToolPacks:
+                    return Ac.Mui.Localization.GetString("groupBIMToolPacks", "BIM Tool Packs");
+                case ToolGroup.ThirdParty:
+                    return Ac.Mui.Localization.GetString("group3rdParty", "3rd Party");
+                case ToolGroup.Trial:
+                    return Ac.Mui.Localization.GetString("labelTrial", "Trial"); 
+          case ToolGroup.NotActivated:
+                    return Ac.Mui.Localization.GetString("labelNotActivated", "Not Activated");
+                default:
+                    return Ac.Mui.Localization.GetString("groupTools", "Tools");
+            }
+        }
+
+        /// <summary>
+        /// Singular forms of the group names; ThirdParty, Trial and NotActivated use the same keys
+        /// as the plural headings.
+        /// </summary>
+        public static string GetDisplayNameSingle(ToolGroup group)
+        {
+            switch (group)
+            {
+                case ToolGroup.BimSolutions:
+                    return Ac.Mui.Localization.GetString("groupBIMSolution", "BIM Solution");
+                case ToolGroup.Tools:
+                    // Shares the key "groupTools" with the plural heading, while the default case
+                    // below uses "groupTool".
+                    return Ac.Mui.Localization.GetString("groupTools", "Tool");
+                case ToolGroup.BimToolPacks:
+                    return Ac.Mui.Localization.GetString("groupBIMToolPack", "BIM Tool Pack");
+                case ToolGroup.ThirdParty:
+                    return Ac.Mui.Localization.GetString("group3rdParty", "3rd Party");
+                case ToolGroup.Trial:
+                    return Ac.Mui.Localization.GetString("labelTrial", "Trial");
+                case ToolGroup.NotActivated:
+                    return Ac.Mui.Localization.GetString("labelNotActivated", "Not Activated");
+                default:
+                    return Ac.Mui.Localization.GetString("groupTool", "Tool");
+            }
+        }
+    }
+}
