@@ -12,7 +12,6 @@ using System;
 using System.IO;
 using System.Reflection;
 using System.Windows;
-using WpfLab.Controls;
 
 namespace Dalsara.plus4revitDock16
 {
@@ -47,7 +46,7 @@ namespace Dalsara.plus4revitDock16
         IsApplicationInOnStartPhase = true;
         new ApplicationControllers(true);
         ApplicationControllers.ErrorMessageOnConnection = "";
-        Controllers.ApplicationControllers.ReloadMyAppsFull();
+        ApplicationControllers.ReloadMyAppsFull();
         if (Progress.IsShown) { Progress.Hide(); }
         IsApplicationInOnStartPhase = false;
         // Pending uninstalls and cleanups run after the app list is reloaded and before any
@@ -142,7 +141,7 @@ namespace Dalsara.plus4revitDock16
 
     public Result OnShutdown(UIControlledApplication uiaApp)
     {
-      EventsController eventsController = new EventsController();
+      EventsController eventsController = oEventsController;
       eventsController.UnRegisterEvents(uiaApp);
       return Result.Succeeded;
     }

@@ -3,15 +3,8 @@ using System.Linq;
 using System.Xml;
 using System.Reflection;
 using Autodesk.Revit.UI;
-using Dalsara.plus4revitDock16.Commands;
-using Ac.Gui.Forms.Localization;
 using Ac.Mui;
 using Tallenex.Dock.Api.Model.Apps;
-using Dalsara.plus4revitDock16.Views.AppStore;
-using Dalsara.plus4revitDock16.Views.InstallApp;
-using Ac.Products.Setup;
-using Ac.Products;
-using Dalsara.plus4revitDock16.ModelView;
 using Dalsara.plus4revitDock16.Utils;
 using System.Windows;
 using System.Windows.Controls;
@@ -21,7 +14,6 @@ using Tallenex.Dock.Api.Model;
 using Microsoft.Win32;
 using Dalsara.plus4revitDock16.Models;
 using Dalsara.plus4revitDock16.Controllers.RegisterApp;
-using Ac.Gui.Themes;
 
 namespace Dalsara.plus4revitDock16.Controllers
 {

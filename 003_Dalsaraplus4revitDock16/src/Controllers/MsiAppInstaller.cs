@@ -599,7 +599,7 @@ namespace Dalsara.plus4revitDock16.Controllers
                     // The property name is inserted as a literal. Callers here pass only the
                     // constants "ProductName" and "ProductVersion".
                     string query = string.Format("SELECT Value FROM Property WHERE Property='{0}'", propertyName);
-                    View productView = msiDatabase.OpenView(query);
+                    Microsoft.Deployment.WindowsInstaller.View productView = msiDatabase.OpenView(query);
 
                     productView.Execute();
 

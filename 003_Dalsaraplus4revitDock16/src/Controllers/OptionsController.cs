@@ -2,7 +2,7 @@ using Tallenex.Dock.AppRemover.Model;
 using Tallenex.Dock.AppRemover.Utils;
 
 using Dalsara.plus4revitDock16.Models;
-using Dalsara.plus4revitDock16.Views.Ribbon;
+using static Dalsara.plus4revitDock16.Views.Ribbon;
 
 using Microsoft.Deployment.WindowsInstaller;
 using Microsoft.Win32;

@@ -282,6 +282,7 @@ namespace Dalsara.plus4revitDock16.Controllers
                         {
                             RegistryKey appKey = appsPath.OpenSubKey(appGuid);
                             SmartRevitAppModel app = new SmartRevitAppModel();
+                            app.AppGUID = appGuid;
                             app.AppConfigLocation = RegistryUtils.RetrieveRegisterValue(appKey, "AppConfiguration");
                             app.AssemblyName = RegistryUtils.RetrieveRegisterValue(appKey, "AssemblyName");
                             if (!string.IsNullOrWhiteSpace(app.AppConfigLocation) && !string.IsNullOrWhiteSpace(app.AssemblyName))

@@ -11,7 +11,6 @@ using Tallenex.Dock.Api;
 using Tallenex.Dock.Api.Model;
 using Ac.Gui.Forms;
 using Ac.Mui;
-using Ac.Gui.Forms.Localization;
 using Tallenex.Dock.Api.Model.Apps;
 using Dalsara.plus4revitDock16.Utils;
 using Dalsara.plus4revitDock16.Models;

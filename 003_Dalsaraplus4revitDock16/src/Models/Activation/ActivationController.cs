@@ -1,6 +1,5 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using Tallenex.Dock.Dalsara.Mui.View.Controls;
 using Tallenex.Dock.Api;
 using Tallenex.Dock.Api.Model.Apps;
 using Ac.Mui;

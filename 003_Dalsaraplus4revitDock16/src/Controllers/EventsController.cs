@@ -1,0 +1,31 @@
+using Autodesk.Revit.UI;
+using Autodesk.Revit.UI.Events;
+using Dalsara.plus4revitDock16.Models;
+
+namespace Dalsara.plus4revitDock16.Controllers
+{
+    /// <summary>
+    /// Revit events the dock listens to.
+    /// </summary>
+    class EventsController
+    {
+        internal void RegisterEvents(UIControlledApplication application)
+        {
+            application.Idling += OnIdling;
+        }
+
+        internal void UnRegisterEvents(UIControlledApplication application)
+        {
+            application.Idling -= OnIdling;
+        }
+
+        /// <summary>
+        /// Keeps the UI application the dock's commands and selection use; Revit passes it as the
+        /// sender.
+        /// </summary>
+        private void OnIdling(object sender, IdlingEventArgs e)
+        {
+            UIApplicationModel.UIApplication = sender as UIApplication;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Dalsara.plus4revitDock16.Views
+{
+    public enum DocVendor
+    {
+        AGA
+    }
+}
