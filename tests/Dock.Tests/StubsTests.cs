@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using Microsoft.Deployment.WindowsInstaller;
@@ -25,33 +24,14 @@ namespace Dock.Tests
         [Fact]
         public void InstallerReadsProductNameAndVersion()
         {
-            string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-            Directory.CreateDirectory(dir);
+            string dir = TestFolders.New();
             File.WriteAllText(Path.Combine(dir, "tool.txt"), "tool");
-            File.WriteAllText(Path.Combine(dir, "tool.wxs"),
-@"<?xml version=""1.0""?>
-<Wix xmlns=""http://schemas.microsoft.com/wix/2006/wi"">
-  <Product Id=""*"" Name=""Tiny Tool"" Version=""1.2.3"" Manufacturer=""Test"" Language=""1033"" UpgradeCode=""6f1c2d3e-0000-4000-8000-000000000001"">
-    <Package InstallerVersion=""200"" Compressed=""yes""/>
-    <Media Id=""1"" Cabinet=""tool.cab"" EmbedCab=""yes""/>
-    <Directory Id=""TARGETDIR"" Name=""SourceDir"">
-      <Directory Id=""INSTALLDIR"" Name=""Tiny"">
-        <Component Id=""Tool"" Guid=""6f1c2d3e-0000-4000-8000-000000000002"">
-          <File Id=""ToolTxt"" Source=""tool.txt""/>
-        </Component>
-      </Directory>
-    </Directory>
-    <Feature Id=""Main"" Level=""1""><ComponentRef Id=""Tool""/></Feature>
-  </Product>
-</Wix>");
-            var wixl = Process.Start(new ProcessStartInfo("wixl", "-o tool.msi tool.wxs") { WorkingDirectory = dir, UseShellExecute = false });
-            wixl.WaitForExit();
-            Assert.Equal(0, wixl.ExitCode);
+            Packages.Build(dir, "Tiny Tool", "1.2.3", "tool.txt");
 
             try
             {
-                Assert.Equal("Tiny Tool", ReadProperty(Path.Combine(dir, "tool.msi"), "ProductName"));
-                Assert.Equal("1.2.3", ReadProperty(Path.Combine(dir, "tool.msi"), "ProductVersion"));
+                Assert.Equal("Tiny Tool", ReadProperty(Path.Combine(dir, "Tiny Tool.msi"), "ProductName"));
+                Assert.Equal("1.2.3", ReadProperty(Path.Combine(dir, "Tiny Tool.msi"), "ProductVersion"));
             }
             finally
             {

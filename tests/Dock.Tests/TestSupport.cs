@@ -1,0 +1,85 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+
+namespace Dock.Tests
+{
+    /// <summary>Serves the given files on 127.0.0.1 (404 for others) until disposed.</summary>
+    public sealed class LocalServer : IDisposable
+    {
+        private readonly HttpListener listener = new HttpListener();
+        public readonly Dictionary<string, byte[]> Files = new Dictionary<string, byte[]>();
+        public readonly string BaseUrl;
+
+        public LocalServer()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            BaseUrl = "http://127.0.0.1:" + port + "/";
+            listener.Prefixes.Add(BaseUrl);
+            listener.Start();
+            new Thread(Serve) { IsBackground = true }.Start();
+        }
+
+        private void Serve()
+        {
+            while (listener.IsListening)
+            {
+                HttpListenerContext context;
+                try { context = listener.GetContext(); }
+                catch { return; }
+                byte[] body;
+                lock (Files) Files.TryGetValue(context.Request.Url.AbsolutePath.TrimStart('/'), out body);
+                context.Response.StatusCode = body == null ? 404 : 200;
+                if (body != null) context.Response.OutputStream.Write(body, 0, body.Length);
+                context.Response.Close();
+            }
+        }
+
+        public void Dispose() { listener.Close(); }
+    }
+
+    public static class TestFolders
+    {
+        public static string New()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "docktest-" + Path.GetRandomFileName());
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+    }
+
+    /// <summary>Builds a Windows Installer package with Debian's wixl, holding the given files.</summary>
+    public static class Packages
+    {
+        public static string Build(string dir, string productName, string version, params string[] files)
+        {
+            string components = string.Concat(files.Select((f, i) => string.Format(
+                "<Component Id=\"C{0}\" Guid=\"{1}\"><File Id=\"F{0}\" Source=\"{2}\"/></Component>", i, Guid.NewGuid(), f)));
+            string refs = string.Concat(files.Select((f, i) => string.Format("<ComponentRef Id=\"C{0}\"/>", i)));
+            string wxs = Path.Combine(dir, productName + ".wxs");
+            File.WriteAllText(wxs, string.Format(
+@"<?xml version=""1.0""?>
+<Wix xmlns=""http://schemas.microsoft.com/wix/2006/wi"">
+  <Product Id=""*"" Name=""{0}"" Version=""{1}"" Manufacturer=""Test"" Language=""1033"" UpgradeCode=""{2}"">
+    <Package InstallerVersion=""200"" Compressed=""yes""/>
+    <Media Id=""1"" Cabinet=""app.cab"" EmbedCab=""yes""/>
+    <Directory Id=""TARGETDIR"" Name=""SourceDir""><Directory Id=""INSTALLDIR"" Name=""{0}"">{3}</Directory></Directory>
+    <Feature Id=""Main"" Level=""1"">{4}</Feature>
+  </Product>
+</Wix>", productName, version, Guid.NewGuid(), components, refs));
+            string msi = Path.Combine(dir, productName + ".msi");
+            var wixl = Process.Start(new ProcessStartInfo("wixl", "-o \"" + msi + "\" \"" + wxs + "\"") { WorkingDirectory = dir, UseShellExecute = false });
+            wixl.WaitForExit();
+            if (wixl.ExitCode != 0) throw new InvalidOperationException("wixl failed");
+            return msi;
+        }
+    }
+}
