@@ -327,7 +327,7 @@ namespace Dalsara.plus4revitDock16
                             // An installed paid app with no trial or activation goes to the
                             // activation handler instead of opening; if none is subscribed the
                             // click does nothing.
-                            if (app.AppCommerceType == AppCommercialType.Paid && app.IsAppTrialOrActivated() == false)
+                            if (app.AppCommerceType == AppCommercialType.Commercial && app.IsAppTrialOrActivated() == false)
                             {
                                 if (_ActivateAppClick != null)
                                 {

@@ -312,7 +312,7 @@ namespace Dalsara.plus4revitDock16.Controllers
                                         string appCommerceType = RegistryUtils.RetrieveRegisterValue(appKey, "AppCommerceType");
                                         if (!string.IsNullOrWhiteSpace(appCommerceType))
                                         {
-                                            AppCommercialType commercialType = AppCommercialType.FreeDemo;
+                                            AppCommercialType commercialType = AppCommercialType.Commercial;
                                             if (Enum.TryParse<AppCommercialType>(appCommerceType, out commercialType))
                                             {
                                                 app.AppCommerceType = commercialType;

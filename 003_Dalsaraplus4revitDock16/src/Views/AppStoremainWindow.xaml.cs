@@ -439,7 +439,7 @@ namespace Dalsara.plus4revitDock16.Views
                 var app = e.Item as Tallenex.Dock.Api.Model.Apps.AppDescription;
                 if (app != null)
                 {
-                    if (app.AppInstallStatus == Tallenex.Dock.Api.Model.Apps.AppStoreStatus.Installed || app.AppInstallStatus == Tallenex.Dock.Api.Model.Apps.AppStoreStatus.TobeUpdated)
+                    if (app.AppInstallStatus == Tallenex.Dock.Api.Model.Apps.AppStoreStatus.Installed || app.AppInstallStatus == Tallenex.Dock.Api.Model.Apps.AppStoreStatus.UpdateAvailable)
                     {
                         isInstallable = true;
                     }

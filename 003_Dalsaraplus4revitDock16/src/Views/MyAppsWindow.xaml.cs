@@ -342,7 +342,7 @@ namespace Dalsara.plus4revitDock16.Views
             AppDescription app = e.Item as AppDescription;
             if (app != null)
             {
-                if (app.AppInstallStatus == AppStoreStatus.Installed || app.AppInstallStatus == AppStoreStatus.InstallThenUpgrade)
+                if (app.AppInstallStatus == AppStoreStatus.Installed || app.AppInstallStatus == AppStoreStatus.UpdateAvailable)
                 {
                     IsInstalled = true;
                 }

@@ -13,7 +13,8 @@ namespace Tallenex.Dock.Api.Model.Apps
         Free,
         Commercial,
         CommercialWithActivation,
-        ThirdPartyActivation
+        ThirdPartyActivation,
+        PaidPerMonth
     }
     /// <summary>
     /// Licence state of an add-in. Activated and NetworkLicence both count as activated in
@@ -50,7 +51,12 @@ namespace Tallenex.Dock.Api.Model.Apps
         AvailableInAppStore,
         InstalledOnPcLattest,
         InstaledOnPcNeedsUpdate,
-        ComingSoon
+        ComingSoon,
+        // Names the dock uses for the same states
+        NotInstalled = AvailableInAppStore,
+        Installed = InstalledOnPcLattest,
+        UpdateAvailable = InstaledOnPcNeedsUpdate,
+        Installed_Update_Available = InstaledOnPcNeedsUpdate
     }
 
     public static class ToolGroupUtilsAPI

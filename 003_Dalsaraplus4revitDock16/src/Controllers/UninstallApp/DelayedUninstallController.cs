@@ -204,7 +204,7 @@ namespace Dalsara.plus4revitDock16.Controllers.UninstallApp
                                            RegistyConstants.Apps,
                                            app.RevitVersion
                                            };
-                        if (uninstaller.DeleteRegistryInformation(false, SettingsModel.User.InstallAppsInProgramData, settings, pathToDelete) == InstallResult.Success)
+                        if (uninstaller.DeleteRegistryInformation(false, SettingsModel.User.InstallAppsInProgramData, settings, pathToDelete) == InstallResult.Completed)
                         {
                             DeleteFolders(appsDirectory, true);
                         }

@@ -148,10 +148,10 @@ namespace Dalsara.plus4revitDock16.Models.Activation
                     app.AppShortName = "Sort & Cope";
                 }
                 if (app != null &&
-                    (app.AppCommerceType == AppCommercialType.FREE || app.AppCommerceType == AppCommercialType.SUBSCRIPTION)
+                    (app.AppCommerceType == AppCommercialType.Free || app.AppCommerceType == AppCommercialType.PaidPerMonth)
                     )
                 {
-                    return AppActivationStatus.ACTIVATION_DOES_NOT_EXIST;
+                    return AppActivationStatus.Activated;
                 }
 
                 if (app != null && !string.IsNullOrWhiteSpace(app.AppShortName))
@@ -161,15 +161,15 @@ namespace Dalsara.plus4revitDock16.Models.Activation
                     {
                         if (license.IsNetworkLicence)
                         {
-                            return AppActivationStatus.ACTIVATED_NETWORK_LICENCE;
+                            return AppActivationStatus.NetworkLicence;
                         }
                         else if (license.IsTrial || (!license.IsTrial && !license.IsSubscription))
                         {
-                            return AppActivationStatus.ACTIVATED_TRIAL;
+                            return AppActivationStatus.Trial;
                         }
                         else
                         {
-                            return AppActivationStatus.ACTIVATION_DOES_NOT_EXIST;
+                            return AppActivationStatus.Activated;
                         }
                     }
                 }
@@ -178,7 +178,7 @@ namespace Dalsara.plus4revitDock16.Models.Activation
             {
                 //Nothing to do, but must be caught
             }
-            return AppActivationStatus.NOT_ACTIVATED;
+            return AppActivationStatus.NonActivated;
         }
 
         public static void RefreshStatusOfActivatedApps(Models.AppStore.AvailableApps apps)

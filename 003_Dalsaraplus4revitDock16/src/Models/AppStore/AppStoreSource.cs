@@ -266,7 +266,7 @@ namespace Dalsara.plus4revitDock16.Models.AppStore
                     // marked Unavailable even when the server had no entry for it.
                     if (app != null && string.IsNullOrWhiteSpace(app.InstallerUrl))
                     {
-                        app.AppInstallStatus = AppStoreStatus.Unavailable;
+                        app.AppInstallStatus = AppStoreStatus.ComingSoon;
                     }
                 }
 

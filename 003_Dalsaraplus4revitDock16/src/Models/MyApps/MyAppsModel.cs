@@ -112,7 +112,7 @@ namespace Dalsara.plus4revitDock16.Models.MyApps
                 {
                     // Installed apps start as Downloaded. They can only become Update when the
                     // store loop below copies the status from the matching store entry.
-                    app.AppInstallStatus = AppStoreStatus.Downloaded;
+                    app.AppInstallStatus = AppStoreStatus.Installed;
                     FillAppActivationStatus(app);
                     if (FindApp(app.AppGUID) == null)
                     {
@@ -167,7 +167,7 @@ namespace Dalsara.plus4revitDock16.Models.MyApps
             }
 
             // For example, 5 listed apps with 2 marked Update gives 2.
-            AppUpdateCount = myApps == null ? 0 : myApps.Count(x => x.AppInstallStatus == AppStoreStatus.Update);
+            AppUpdateCount = myApps == null ? 0 : myApps.Count(x => x.AppInstallStatus == AppStoreStatus.UpdateAvailable);
         }
 
         /// <summary>
@@ -323,7 +323,7 @@ namespace Dalsara.plus4revitDock16.Models.MyApps
                     var installedApp = InstalledAppsModel.FindApp(app.AppGUID);
                     if (installedApp != null)
                     {
-                        app.AppInstallStatus = AppStoreStatus.Downloaded;
+                        app.AppInstallStatus = AppStoreStatus.Installed;
                         // Versions are only compared for the Notify and Auto update settings.
                         // Otherwise an installed app stays Downloaded even when the store has a
                         // newer one.
@@ -340,7 +340,7 @@ namespace Dalsara.plus4revitDock16.Models.MyApps
                                 // Comparing versions
                                 if (installVersion.CompareTo(shopVersion) < 0)
                                 {
-                                    app.AppInstallStatus = AppStoreStatus.Update;
+                                    app.AppInstallStatus = AppStoreStatus.UpdateAvailable;
                                 }
                             }
                         }

@@ -711,7 +711,6 @@ namespace Dalsara.plus4revitDock16.Views.WPF
                             return "/Dalsara.plus4revitDock16;component/Resources/download.png";
 
                         case AppStoreStatus.UpdateAvailable:
-                        case AppStoreStatus.UpdateRequired:
                             return "/Dalsara.plus4revitDock16;component/Resources/update.png";
 
                         case AppStoreStatus.Installed:
@@ -809,8 +808,7 @@ namespace Dalsara.plus4revitDock16.Views.WPF
                     }
 
                     // Only commercial tools that are neither in trial nor activated get
-                    // "Activate"; other commerce types always get "Open". ComingSoon has no case,
-                    // so the input object itself is returned.
+                    // "Activate"; other commerce types always get "Open".
                     switch (appDescription.AppInstallStatus)
                     {
                         case AppStoreStatus.NotInstalled:
@@ -836,7 +834,7 @@ namespace Dalsara.plus4revitDock16.Views.WPF
                         case AppStoreStatus.UpdateAvailable:
                             return Localization.GetString("labelUpdate", "Update");
 
-                        case AppStoreStatus.UpdateRequired:
+                        case AppStoreStatus.ComingSoon:
                             return Localization.GetString("labelComingSoon", "Coming Soon");
                     }
                 }

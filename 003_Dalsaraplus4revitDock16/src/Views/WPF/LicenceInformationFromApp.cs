@@ -23,9 +23,9 @@ namespace Dalsara.plus4revitDock16.Views.WPF
                     if(app!=null)
                     {
                         // Free and third-party tools get fixed labels without a license lookup.
-                        if (app.AppCommerceType == AppCommercialType.FreeTool)
+                        if (app.AppCommerceType == AppCommercialType.Free)
                            return Ac.Mui.Localization.GetString("labelFreeLicense", "Free License");
-                       else if (app.AppCommerceType == AppCommercialType.ThirdPartyTool)
+                       else if (app.AppCommerceType == AppCommercialType.ThirdPartyActivation)
                             return Ac.Mui.Localization.GetString("labelThirdPartyActivation", "Third-Party License");
                       else
                            {

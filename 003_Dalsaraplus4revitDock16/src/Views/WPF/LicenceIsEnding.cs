@@ -27,7 +27,7 @@ namespace Dalsara.plus4revitDock16.Views.WPF
                         if (license != null)
                         {
                             // Other commerce types and network licences never return true.
-                            if (app.AppCommerceType == AppCommercialType.BimTools && !license.IsNetworkLicence)
+                            if (app.AppCommerceType == AppCommercialType.Commercial && !license.IsNetworkLicence)
                             {
                                 //check if IsEnding
                                 DateTime time = DateTime.SpecifyKind(DateTime.Now, DateTimeKind.Local);

@@ -14,17 +14,17 @@ namespace Dalsara.plus4revitDock16.Views.WPF.Extensions
         {
             switch (group)
             {
-                case ToolGroup.BimSolutions:
+                case ToolGroup.BimSolution:
                     return Ac.Mui.Localization.GetString("groupBIMSolutions", "BIM Solutions");
-                case ToolGroup.Tools:
+                case ToolGroup.Tool:
                     return Ac.Mui.Localization.GetString("groupTools", "Tools");
-                case ToolGroup.BimToolPacks:
+                case ToolGroup.Pack:
                     return Ac.Mui.Localization.GetString("groupBIMToolPacks", "BIM Tool Packs");
                 case ToolGroup.ThirdParty:
                     return Ac.Mui.Localization.GetString("group3rdParty", "3rd Party");
                 case ToolGroup.Trial:
                     return Ac.Mui.Localization.GetString("labelTrial", "Trial"); 
-          case ToolGroup.NotActivated:
+          case ToolGroup.AwaitingActivation:
                     return Ac.Mui.Localization.GetString("labelNotActivated", "Not Activated");
                 default:
                     return Ac.Mui.Localization.GetString("groupTools", "Tools");
@@ -39,19 +39,19 @@ namespace Dalsara.plus4revitDock16.Views.WPF.Extensions
         {
             switch (group)
             {
-                case ToolGroup.BimSolutions:
+                case ToolGroup.BimSolution:
                     return Ac.Mui.Localization.GetString("groupBIMSolution", "BIM Solution");
-                case ToolGroup.Tools:
+                case ToolGroup.Tool:
                     // Shares the key "groupTools" with the plural heading, while the default case
                     // below uses "groupTool".
                     return Ac.Mui.Localization.GetString("groupTools", "Tool");
-                case ToolGroup.BimToolPacks:
+                case ToolGroup.Pack:
                     return Ac.Mui.Localization.GetString("groupBIMToolPack", "BIM Tool Pack");
                 case ToolGroup.ThirdParty:
                     return Ac.Mui.Localization.GetString("group3rdParty", "3rd Party");
                 case ToolGroup.Trial:
                     return Ac.Mui.Localization.GetString("labelTrial", "Trial");
-                case ToolGroup.NotActivated:
+                case ToolGroup.AwaitingActivation:
                     return Ac.Mui.Localization.GetString("labelNotActivated", "Not Activated");
                 default:
                     return Ac.Mui.Localization.GetString("groupTool", "Tool");
