@@ -40,7 +40,7 @@ namespace Dalsara.plus4revitDock16.Utils
         /// <returns>
         /// 	<c>true</c> if the IList is null or empty; otherwise, <c>false</c>.
         /// </returns>
-        public static bool IsNullOrEmptyIList(IList collection)
+        public static bool IsNullOrEmptyIList(this IList collection)
         {
             return (collection == null || collection.Count == 0);
         }

@@ -5,7 +5,7 @@ namespace Dalsara.plus4revitDock16.Utils
     /// <summary>
     /// Static class with helper routines for file operations
     /// </summary>
-    public class InputOutputUtils
+    public static class InputOutputUtils
     {
         /// <summary>
         /// Returns true if file exists
@@ -13,7 +13,7 @@ namespace Dalsara.plus4revitDock16.Utils
         /// </summary>
         /// <param name="filePath">The file path to the eventualy existing file</param>
         /// <returns></returns>
-        public static bool FileExists(string filePath)
+        public static bool FileExists(this string filePath)
         {
             try
             {

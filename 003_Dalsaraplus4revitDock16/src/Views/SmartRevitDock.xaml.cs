@@ -7,7 +7,7 @@ using System.Windows.Documents;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using System.ComponentModel;
-using Dalsara.plus4revitDock16.Models.ClientInfo;
+using static Dalsara.plus4revitDock16.Models.ClientInfo;
 using System.Windows.Media;
 #endregion // Namespaces
 

@@ -1,3 +1,5 @@
+// System.Windows has a Localization class too: in this project the plain name means this one.
+global using Localization = Ac.Mui.Localization;
 using System.Globalization;
 using Dalsara.plus4revitDock16.Resources.Dalsara.plus4revitDock16;
 

@@ -1,6 +1,5 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using Tallenex.Dock.Dalsara.Mui.View.Controls;
 using Tallenex.Dock.Api;
 using Tallenex.Dock.Api.Model.Apps;
 using Ac.Mui;
@@ -13,6 +12,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Dalsara.plus4revitDock16.Models;
+using Dalsara.plus4revitDock16.Models.NLM;
 using Dalsara.plus4revitDock16.Views.WPF;
 using Sp.Agent.Local;
 using Sp.Agent.Licensing.Acquiring;
@@ -53,12 +53,7 @@ namespace Dalsara.plus4revitDock16.Models.Activation
                 urlStr = url.ToString();
             }
 
-            Uri uri;
-
-            bool isAbsolute = Uri.TryCreate(urlStr, UriKind.Absolute, out uri);
-            bool isValid    = isAbsolute && uri.Scheme == Uri.UriSchemeHttp && !uri.IsDefaultPort;
-
-            return isValid && SpAgent.Distributors.CanConnect(uri);
+            return ConfigurationModel.IsValidDistributorUrl(urlStr) && SpAgent.Distributors.CanConnect(new Uri(urlStr));
         }
 
         public IEnumerable<string> Acquire(ISet<string>[] availableFeatures)

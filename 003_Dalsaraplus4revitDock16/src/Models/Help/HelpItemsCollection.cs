@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media.Imaging;
-using Tallenex.Dock.Api.Models;
 using Dalsara.plus4revitDock16.Views.Themes;
 using Ac.Mui;
 using System;

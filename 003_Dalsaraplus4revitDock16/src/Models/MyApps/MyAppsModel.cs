@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Xml.Serialization;
-using Tallenex.Dock.Api.Controllers;
 using Tallenex.Dock.Api.Model.Apps;
 using Ac.Gui.Forms;
 using Ac.Mui;

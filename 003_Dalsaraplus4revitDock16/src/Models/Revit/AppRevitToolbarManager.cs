@@ -93,7 +93,7 @@ namespace Dalsara.plus4revitDock16.Models.Revit
                     // Free apps ask for client details first while those details are incomplete;
                     // other apps toggle at once.
                     if (app.AppCommerceType == AppCommercialType.Free &&
-                        Dalsara.plus4revitDock16.ClientInfo.ClientInfoSingleton.HasErrors())
+                        Dalsara.plus4revitDock16.Models.ClientInfo.ClientInfoSingleton.HasErrors())
                     {
                         // Not awaited, so Create returns before the dialog closes and the toggle
                         // happens later.

@@ -1,5 +1,5 @@
 using Dalsara.plus4revitDock16.Models.Activation;
-using Dalsara.plus4revitDock16.Models.ClientInfo;
+using static Dalsara.plus4revitDock16.Models.ClientInfo;
 using Dalsara.plus4revitDock16.Utils;
 
 using Sp.Agent;

@@ -3,7 +3,6 @@ using System.Windows.Controls;
 
 using Ac.Mui;
 
-using Dalsara.plus4revitDock16.Models.ClientInfo;
 
 using Sp.Agent;
 
