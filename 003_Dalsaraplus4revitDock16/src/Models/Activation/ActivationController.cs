@@ -12,6 +12,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Dalsara.plus4revitDock16.Models;
+using Dalsara.plus4revitDock16.Models.NLM;
 using Dalsara.plus4revitDock16.Views.WPF;
 using Sp.Agent.Local;
 using Sp.Agent.Licensing.Acquiring;
@@ -52,12 +53,7 @@ namespace Dalsara.plus4revitDock16.Models.Activation
                 urlStr = url.ToString();
             }
 
-            Uri uri;
-
-            bool isAbsolute = Uri.TryCreate(urlStr, UriKind.Absolute, out uri);
-            bool isValid    = isAbsolute && uri.Scheme == Uri.UriSchemeHttp && !uri.IsDefaultPort;
-
-            return isValid && SpAgent.Distributors.CanConnect(uri);
+            return ConfigurationModel.IsValidDistributorUrl(urlStr) && SpAgent.Distributors.CanConnect(new Uri(urlStr));
         }
 
         public IEnumerable<string> Acquire(ISet<string>[] availableFeatures)
@@ -147,10 +143,10 @@ namespace Dalsara.plus4revitDock16.Models.Activation
                     app.AppShortName = "Sort & Cope";
                 }
                 if (app != null &&
-                    (app.AppCommerceType == AppCommercialType.FREE || app.AppCommerceType == AppCommercialType.SUBSCRIPTION)
+                    (app.AppCommerceType == AppCommercialType.Free || app.AppCommerceType == AppCommercialType.PaidPerMonth)
                     )
                 {
-                    return AppActivationStatus.ACTIVATION_DOES_NOT_EXIST;
+                    return AppActivationStatus.Activated;
                 }
 
                 if (app != null && !string.IsNullOrWhiteSpace(app.AppShortName))
@@ -160,15 +156,15 @@ namespace Dalsara.plus4revitDock16.Models.Activation
                     {
                         if (license.IsNetworkLicence)
                         {
-                            return AppActivationStatus.ACTIVATED_NETWORK_LICENCE;
+                            return AppActivationStatus.NetworkLicence;
                         }
                         else if (license.IsTrial || (!license.IsTrial && !license.IsSubscription))
                         {
-                            return AppActivationStatus.ACTIVATED_TRIAL;
+                            return AppActivationStatus.Trial;
                         }
                         else
                         {
-                            return AppActivationStatus.ACTIVATION_DOES_NOT_EXIST;
+                            return AppActivationStatus.Activated;
                         }
                     }
                 }
@@ -177,7 +173,7 @@ namespace Dalsara.plus4revitDock16.Models.Activation
             {
                 //Nothing to do, but must be caught
             }
-            return AppActivationStatus.NOT_ACTIVATED;
+            return AppActivationStatus.NonActivated;
         }
 
         public static void RefreshStatusOfActivatedApps(Models.AppStore.AvailableApps apps)

@@ -1,5 +1,4 @@
 using Tallenex.Dock.Api.Model.Apps;
-using Tallenex.Dock.Package;
 using Dalsara.plus4revitDock16.Models.Activation;
 using System;
 using System.Windows.Data;
@@ -23,9 +22,9 @@ namespace Dalsara.plus4revitDock16.Views.WPF
                     if(app!=null)
                     {
                         // Free and third-party tools get fixed labels without a license lookup.
-                        if (app.AppCommerceType == AppCommercialType.FreeTool)
+                        if (app.AppCommerceType == AppCommercialType.Free)
                            return Ac.Mui.Localization.GetString("labelFreeLicense", "Free License");
-                       else if (app.AppCommerceType == AppCommercialType.ThirdPartyTool)
+                       else if (app.AppCommerceType == AppCommercialType.ThirdPartyActivation)
                             return Ac.Mui.Localization.GetString("labelThirdPartyActivation", "Third-Party License");
                       else
                            {

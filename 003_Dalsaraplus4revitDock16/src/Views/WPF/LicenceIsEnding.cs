@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Markup;
 using Tallenex.Dock.Api.Model.Apps;
-using Tallenex.Dock.Package;
 using Dalsara.plus4revitDock16.Models.Activation;
 using System.Windows.Data;
 
@@ -27,7 +26,7 @@ namespace Dalsara.plus4revitDock16.Views.WPF
                         if (license != null)
                         {
                             // Other commerce types and network licences never return true.
-                            if (app.AppCommerceType == AppCommercialType.BimTools && !license.IsNetworkLicence)
+                            if (app.AppCommerceType == AppCommercialType.Commercial && !license.IsNetworkLicence)
                             {
                                 //check if IsEnding
                                 DateTime time = DateTime.SpecifyKind(DateTime.Now, DateTimeKind.Local);
