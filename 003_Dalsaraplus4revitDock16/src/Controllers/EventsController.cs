@@ -11,19 +11,19 @@ namespace Dalsara.plus4revitDock16.Controllers
     {
         internal void RegisterEvents(UIControlledApplication application)
         {
-            application.Idling += OnIdling;
+            application.ViewActivated += OnViewActivated;
         }
 
         internal void UnRegisterEvents(UIControlledApplication application)
         {
-            application.Idling -= OnIdling;
+            application.ViewActivated -= OnViewActivated;
         }
 
         /// <summary>
         /// Keeps the UI application the dock's commands and selection use; Revit passes it as the
-        /// sender.
+        /// sender whenever a view becomes active.
         /// </summary>
-        private void OnIdling(object sender, IdlingEventArgs e)
+        private void OnViewActivated(object sender, ViewActivatedEventArgs e)
         {
             UIApplicationModel.UIApplication = sender as UIApplication;
         }
