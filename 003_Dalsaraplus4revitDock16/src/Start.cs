@@ -142,7 +142,7 @@ namespace Dalsara.plus4revitDock16
     public Result OnShutdown(UIControlledApplication uiaApp)
     {
       EventsController eventsController = oEventsController;
-      eventsController.UnRegisterEvents(uiaApp);
+      eventsController?.UnRegisterEvents(uiaApp);
       return Result.Succeeded;
     }
 

@@ -13,7 +13,7 @@ namespace Dalsara.plus4revitDock16.Controllers
     {
         internal static void RegisterDockableWindow(UIControlledApplication application)
         {
-            RegisterDockPage(application, new DockablePaneId(ConstantsModel.SmartRevitDockGuid), Localization.GetString("labelTOOLS4BIMDock", "plus4revitDock"));
+            RegisterDockPage(application, new DockablePaneId(ConstantsModel.SmartRevitDockGuid), Localization.GetString("labelTOOLS4BIMDock"));
         }
 
         /// <summary>
