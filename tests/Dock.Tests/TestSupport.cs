@@ -56,6 +56,20 @@ namespace Dock.Tests
         }
     }
 
+    /// <summary>Sets one setting of the theme file that the add-in reads beside its assembly.</summary>
+    public static class ThemeFile
+    {
+        public static void Set(string key, string value)
+        {
+            string path = Path.Combine(Path.GetDirectoryName(typeof(Dalsara.plus4revitDock16.Views.Themes.ThemeManager).Assembly.Location), "Dalsara.plus4revitDock16.Theme.xml");
+            var theme = new System.Xml.XmlDocument();
+            theme.Load(path);
+            var element = theme.DocumentElement[key] ?? (System.Xml.XmlElement)theme.DocumentElement.AppendChild(theme.CreateElement(key));
+            element.InnerText = value;
+            theme.Save(path);
+        }
+    }
+
     /// <summary>Builds a Windows Installer package with Debian's wixl, holding the given files.</summary>
     public static class Packages
     {
