@@ -350,7 +350,7 @@ namespace Dalsara.plus4revitDock16.Views
                 //creamos el borde dentro de donde se alojarán todos los botones y secciones
                 var appBorder = new Border();
                 appBorder.HorizontalAlignment = HorizontalAlignment.Stretch;
-                appBorder.Background = Resources.FindName("PrimaryColorBackgroundBrush") as SolidColorBrush;
+                appBorder.Background = TryFindResource("PrimaryColorBackgroundBrush") as SolidColorBrush;
                 appBorder.Padding = new Thickness(0, 3, 0, 0);
                 //
                 //Agregamos descripción e información general del plug-in

@@ -29,7 +29,6 @@ namespace Dalsara.plus4revitDock16.Views
         private static string lastTabSelected = "tabStore";
 
 
-        private CollectionViewSource availabelApps = null;
         private AutoRefreshableCollectionViewSource purchuasedApps = null;
         private BindingExpressionBase bindingPurchuasedExpression = null;
 
@@ -192,7 +191,7 @@ namespace Dalsara.plus4revitDock16.Views
                     {
                         // Refreshes the filter because activation status decides whether an app
                         // passes IsActivatedApp.
-                        this.availabelApps.View.Refresh();
+                        this.purchuasedApps.Refresh();
                         if (this.bindingPurchuasedExpression != null)
                         {
                             this.bindingPurchuasedExpression.UpdateTarget();

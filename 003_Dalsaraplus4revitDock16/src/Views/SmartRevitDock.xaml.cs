@@ -7,7 +7,7 @@ using System.Windows.Documents;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using System.ComponentModel;
-using Dalsara.plus4revitDock16.Models.ClientInfo;
+using static Dalsara.plus4revitDock16.Models.ClientInfo;
 using System.Windows.Media;
 #endregion // Namespaces
 
@@ -114,15 +114,15 @@ namespace Dalsara.plus4revitDock16.Views
         }
 
         /// <summary>
-        /// The getter reads SettingsModel.User.StoreTabVisible, not _btnStoreVisible. Assigning
-        /// here only raises the notification, which makes the binding re-read that setting.
+        /// Reads and writes SettingsModel.User.StoreTabVisible; assigning raises the notification,
+        /// which makes the binding re-read that setting.
         /// </summary>
         public bool BtnStoreVisible
         {
             get { return Models.SettingsModel.User.StoreTabVisible; }
             set
             {
-                _btnStoreVisible = value;
+                Models.SettingsModel.User.StoreTabVisible = value;
                 OnPropertyChanged("BtnStoreVisible");
             }
         }
@@ -157,7 +157,6 @@ namespace Dalsara.plus4revitDock16.Views
         bool _btnNewsIsChecked;
         bool _btnHelpIsChecked;
         bool _btnContentVisible = true;
-        bool _btnStoreVisible = true;
         #endregion // Data
 
         #region Bindable Properties General App.cs Apps Panel Revit Dock Shell

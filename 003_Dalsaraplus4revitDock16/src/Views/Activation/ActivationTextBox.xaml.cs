@@ -1,5 +1,5 @@
 using Dalsara.plus4revitDock16.Models.Activation;
-using Dalsara.plus4revitDock16.Models.ClientInfo;
+using static Dalsara.plus4revitDock16.Models.ClientInfo;
 using Dalsara.plus4revitDock16.Utils;
 
 using Sp.Agent;
@@ -67,6 +67,7 @@ namespace Dalsara.plus4revitDock16.Views.Activation
 
                 if (_activationModel != null)
                 {
+                    _activationModel.ActivationKey = _keyText;
                     ActivateToolAndSendInformation();
                 }
             }

@@ -3,7 +3,7 @@ using System.Windows.Controls;
 
 using Ac.Mui;
 
-using Dalsara.plus4revitDock16.Models.ClientInfo;
+using static Dalsara.plus4revitDock16.Models.ClientInfo;
 
 using Sp.Agent;
 
