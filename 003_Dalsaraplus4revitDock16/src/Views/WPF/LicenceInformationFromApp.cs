@@ -1,5 +1,4 @@
 using Tallenex.Dock.Api.Model.Apps;
-using Tallenex.Dock.Package;
 using Dalsara.plus4revitDock16.Models.Activation;
 using System;
 using System.Windows.Data;

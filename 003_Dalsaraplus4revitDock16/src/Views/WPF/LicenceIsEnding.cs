@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Markup;
 using Tallenex.Dock.Api.Model.Apps;
-using Tallenex.Dock.Package;
 using Dalsara.plus4revitDock16.Models.Activation;
 using System.Windows.Data;
 

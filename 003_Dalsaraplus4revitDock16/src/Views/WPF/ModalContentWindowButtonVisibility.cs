@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Markup;
 using System;
-using Dalsara.plus4revitDock16.Yaml;
 
 namespace Dalsara.plus4revitDock16.Views.WPF
 {

@@ -1,5 +1,4 @@
 using Tallenex.Dock.Api.Model.Apps;
-using Tallenex.Dock.Package;
 using System;
 using System.Windows.Data;
 using System.Windows.Markup;

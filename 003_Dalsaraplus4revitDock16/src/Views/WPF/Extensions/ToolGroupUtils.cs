@@ -1,5 +1,3 @@
-using Tallenex.Dock.Package;
-using Dalsara.plus4revitDock16.Extensions.WPF.Extensions;
 using Dalsara.plus4revitDock16.Models.Activation;
 using Tallenex.Dock.Api.Model.Apps;
 
