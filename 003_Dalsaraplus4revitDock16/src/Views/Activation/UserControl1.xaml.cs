@@ -3,7 +3,6 @@ using System.Windows.Controls;
 
 using Ac.Mui;
 
-using static Dalsara.plus4revitDock16.Models.ClientInfo;
 
 using Sp.Agent;
 
