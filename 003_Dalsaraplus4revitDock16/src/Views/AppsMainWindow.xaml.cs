@@ -13,7 +13,6 @@ using Dalsara.plus4revitDock16.Controllers;
 using System.Windows.Media;
 using Ac.AppApi.Controllers.Interfaces;
 using Ac.AppApi.Models.Menu;
-using Ac.Gui.Util;
 using Dalsara.plus4revitDock16.Models;
 using Dalsara.plus4revitDock16.Utils;
 using ZonaTools.XPlorerBar;
