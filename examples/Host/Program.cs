@@ -16,15 +16,11 @@ namespace Host
     /// assembly it names, starts the named application, raises the host's events, shuts it down and
     /// prints what the add-in created and subscribed.
     /// </summary>
-    static class Program
+    public static class Program
     {
         static void Main(string[] args)
         {
-            XmlDocument addin = new XmlDocument();
-            addin.Load(args[0]);
-            XmlElement entry = (XmlElement)addin.SelectSingleNode("/RevitAddIns/AddIn[@Type='Application']");
-            Assembly assembly = Assembly.LoadFrom(Path.Combine(Path.GetDirectoryName(Path.GetFullPath(args[0])), entry["Assembly"].InnerText));
-            IExternalApplication application = (IExternalApplication)Activator.CreateInstance(assembly.GetType(entry["FullClassName"].InnerText));
+            IExternalApplication application = Load(args[0]);
             UIApplication uiApplication = new UIApplication(new Application());
             UIControlledApplication uiControlledApplication = new UIControlledApplication(uiApplication);
 
@@ -38,15 +34,35 @@ namespace Host
                 Console.WriteLine("dockable pane: " + pane.Title);
             PrintSubscriptions(uiControlledApplication);
 
-            foreach (var handler in uiControlledApplication.ControlledApplication.ApplicationInitializedHandlers.ToList())
-                handler(uiApplication.Application, new ApplicationInitializedEventArgs());
-            uiApplication.ActiveUIDocument = new UIDocument { ActiveView = new View() };
-            foreach (var handler in uiControlledApplication.ViewActivatedHandlers.ToList())
-                handler(uiApplication, new ViewActivatedEventArgs());
+            RaiseStartupEvents(uiControlledApplication, uiApplication);
             Console.WriteLine("raised ApplicationInitialized and ViewActivated");
 
             Console.WriteLine("OnShutdown: " + application.OnShutdown(uiControlledApplication));
             PrintSubscriptions(uiControlledApplication);
+        }
+
+        /// <summary>
+        /// The application class the .addin names, from the assembly it names (beside the .addin).
+        /// </summary>
+        public static IExternalApplication Load(string addinPath)
+        {
+            XmlDocument addin = new XmlDocument();
+            addin.Load(addinPath);
+            XmlElement entry = (XmlElement)addin.SelectSingleNode("/RevitAddIns/AddIn[@Type='Application']");
+            Assembly assembly = Assembly.LoadFrom(Path.Combine(Path.GetDirectoryName(Path.GetFullPath(addinPath)), entry["Assembly"].InnerText));
+            return (IExternalApplication)Activator.CreateInstance(assembly.GetType(entry["FullClassName"].InnerText));
+        }
+
+        /// <summary>
+        /// What the host raises once it is up, then when a document's view becomes active.
+        /// </summary>
+        public static void RaiseStartupEvents(UIControlledApplication application, UIApplication uiApplication)
+        {
+            foreach (var handler in application.ControlledApplication.ApplicationInitializedHandlers.ToList())
+                handler(uiApplication.Application, new ApplicationInitializedEventArgs());
+            uiApplication.ActiveUIDocument = new UIDocument { ActiveView = new View() };
+            foreach (var handler in application.ViewActivatedHandlers.ToList())
+                handler(uiApplication, new ViewActivatedEventArgs());
         }
 
         static void PrintSubscriptions(UIControlledApplication application)

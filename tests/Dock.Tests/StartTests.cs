@@ -2,16 +2,14 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Xml;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.Events;
 using Autodesk.Revit.UI;
-using Autodesk.Revit.UI.Events;
 using Autodesk.Windows;
 using Dalsara.plus4revitDock16.Controllers;
 using Dalsara.plus4revitDock16.Models;
 using Dalsara.plus4revitDock16.Models.Revit;
+using Host;
 using Microsoft.Win32;
 using Tallenex.Dock.AppRemover.Model;
 using Xunit;
@@ -25,12 +23,12 @@ namespace Dock.Tests
         static readonly string SampleKey = RegistyConstants.PathToKeys + "\\" + SampleGuid;
 
         /// <summary>
-        /// The host's part, as examples/Host plays it: a new host (empty ribbon) starts the class the
-        /// add-in's .addin names, then raises ApplicationInitialized and ViewActivated (a document
-        /// open). The store address points at an empty local server. Disposing shuts the add-in down
-        /// and removes the test's registry keys.
+        /// The host's part, played by examples/Host: a new host (empty ribbon) starts the class the
+        /// add-in's .addin names, then raises ApplicationInitialized and ViewActivated. The store
+        /// address points at an empty local server. Disposing shuts the add-in down and removes the
+        /// test's registry keys.
         /// </summary>
-        sealed class Host : IDisposable
+        sealed class RunningHost : IDisposable
         {
             public readonly UIApplication UIApplication = new UIApplication(new Application());
             public readonly UIControlledApplication Application;
@@ -38,7 +36,7 @@ namespace Dock.Tests
             readonly LocalServer store = new LocalServer();
             readonly bool hadVendorKey = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\DALSARA") != null;
 
-            public Host(string sampleToolbarVisible = null)
+            public RunningHost(string sampleToolbarVisible = null)
             {
                 if (sampleToolbarVisible != null)
                 {
@@ -51,17 +49,10 @@ namespace Dock.Tests
                 ThemeFile.Set("StoreUrl", store.BaseUrl + "AppStoreSource.xml");
                 ComponentManager.Ribbon.Tabs.Clear();
                 Application = new UIControlledApplication(UIApplication);
-                XmlDocument addin = new XmlDocument();
-                addin.Load(Path.Combine(Bin, "Dalsara.plus4revitDock16.addin"));
-                XmlElement entry = (XmlElement)addin.SelectSingleNode("/RevitAddIns/AddIn[@Type='Application']");
-                AddIn = (IExternalApplication)Assembly.LoadFrom(Path.Combine(Bin, entry["Assembly"].InnerText)).CreateInstance(entry["FullClassName"].InnerText);
+                AddIn = Program.Load(Path.Combine(Bin, "Dalsara.plus4revitDock16.addin"));
 
                 Assert.Equal(Result.Succeeded, AddIn.OnStartup(Application));
-                foreach (var handler in Application.ControlledApplication.ApplicationInitializedHandlers.ToList())
-                    handler(UIApplication.Application, new ApplicationInitializedEventArgs());
-                UIApplication.ActiveUIDocument = new UIDocument { ActiveView = new View() };
-                foreach (var handler in Application.ViewActivatedHandlers.ToList())
-                    handler(UIApplication, new ViewActivatedEventArgs());
+                Program.RaiseStartupEvents(Application, UIApplication);
             }
 
             public void Dispose()
@@ -75,7 +66,7 @@ namespace Dock.Tests
         [Fact]
         public void HostStartsAndStopsTheAddIn()
         {
-            using (Host host = new Host())
+            using (RunningHost host = new RunningHost())
             {
                 Assert.Contains("TOOLS 4 BIM", host.Application.RibbonTabs);
                 var buttons = host.Application.RibbonPanels.Single(p => p.Name == "Dock").GetItems().Cast<PushButton>().ToList();
@@ -98,7 +89,7 @@ namespace Dock.Tests
         public void MenuCommandRunsFromTheQueueWithTheHostsApplication()
         {
             SampleAddin.HelloCommand.RanWith = null;
-            using (Host host = new Host("False"))
+            using (RunningHost host = new RunningHost("False"))
             {
                 // No toolbar asked for and a dock menu: no ribbon panel at start.
                 Assert.DoesNotContain("Sample Tab", host.Application.RibbonTabs);
@@ -120,7 +111,7 @@ namespace Dock.Tests
         [Fact]
         public void AppToolbarIsBuiltByReflectionAtStartThenHiddenAndShownAgain()
         {
-            using (Host host = new Host("True"))
+            using (RunningHost host = new RunningHost("True"))
             {
                 Assert.Contains("Sample Tab", host.Application.RibbonTabs);
                 Assert.Single(host.Application.RibbonPanels, p => p.Name == "Sample Panel");
