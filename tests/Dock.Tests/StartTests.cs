@@ -26,7 +26,7 @@ namespace Dock.Tests
         /// The host's part, played by examples/Host: a new host (empty ribbon) starts the class the
         /// add-in's .addin names, then raises ApplicationInitialized and ViewActivated. The store
         /// address points at an empty local server. Disposing shuts the add-in down and removes the
-        /// test's registry keys.
+        /// sample app's registry key.
         /// </summary>
         sealed class RunningHost : IDisposable
         {
@@ -34,7 +34,6 @@ namespace Dock.Tests
             public readonly UIControlledApplication Application;
             public readonly IExternalApplication AddIn;
             readonly LocalServer store = new LocalServer();
-            readonly bool hadVendorKey = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\DALSARA") != null;
 
             public RunningHost(string sampleToolbarVisible = null)
             {
@@ -59,7 +58,7 @@ namespace Dock.Tests
             {
                 AddIn.OnShutdown(Application);
                 store.Dispose();
-                Registry.CurrentUser.DeleteSubKeyTree(hadVendorKey ? SampleKey : @"SOFTWARE\DALSARA", false);
+                Registry.CurrentUser.DeleteSubKeyTree(SampleKey, false);
             }
         }
 
@@ -117,14 +116,14 @@ namespace Dock.Tests
                 Assert.Single(host.Application.RibbonPanels, p => p.Name == "Sample Panel");
                 RibbonTab tab = ComponentManager.Ribbon.Tabs.Single(t => t.Id == "Sample Tab");
                 Assert.Same(tab, ComponentManager.Ribbon.ActiveTab);
-                AssertSaved("True", "Sample Panel", "Sample Tab");
+                AssertSaved("True");
 
                 SmartRevitAppModel app = InstalledAppsModel.FindApp(SampleGuid);
                 AppRevitToolbarManager.CreateRevitToolbar.Execute(app);
 
                 Assert.False(tab.IsVisible);
                 Assert.False(tab.Panels.Single().IsVisible);
-                AssertSaved("False", "Sample Panel", "Sample Tab");
+                AssertSaved("False");
 
                 // Shown again: the same panel, CreateMenu.Create is not called a second time.
                 AppRevitToolbarManager.CreateRevitToolbar.Execute(app);
@@ -132,14 +131,15 @@ namespace Dock.Tests
                 Assert.True(tab.IsVisible);
                 Assert.True(tab.Panels.Single().IsVisible);
                 Assert.Single(host.Application.RibbonPanels, p => p.Name == "Sample Panel");
-                AssertSaved("True", "Sample Panel", "Sample Tab");
+                AssertSaved("True");
             }
         }
 
-        static void AssertSaved(string visible, string panel, string tab)
+        /// <summary>The toolbar state the dock keeps in the app's registry key.</summary>
+        static void AssertSaved(string visible)
         {
             RegistryKey key = Registry.CurrentUser.OpenSubKey(SampleKey);
-            Assert.Equal(new[] { visible, panel, tab }, new[] { "RevitToolbarIsVisible", "RevitToolbarPanelName", "RevitToolbarTabName" }.Select(n => key.GetValue(n)));
+            Assert.Equal(new[] { visible, "Sample Panel", "Sample Tab" }, new[] { "RevitToolbarIsVisible", "RevitToolbarPanelName", "RevitToolbarTabName" }.Select(n => key.GetValue(n)));
         }
     }
 }
