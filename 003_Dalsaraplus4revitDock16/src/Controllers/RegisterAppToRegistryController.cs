@@ -200,12 +200,11 @@ namespace Dalsara.plus4revitDock16.Controllers
         }
 
         /// <summary>
-        /// This always opens under CurrentUser, whereas registration uses the hive from the user
-        /// settings.
+        /// Opens under the hive from the user settings, as registration does.
         /// </summary>
         private static RegistryKey GetAppRegistryKey(SmartRevitAppBase app)
         {
-            return RegistryUtils.GetAppRegistryKey(RegistryHive.CurrentUser, app.RevitVersion, app.AppGUID.ToString(), true);
+            return RegistryUtils.GetAppRegistryKey(SettingsModel.User.GetRegistryHive(), app.RevitVersion, app.AppGUID.ToString(), true);
         }
         #endregion
         #region Static methods
