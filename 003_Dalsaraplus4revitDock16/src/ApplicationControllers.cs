@@ -139,6 +139,7 @@ namespace Dalsara.plus4revitDock16
             // GetTrialRequested uses += and would gain a second subscriber.
             AppCommands.AppClicked = AppStoreButtonClick;
             AppCommands.GetTrialRequested += GetTrialClicked;
+            ActivationModel.RegisterActivationCompleatedEventHandler(ActivationCompleted);
         }
 
         #region Methods
@@ -220,7 +221,7 @@ namespace Dalsara.plus4revitDock16
                 {
 
                     var apps = MyApps.MyApps.ToList();
-                    isAppCouldBeInstalledAfterActivation = apps.Any(x => activatedApps.Any(app => app == x.AppShortName && x.CanBeInstalled()));
+                    isAppCouldBeInstalledAfterActivation = apps.Any(x => activatedApps.Any(app => string.Equals(app, x.AppShortName, StringComparison.OrdinalIgnoreCase) && x.CanBeInstalled()));
                 }
             }
             catch
@@ -244,7 +245,7 @@ namespace Dalsara.plus4revitDock16
                 {
 
                     var apps = MyApps.MyApps.ToList();
-                    var appsToInstall = apps.FindAll(x => activatedApps.Any(app => app == x.AppShortName && x.CanBeInstalled() && IsAppInRestartState(x.AppGUID) == false));
+                    var appsToInstall = apps.FindAll(x => activatedApps.Any(app => string.Equals(app, x.AppShortName, StringComparison.OrdinalIgnoreCase) && x.CanBeInstalled() && IsAppInRestartState(x.AppGUID) == false));
                     if (CollectionUtils.IsNullOrEmptyIList(appsToInstall) == false)
                     {
                         InstallAppsClicked(appsToInstall);
@@ -323,8 +324,8 @@ namespace Dalsara.plus4revitDock16
                         case AppStoreStatus.Installed:
                             // An installed paid app with no trial or activation goes to the
                             // activation handler instead of opening; if none is subscribed the
-                            // click does nothing.
-                            if (app.AppCommerceType == AppCommercialType.Commercial && app.IsAppTrialOrActivated() == false)
+                            // click does nothing. Third-party apps carry their vendor's licence.
+                            if (app.AppCommerceType != AppCommercialType.Free && app.AppCommerceType != AppCommercialType.ThirdPartyActivation && app.IsAppTrialOrActivated() == false)
                             {
                                 if (_ActivateAppClick != null)
                                 {

@@ -142,8 +142,9 @@ namespace Dalsara.plus4revitDock16.Models.Activation
                 {
                     app.AppShortName = "Sort & Cope";
                 }
+                // Only free apps need no licence; every paid type, subscriptions too, is looked up below.
                 if (app != null &&
-                    (app.AppCommerceType == AppCommercialType.Free || app.AppCommerceType == AppCommercialType.PaidPerMonth)
+                    (app.AppCommerceType == AppCommercialType.Free)
                     )
                 {
                     return AppActivationStatus.Activated;
@@ -312,6 +313,7 @@ namespace Dalsara.plus4revitDock16.Models.Activation
                     ValidUntil = l.ValidUntil,
                     IsTrial = l.IsEvaluation,
                     IsSubscription = l.Advanced.IsSubscription,
+                    LicenseType = l.Advanced.IsSubscription ? "Subscription" : "Trial",
                     Features = l.Advanced.AllFeatures().Select(f => f.Key)
                 });
         }

@@ -64,7 +64,7 @@ namespace Dalsara.plus4revitDock16.Models.AppStore
         {
             foreach (var app in Apps)
             {
-                if (app.AppShortName == featureName)
+                if (string.Equals(app.AppShortName, featureName, System.StringComparison.OrdinalIgnoreCase))
                 {
                     return app;
                 }
