@@ -1,5 +1,6 @@
 using Ac.Mui;
 using Dalsara.plus4revitDock16.Utils;
+using Dalsara.plus4revitDock16.Views.Themes;
 using Sp.Agent;
 using System;
 using System.Collections.Generic;
@@ -253,7 +254,7 @@ namespace Dalsara.plus4revitDock16.Models.Activation
                             tr.RequestedFeatures.Add(ApplicationControllers.AppForTrial.AppShortName);
                         }
 
-                        string url = "https://dock-api.crm.example/actions/trial";
+                        string url = ThemeManager.GetValue("ActionsUrl") + "trial";
 
                         var webResponse = SenClientInfoAndGetResponse(tr, url);
                         if (webResponse != null)
@@ -471,7 +472,7 @@ namespace Dalsara.plus4revitDock16.Models.Activation
                     {
                         tr.RequestedFeatures.AddRange(activatedAppNames);
                     }
-                    string url = "https://dock-api.crm.example/actions/activation";
+                    string url = ThemeManager.GetValue("ActionsUrl") + "activation";
 
                     var webResponse = SenClientInfoAndGetResponse(tr, url);
                     if (webResponse != null)
