@@ -23,8 +23,7 @@ namespace Dalsara.plus4revitDock16.Models
         [XmlIgnore]
         public bool SupressErrors = true;
         /// <summary>
-        /// Caches per field whether it failed its last validation. HasErrors reads this cache, so
-        /// it only knows about fields the UI has already validated.
+        /// Caches per field whether it failed its last validation.
         /// </summary>
         Dictionary<string, bool> errors = new Dictionary<string, bool>();
         
@@ -171,7 +170,11 @@ namespace Dalsara.plus4revitDock16.Models
         {
             try
             {
-                // The try guards only the enumeration of the dictionary.
+                // Every field is validated here, so details never shown in a form count too.
+                foreach (string field in new[] { "Firstname", "Surname", "Company", "JobTitle", "Email", "Phone", "Country" })
+                {
+                    string error = this[field];
+                }
                 return errors.Values.Any(x => x);
             }
             catch { }

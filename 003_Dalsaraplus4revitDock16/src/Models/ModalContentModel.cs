@@ -124,6 +124,7 @@ namespace Dalsara.plus4revitDock16.Models
                 licenseItemModel.IsTrial = false;
                 licenseItemModel.IsSubscription = false;
                 licenseItemModel.IsNetworkLicence = false;
+                licenseItemModel.LicenseType = "Free";
                 Dalsara.plus4revitDock16.Models.Activation.ActivationModel.SendClientInfo(new System.Collections.Generic.List<string>() { "Free Tool" }, "Free", licenseItemModel);
 
                 YesNoResult = bool.Parse(param.ToString());
