@@ -14,6 +14,8 @@ namespace Dock.Tests
     {
         private readonly HttpListener listener = new HttpListener();
         public readonly Dictionary<string, byte[]> Files = new Dictionary<string, byte[]>();
+        /// <summary>Each request received: "METHOD /path body".</summary>
+        public readonly List<string> Requests = new List<string>();
         public readonly string BaseUrl;
 
         public LocalServer()
@@ -35,6 +37,7 @@ namespace Dock.Tests
                 HttpListenerContext context;
                 try { context = listener.GetContext(); }
                 catch { return; }
+                lock (Requests) Requests.Add(context.Request.HttpMethod + " " + context.Request.Url.AbsolutePath + " " + new StreamReader(context.Request.InputStream).ReadToEnd());
                 byte[] body;
                 lock (Files) Files.TryGetValue(context.Request.Url.AbsolutePath.TrimStart('/'), out body);
                 context.Response.StatusCode = body == null ? 404 : 200;
