@@ -1,5 +1,6 @@
 using System.IO;
 using System.Reflection;
+using System.Windows.Media;
 using System.Xml;
 
 namespace Dalsara.plus4revitDock16.Views.Themes
@@ -41,6 +42,19 @@ namespace Dalsara.plus4revitDock16.Views.Themes
         {
             bool.TryParse(GetValue(key), out bool value);
             return value;
+        }
+
+        /// <summary>
+        /// Gives the page the theme's PrimaryColor as its PrimaryColorBackgroundBrush; without one
+        /// the page keeps its own.
+        /// </summary>
+        public static void ApplyCurrentTheme(System.Windows.Controls.Page page)
+        {
+            string color = GetValue("PrimaryColor");
+            if (!string.IsNullOrWhiteSpace(color))
+            {
+                page.Resources["PrimaryColorBackgroundBrush"] = new SolidColorBrush((Color)ColorConverter.ConvertFromString(color));
+            }
         }
 
         public static string GetGettingStartedLink()
