@@ -29,11 +29,7 @@ namespace Dalsara.plus4revitDock16.Views
             SettingsModel.User.InstallAppsInProgramData = checkBoxInstallInProgramData.IsChecked == true;
             SettingsModel.User.UpdateActionSetting = (UpdateAction)comboBoxUpdateAction.SelectedItem;
 
-            OptionsController.SetDockDefaultVisible(SettingsModel.User.RunDockOnRevitStartup);
-            OptionsController.SetStoreTabVisible(SettingsModel.User.StoreTabVisible);
-            OptionsController.SetUseNetwork(SettingsModel.User.UseNetworkLicences);
-            OptionsController.SetInstallAppsInProgramData(SettingsModel.User.InstallAppsInProgramData, null);
-            OptionsController.SetUpdatePermissions(SettingsModel.User.UpdateActionSetting.ToString());
+            OptionsController.WriteOptionsToRegister();
             DialogResult = true;
         }
     }
