@@ -100,3 +100,29 @@ namespace Dock.Tests
         }
     }
 }
+
+namespace Dock.Tests
+{
+    internal static class SampleAddinFirst
+    {
+        /// <summary>
+        /// The sample add-in is loaded from the test folder before any test copies it elsewhere: the
+        /// runtime keeps the first copy of an assembly for every later load of the same name, and a
+        /// copy's folder is deleted with its test.
+        /// </summary>
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void Load()
+        {
+            System.Reflection.Assembly.LoadFrom(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(typeof(SampleAddinFirst).Assembly.Location), "SampleAddin.dll"));
+        }
+    }
+}
+
+namespace System.Runtime.CompilerServices
+{
+    /// <summary>C# module initializers on net48, which does not declare the attribute.</summary>
+    [AttributeUsage(AttributeTargets.Method)]
+    internal sealed class ModuleInitializerAttribute : Attribute
+    {
+    }
+}
