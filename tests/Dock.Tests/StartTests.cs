@@ -9,6 +9,7 @@ using Autodesk.Windows;
 using Dalsara.plus4revitDock16.Controllers;
 using Dalsara.plus4revitDock16.Models;
 using Dalsara.plus4revitDock16.Models.Revit;
+using Dalsara.plus4revitDock16.Views;
 using Host;
 using Microsoft.Win32;
 using Tallenex.Dock.AppRemover.Model;
@@ -108,7 +109,7 @@ namespace Dock.Tests
         }
 
         [Fact]
-        public void AppToolbarIsBuiltByReflectionAtStartThenHiddenAndShownAgain()
+        public void AppToolbarIsBuiltByReflectionAtStartHiddenAndFloatedAgain()
         {
             using (RunningHost host = new RunningHost("True"))
             {
@@ -125,8 +126,9 @@ namespace Dock.Tests
                 Assert.False(tab.Panels.Single().IsVisible);
                 AssertSaved("False");
 
-                // Shown again: the same panel, CreateMenu.Create is not called a second time.
-                AppRevitToolbarManager.CreateRevitToolbar.Execute(app);
+                // The app dragged from the dock onto the host (AppsMainWindow's AppsPanel_MouseMove_1)
+                // floats its toolbar: the same panel shown again, CreateMenu.Create not called twice.
+                UIApplication.DoDragDrop(app, new LoadedFamilyDropHandler());
 
                 Assert.True(tab.IsVisible);
                 Assert.True(tab.Panels.Single().IsVisible);
