@@ -306,9 +306,9 @@ namespace Dalsara.plus4revitDock16
                                 var shopApps = MyApps.GetAvailableShopApps();
                                 foreach (var packToolId in pack.ToolsInPack)
                                 {
-                                    // A tool id not found in the shop list makes this throw, and
+                                    // A tool name not found in the shop list makes this throw, and
                                     // the outer catch stops the remaining tools silently.
-                                    var product = shopApps.FindApp(packToolId);
+                                    var product = shopApps.Apps.FirstOrDefault(x => x.AppName == packToolId);
                                     if (product.IsAppInstalled() == false)
                                     {
                                         DownloadAndInstallApp(product);

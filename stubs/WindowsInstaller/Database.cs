@@ -17,7 +17,8 @@ namespace Microsoft.Deployment.WindowsInstaller
 
         public Database(string filePath, DatabaseOpenMode mode)
         {
-            this.filePath = filePath;
+            // msitools take the file's own path: a Windows path's backslashes become separators.
+            this.filePath = filePath.Replace('\\', System.IO.Path.DirectorySeparatorChar);
         }
 
         public View OpenView(string sqlFormat)

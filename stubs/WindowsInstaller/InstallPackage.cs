@@ -11,7 +11,8 @@ namespace Microsoft.Deployment.WindowsInstaller.Package
 
         public InstallPackage(string packagePath)
         {
-            this.packagePath = packagePath;
+            // msiextract takes the file's own path: a Windows path's backslashes become separators.
+            this.packagePath = packagePath.Replace('\\', Path.DirectorySeparatorChar);
             this.WorkingDirectory = Path.GetDirectoryName(Path.GetFullPath(packagePath));
         }
 

@@ -44,8 +44,7 @@ namespace Dalsara.plus4revitDock16.Controllers
         #endregion
 
         /// <summary>
-        /// Only set by the one-argument constructor. With the parameterless constructor it stays
-        /// empty, so GetAppName(this.fullPathToMSI) reads nothing and returns ".".
+        /// Only set by the one-argument constructor.
         /// </summary>
         private string fullPathToMSI = "";
 
@@ -164,6 +163,7 @@ namespace Dalsara.plus4revitDock16.Controllers
                                 var app = appReaderController.ReadApp(appD, parentDirFiles[0]);
                                 if (app != null)
                                 {
+                                    app.Version = appProductVersion;
                                     appRegisterController.RegisterApp(app);
                                     break;
                                 }
@@ -291,9 +291,7 @@ namespace Dalsara.plus4revitDock16.Controllers
 
                     if (string.IsNullOrWhiteSpace(appFolderName))
                     {
-                        // Uses this.fullPathToMSI, not the app's own temp file, for the fallback
-                        // name.
-                        appFolderName = GetAppName(this.fullPathToMSI);
+                        appFolderName = GetAppName(app.InstallTempFilePath);
                     }
 
                     string appProductVersion = GetProductVersion(app.InstallTempFilePath);
@@ -340,7 +338,7 @@ namespace Dalsara.plus4revitDock16.Controllers
 
                             if (string.IsNullOrWhiteSpace(appName))
                             {
-                                appName = GetAppName(this.fullPathToMSI);
+                                appName = GetAppName(selectedApp.InstallTempFilePath);
                             }
 
                             // Throws if this app's folder was never created. The outer catch then
@@ -352,27 +350,20 @@ namespace Dalsara.plus4revitDock16.Controllers
                                 {
                                     foreach (var item in files)
                                     {
-                                        // Unlike the single-app path, here the full Assembly value
-                                        // is used as the search pattern. It has to be relative to
-                                        // the manifest folder.
                                         XmlReader reader = XmlReader.Create(item);
 
-                                        string assemblyPath = AppsController.RetrieveXmlElementValue(reader, "Assembly");
+                                        string assemblyPath = AppsController.RetrieveXmlElementValue(reader, "Assembly").Split('\\').Last();
                                         string parentDir = Path.GetDirectoryName(item);
                                         string[] parentDirFiles = Directory.GetFiles(parentDir, assemblyPath, SearchOption.AllDirectories);
                                         if (parentDirFiles != null && parentDirFiles.Length > 0)
                                         {
-                                            // Drops the first two characters, assuming a leading
-                                            // ".\". For example, ".\Tool.dll" becomes "Tool.dll".
-                                            // A value shorter than two characters throws, and the
-                                            // catch below handles it.
-                                            assemblyPath = assemblyPath.Substring(2, assemblyPath.Length - 2);
-                                            string dllAssemblyPath = Path.Combine(parentDir, assemblyPath);
+                                            string dllAssemblyPath = parentDirFiles.OrderBy(x => x.Length).First();
 
                                             // Every manifest with a matching assembly is
-                                            // registered. Here the result is not checked for null
-                                            // before RegisterApp.
+                                            // registered. Here the result is not checked for null:
+                                            // a null read throws and the catch below reports it.
                                             var app = appReaderController.ReadApp(selectedApp, dllAssemblyPath);
+                                            app.Version = Path.GetFileName(selectedApp.InstallPathFinal);
 
                                             appRegisterController.RegisterApp(app);
                                         }
@@ -421,7 +412,7 @@ namespace Dalsara.plus4revitDock16.Controllers
 
                     if (string.IsNullOrWhiteSpace(appFolderName))
                     {
-                        appFolderName = GetAppName(this.fullPathToMSI);
+                        appFolderName = GetAppName(app.InstallTempFilePath);
                     }
 
                     string appProductVersion = GetProductVersion(app.InstallTempFilePath);
@@ -462,7 +453,7 @@ namespace Dalsara.plus4revitDock16.Controllers
 
                             if (string.IsNullOrWhiteSpace(appName))
                             {
-                                appName = GetAppName(this.fullPathToMSI);
+                                appName = GetAppName(selectedApp.InstallTempFilePath);
                             }
 
                             // Shows the current app's name in the progress window while its
@@ -481,15 +472,15 @@ namespace Dalsara.plus4revitDock16.Controllers
                                     {
                                         XmlReader reader = XmlReader.Create(item);
 
-                                        string assemblyPath = AppsController.RetrieveXmlElementValue(reader, "Assembly");
+                                        string assemblyPath = AppsController.RetrieveXmlElementValue(reader, "Assembly").Split('\\').Last();
                                         string parentDir = Path.GetDirectoryName(item);
                                         string[] parentDirFiles = Directory.GetFiles(parentDir, assemblyPath, SearchOption.AllDirectories);
                                         if (parentDirFiles != null && parentDirFiles.Length > 0)
                                         {
-                                            assemblyPath = assemblyPath.Substring(2, assemblyPath.Length - 2);
-                                            string dllAssemblyPath = Path.Combine(parentDir, assemblyPath);
+                                            string dllAssemblyPath = parentDirFiles.OrderBy(x => x.Length).First();
 
                                             var app = appReaderController.ReadApp(selectedApp, dllAssemblyPath);
+                                            app.Version = Path.GetFileName(selectedApp.InstallPathFinal);
 
                                             appRegisterController.RegisterApp(app);
 
@@ -800,17 +791,13 @@ namespace Dalsara.plus4revitDock16.Controllers
 
                                                 XmlReader reader = XmlReader.Create(file);
 
-                                                string assemblyPath = AppsController.RetrieveXmlElementValue(reader, "Assembly");
+                                                string assemblyPath = AppsController.RetrieveXmlElementValue(reader, "Assembly").Split('\\').Last();
                                                 string parentDir = Path.GetDirectoryName(file);
                                                 string[] parentDirFiles = Directory.GetFiles(parentDir, assemblyPath, SearchOption.AllDirectories);
 
                                                 if (parentDirFiles != null && parentDirFiles.Length > 0)
                                                 {
-                                                    // Same ".\" removal as in InstallApps. For example,
-                                                    // ".\Tool.dll" becomes "Tool.dll", which is joined
-                                                    // to the manifest's folder.
-                                                    assemblyPath = assemblyPath.Substring(2, assemblyPath.Length - 2);
-                                                    string dllAssemblyPath = System.IO.Path.Combine(parentDir, assemblyPath);
+                                                    string dllAssemblyPath = parentDirFiles.OrderBy(x => x.Length).First();
 
                                                     if (session != null)
                                                     {
@@ -821,6 +808,7 @@ namespace Dalsara.plus4revitDock16.Controllers
 
                                                     if (app != null)
                                                     {
+                                                        app.Version = Path.GetFileName(item.Item2);
                                                         // The visibility flags come from the App entry, not
                                                         // from the package, so the same package can be shown
                                                         // differently per deployment.

@@ -306,6 +306,7 @@ namespace Dalsara.plus4revitDock16.Controllers
                                     app.ToolbarManager.CreatedTabName = RegistryUtils.RetrieveRegisterValue(appKey, "RevitToolbarTabName");
                                     app.HelpUrl = RegistryUtils.RetrieveRegisterValue(appKey, "EHelpUrl");
                                     app.Description = RegistryUtils.RetrieveRegisterValue(appKey, "Description");
+                                    app.AppName = RegistryUtils.RetrieveRegisterValue(appKey, "AppName");
                                     // Unknown commerce type text leaves the model's default value
                                     // in place.
                                     try
@@ -344,6 +345,8 @@ namespace Dalsara.plus4revitDock16.Controllers
                                     // after the registry values are set.
                                     ReadAppFromDtxController controller = new ReadAppFromDtxController();
                                     controller.ReadApp(app, Path.Combine(app.AppConfigLocation, app.AssemblyName));
+                                    // The version the app is registered under names its install folder.
+                                    app.Version = RegistryUtils.RetrieveRegisterValue(appKey, "Version");
 
                                     apps.Add(app);
                                 }

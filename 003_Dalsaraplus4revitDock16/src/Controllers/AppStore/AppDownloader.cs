@@ -209,6 +209,11 @@ namespace Dalsara.plus4revitDock16.Controllers.AppStore
             try
             {
                 AppDescription app = e.UserState as AppDescription;
+                // A failed download (the file may be left empty) is reported below, not installed.
+                if (e.Error != null)
+                {
+                    throw e.Error;
+                }
                 string tempFolder = ApplicationControllers.GetTemporaryPath();
                 string url = app.InstallerUrl;
                 string fileName = Path.GetFileName(url);
