@@ -109,8 +109,8 @@ namespace Dalsara.plus4revitDock16.Controllers
             RegistryKey appLauncherKey = RegistryUtils.RetrieveCreateRegisterKey(rootOwnerKey, RegistyConstants.LauncherName, true, ref path);
             RegistryKey appsKey = RegistryUtils.RetrieveCreateRegisterKey(appLauncherKey, RegistyConstants.Apps, true, ref path);
             // Keys are grouped per Revit version, so the same GUID can be registered separately
-            // for each version.
-            RegistryKey yearKey = RegistryUtils.RetrieveCreateRegisterKey(appsKey, app.RevitVersion, true, ref path);
+            // for each version; this dock registers and lists (PathToKeys) under its own.
+            RegistryKey yearKey = RegistryUtils.RetrieveCreateRegisterKey(appsKey, ApplicationControllers.CurrentRevitVersion, true, ref path);
             RegistryKey appKey = RegistryUtils.RetrieveCreateRegisterKey(yearKey, app.AppGUID.ToString(), true, ref path);
 
             RegistryUtils.CreateUpdateValueKey(appKey, "AppName", app.AppName);
@@ -122,9 +122,9 @@ namespace Dalsara.plus4revitDock16.Controllers
             RegistryUtils.CreateUpdateValueKey(appKey, "AppConfiguration", app.AppLocation);
             RegistryUtils.CreateUpdateValueKey(appKey, "AssemblyName", app.AssemblyName);
             RegistryUtils.CreateUpdateValueKey(appKey, "IsVisibleInAppWindow", app.IsVisibleInAppWindow.ToString());
-            // The value name "RevitToolbarIsVisible" holds IsVisibleInRevitRibbon here, while the
-            // other methods in this class store IsCreateRevitToolbar under the same name.
-            RegistryUtils.CreateUpdateValueKey(appKey, "RevitToolbarIsVisible", app.IsVisibleInRevitRibbon.ToString());
+            // "RevitToolbarIsVisible" is read back as IsCreateRevitToolbar; an app read from the
+            // registry keeps it, a new one starts from IsVisibleInRevitRibbon.
+            RegistryUtils.CreateUpdateValueKey(appKey, "RevitToolbarIsVisible", ((app as SmartRevitAppModel)?.IsCreateRevitToolbar ?? app.IsVisibleInRevitRibbon).ToString());
             // Help URL and description are written only when non-blank, so a blank value never
             // overwrites an earlier one.
             if (!string.IsNullOrWhiteSpace(app.HelpUrl))

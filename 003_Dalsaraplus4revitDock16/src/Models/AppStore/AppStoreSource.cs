@@ -95,12 +95,13 @@ namespace Dalsara.plus4revitDock16.Models.AppStore
 
         /// <summary>
         /// Returns null when loading or parsing fails. In that case ErrorMessageOnConnection holds
-        /// the reason and no activation handler is registered, so callers must check for null.
+        /// the reason, so callers must check for null. The activation handler is registered either way.
         /// </summary>
         public static AppStoreSource CreateDefaultAndInit()
         {
             AppStoreSource appSource = null;
             var storeUrl = ThemeManager.GetValue("StoreUrl");
+            ActivationModel.RegisterActivationCompleatedEventHandler(ApplicationControllers.ActivationCompleted);
             try
             {
                 XmlDocument document = new XmlDocument();
@@ -112,11 +113,9 @@ namespace Dalsara.plus4revitDock16.Models.AppStore
                 // A malformed feed fails at Load, before deserialization.
                 appSource = XmlSerializerUtils.DeserializeXml(document.OuterXml, typeof(AppStoreSource)) as AppStoreSource;
 
-                // Runs before the handler is registered. It catches its own exceptions, so a
-                // failed refresh still leaves the local list usable.
+                // It catches its own exceptions, so a failed refresh still leaves the local list
+                // usable.
                 UpdateAppSourceFromStoreServer(appSource);
-
-                ActivationModel.RegisterActivationCompleatedEventHandler(ApplicationControllers.ActivationCompleted);
             }
             catch (Exception ex)
             {
@@ -199,7 +198,8 @@ namespace Dalsara.plus4revitDock16.Models.AppStore
         }
 
         /// <summary>
-        /// Copies server fields onto matching local apps, matched by AppShortName. Partial mode
+        /// Copies server fields onto matching local apps, matched by AppShortName (AppName where it
+        /// is not set yet; GetActivationStatus fills it later). Partial mode
         /// refreshes the installer, group and version, plus vendor-specific fields. Full mode
         /// overwrites the text and URL fields too. A blank server Version never replaces a local
         /// one.
@@ -211,7 +211,7 @@ namespace Dalsara.plus4revitDock16.Models.AppStore
                 
                 foreach (var app in appsForRevitVersion.Apps)
                 {
-                    var appServer = appsForrevitVersionServer.Apps.FirstOrDefault(x => x.AppShortName == app.AppShortName);
+                    var appServer = appsForrevitVersionServer.Apps.FirstOrDefault(x => (x.AppShortName ?? x.AppName) == (app.AppShortName ?? app.AppName));
                     if (appServer != null)
                     {
                         if (updateOnlyPartOfInfo == true)
@@ -285,7 +285,7 @@ namespace Dalsara.plus4revitDock16.Models.AppStore
         internal static AppStoreSource GetAppSourceFromServer()
         {
             AppStoreSource retVal = null;
-            string url = @"https://api.dock-store.example/v1/products/dock/list";
+            string url = ThemeManager.GetValue("StoreListUrl") ?? @"https://api.dock-store.example/v1/products/dock/list";
             try
             {
                 HttpWebResponse response = PostRequestAndGetResponse(url);

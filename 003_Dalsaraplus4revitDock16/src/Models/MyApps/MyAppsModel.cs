@@ -234,12 +234,12 @@ namespace Dalsara.plus4revitDock16.Models.MyApps
                             installedApp.BuyAppUrl = appInShop.BuyAppUrl;
                         }
 
-                        if (!string.IsNullOrWhiteSpace(appInShop.WhatsNewUrl) && appInShop.BuyAppUrl != installedApp.WhatsNewUrl)
+                        if (!string.IsNullOrWhiteSpace(appInShop.WhatsNewUrl) && appInShop.WhatsNewUrl != installedApp.WhatsNewUrl)
                         {
                             installedApp.WhatsNewUrl = appInShop.WhatsNewUrl;
                         }
 
-                        if (!string.IsNullOrWhiteSpace(appInShop.InstallerUrl) && appInShop.BuyAppUrl != installedApp.InstallerUrl)
+                        if (!string.IsNullOrWhiteSpace(appInShop.InstallerUrl) && appInShop.InstallerUrl != installedApp.InstallerUrl)
                         {
                             installedApp.InstallerUrl = appInShop.InstallerUrl;
                         }
