@@ -67,6 +67,7 @@ namespace Dalsara.plus4revitDock16.Views.Activation
 
                 if (_activationModel != null)
                 {
+                    _activationModel.ActivationKey = _keyText;
                     ActivateToolAndSendInformation();
                 }
             }
