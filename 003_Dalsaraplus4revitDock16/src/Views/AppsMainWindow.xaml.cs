@@ -13,7 +13,6 @@ using Dalsara.plus4revitDock16.Controllers;
 using System.Windows.Media;
 using Ac.AppApi.Controllers.Interfaces;
 using Ac.AppApi.Models.Menu;
-using Ac.Gui.Util;
 using Dalsara.plus4revitDock16.Models;
 using Dalsara.plus4revitDock16.Utils;
 using ZonaTools.XPlorerBar;
@@ -350,7 +349,7 @@ namespace Dalsara.plus4revitDock16.Views
                 //creamos el borde dentro de donde se alojarán todos los botones y secciones
                 var appBorder = new Border();
                 appBorder.HorizontalAlignment = HorizontalAlignment.Stretch;
-                appBorder.Background = Resources.FindName("PrimaryColorBackgroundBrush") as SolidColorBrush;
+                appBorder.Background = TryFindResource("PrimaryColorBackgroundBrush") as SolidColorBrush;
                 appBorder.Padding = new Thickness(0, 3, 0, 0);
                 //
                 //Agregamos descripción e información general del plug-in
