@@ -800,16 +800,12 @@ namespace Dalsara.plus4revitDock16.Controllers
 
                                                 XmlReader reader = XmlReader.Create(file);
 
-                                                string assemblyPath = AppsController.RetrieveXmlElementValue(reader, "Assembly");
+                                                string assemblyPath = AppsController.RetrieveXmlElementValue(reader, "Assembly").Split('\\').Last();
                                                 string parentDir = Path.GetDirectoryName(file);
                                                 string[] parentDirFiles = Directory.GetFiles(parentDir, assemblyPath, SearchOption.AllDirectories);
 
                                                 if (parentDirFiles != null && parentDirFiles.Length > 0)
                                                 {
-                                                    // Same ".\" removal as in InstallApps. For example,
-                                                    // ".\Tool.dll" becomes "Tool.dll", which is joined
-                                                    // to the manifest's folder.
-                                                    assemblyPath = assemblyPath.Substring(2, assemblyPath.Length - 2);
                                                     string dllAssemblyPath = System.IO.Path.Combine(parentDir, assemblyPath);
 
                                                     if (session != null)

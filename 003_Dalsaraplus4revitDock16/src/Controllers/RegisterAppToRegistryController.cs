@@ -426,10 +426,7 @@ namespace Dalsara.plus4revitDock16.Controllers
                         {
                             try
                             {
-                                // The key is opened without write access. Writes that rely on it
-                                // may throw, and the per-app catch logs them and moves on to the
-                                // next app.
-                                RegistryKey appKey = appsPath.OpenSubKey(appGuid);
+                                RegistryKey appKey = appsPath.OpenSubKey(appGuid, true);
                                 {
                                     string appName = RegistryUtils.RetrieveRegisterValue(appKey, "AppName");
                                     if (!string.IsNullOrWhiteSpace(appName))

@@ -17,8 +17,7 @@ namespace Dalsara.plus4revitDock16.Models
         public DockAppOpt() { }
 
         /// <summary>
-        /// Only InstallTools is acted on here; the visibility lists are read from the configuration
-        /// but not applied by this method.
+        /// Installs the InstallTools, then applies the visibility lists to the registered apps.
         /// </summary>
         internal void ProceedDockAppOptions(Session session, string directory)
         {
@@ -27,6 +26,7 @@ namespace Dalsara.plus4revitDock16.Models
                 session?.Log($"TOOlS4BIM DOCK : Reading tools for additional installation");
                 this.InstallToolsFromList(session, directory);
             }
+            this.SetVisibleInFavoritesAndRibbonMenu(session, directory);
         }
 
         /// <summary>

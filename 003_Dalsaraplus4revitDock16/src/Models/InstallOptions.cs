@@ -27,7 +27,7 @@ namespace Dalsara.plus4revitDock16.Models
 
                     // Dock settings go before the tool installs, and each part runs only if it was
                     // present in the configuration.
-                    if (DockConfiguration != null) DockConfiguration.ProceedSettings(session, fileDirectory);
+                    if (DockConfiguration != null) DockConfiguration.ProceedSettings(session, configPathReadFrom);
                     if(DockAppOptions != null) DockAppOptions.ProceedDockAppOptions(session, fileDirectory);
                     if(DockAppOptions == null && DockConfiguration == null) session?.Log($"ERROR TOOlS4BIM DOCK : Configuration file seems to be empty");
                 }
