@@ -72,7 +72,7 @@ namespace Dalsara.plus4revitDock16.Controllers
         Version GetCurrentVersion()
         {
             RegistryKey baseKey = RegistryUtils.GetBaseRegisterKey(RegistryHive.CurrentUser);
-            RegistryKey softwareKey = baseKey.OpenSubKey(@"Software\Ixvira\SmartRevit\" + ApplicationControllers.CurrentRevitVersion  + @"\Dock\Release");
+            RegistryKey softwareKey = baseKey.OpenSubKey(@"SOFTWARE\DALSARA\plus4revitDock\" + ApplicationControllers.CurrentRevitVersion  + @"\Dock\Release");
             string version = softwareKey.GetValue("Version").ToString();
             var ver = new Version(version);
             return ver;
