@@ -7,3 +7,4 @@ using System.Windows;
 [assembly: AssemblyVersion("1.0.0.0")]
 // Generic.xaml holds the default styles of PromptableBorder and PromptChrome.
 [assembly: ThemeInfo(ResourceDictionaryLocation.None, ResourceDictionaryLocation.SourceAssembly)]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Dock.Tests")]
