@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
 using System.Text;
 using Dalsara.plus4revitDock16;
 using Dalsara.plus4revitDock16.Controllers;
@@ -53,7 +52,6 @@ namespace Dock.Tests
             OptionsController.SetUseNetwork(true);
             Assert.True(OptionsController.SetInstallAppsInProgramData(true, null));
             OptionsController.SetUpdatePermissions(UpdateAction.Notify.ToString());
-            SettingsModel.User.InstallAppsInProgramData = false;
 
             OptionsController.RetrieveOptionsFromRegister();
             OptionsController.SetOptions();
