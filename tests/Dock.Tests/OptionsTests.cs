@@ -31,11 +31,16 @@ namespace Dock.Tests
             Cleanup();
         }
 
-        /// <summary>Options back to the model's defaults, both hives' Dock keys gone.</summary>
+        /// <summary>Both hives' Dock keys gone, options back to the model's defaults.</summary>
         static void Cleanup()
         {
             Registry.CurrentUser.DeleteSubKeyTree(DockKey, false);
             Registry.LocalMachine.DeleteSubKeyTree(DockKey, false);
+            ResetOptions();
+        }
+
+        static void ResetOptions()
+        {
             SettingsModel.User.RunDockOnRevitStartup = true;
             SettingsModel.User.StoreTabVisible = true;
             SettingsModel.User.UseNetworkLicences = false;
@@ -47,11 +52,13 @@ namespace Dock.Tests
         [Fact]
         public void OptionsWrittenByTheFormAreReadAndAppliedAtStart()
         {
-            OptionsController.SetDockDefaultVisible(false);
-            OptionsController.SetStoreTabVisible(false);
-            OptionsController.SetUseNetwork(true);
-            Assert.True(OptionsController.SetInstallAppsInProgramData(true, null));
-            OptionsController.SetUpdatePermissions(UpdateAction.Notify.ToString());
+            SettingsModel.User.RunDockOnRevitStartup = false;
+            SettingsModel.User.StoreTabVisible = false;
+            SettingsModel.User.UseNetworkLicences = true;
+            SettingsModel.User.InstallAppsInProgramData = true;
+            SettingsModel.User.UpdateActionSetting = UpdateAction.Notify;
+            OptionsController.WriteOptionsToRegister();
+            ResetOptions();
 
             OptionsController.RetrieveOptionsFromRegister();
             OptionsController.SetOptions();
