@@ -243,9 +243,8 @@ namespace Dock.Tests
             /// <summary>Starts the dock as the host does, from the class its .addin names.</summary>
             public void Start()
             {
-                string addin = Path.Combine(Path.GetDirectoryName(typeof(ApplicationControllers).Assembly.Location), "Dalsara.plus4revitDock16.addin");
                 start?.OnShutdown(host);
-                start = (IExternalApplication)Activator.CreateInstance(typeof(ApplicationControllers).Assembly.GetType(XDocument.Load(addin).Descendants("FullClassName").First().Value));
+                start = Host.Program.Load(Path.Combine(Path.GetDirectoryName(typeof(ApplicationControllers).Assembly.Location), "Dalsara.plus4revitDock16.addin"));
                 start.OnStartup(host);
             }
 

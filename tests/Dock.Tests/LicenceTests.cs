@@ -51,7 +51,7 @@ namespace Dock.Tests
                         "</Apps></AvailableApps></AppsForRevit></AppStoreSource>");
                     ThemeFile.Set("StoreUrl", server.BaseUrl + "store.xml");
 
-                    StartDock();
+                    TestHost.StartDock();
                     test(Types.ToDictionary(t => t, t => ApplicationControllers.MyApps.FindApp(guids[t])));
                 }
                 finally
@@ -61,13 +61,6 @@ namespace Dock.Tests
                     ThemeFile.Set("StoreUrl", storeUrl);
                 }
             }
-        }
-
-        // The host loads the add-in from its .addin and starts it.
-        static void StartDock()
-        {
-            var start = (IExternalApplication)Activator.CreateInstance(typeof(ApplicationControllers).Assembly.GetType("Dalsara.plus4revitDock16.Start"));
-            start.OnStartup(new UIControlledApplication(new UIApplication(new Autodesk.Revit.ApplicationServices.Application())));
         }
 
         [Fact]
@@ -307,7 +300,7 @@ namespace Dock.Tests
         static void StartWithArgumentsFile(string licenceLocation)
         {
             File.WriteAllLines(ArgumentsFile, new[] { "/INSTALLDIR", "C:\\Dock", "/SPLicenseLocation", licenceLocation });
-            StartDock();
+            TestHost.StartDock();
         }
 
         // The deployment options an installer custom action reads from its folder.

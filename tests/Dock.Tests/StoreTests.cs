@@ -86,8 +86,7 @@ namespace Dock.Tests
         static void StartDock(string updateSettings = "Notify")
         {
             Registry.CurrentUser.CreateSubKey(DockOptions).SetValue("UpdateSettings", updateSettings);
-            var start = (IExternalApplication)Activator.CreateInstance(typeof(ApplicationControllers).Assembly.GetType("Dalsara.plus4revitDock16.Start"));
-            start.OnStartup(new UIControlledApplication(new UIApplication(new Application())));
+            TestHost.StartDock();
         }
 
         [Fact]

@@ -59,6 +59,16 @@ namespace Dock.Tests
         }
     }
 
+    /// <summary>The host starts the add-in that its .addin names, as at each start of the host.</summary>
+    public static class TestHost
+    {
+        public static Autodesk.Revit.UI.Result StartDock(Autodesk.Revit.UI.UIControlledApplication host = null)
+        {
+            var start = Host.Program.Load(Path.Combine(Path.GetDirectoryName(typeof(Dalsara.plus4revitDock16.ApplicationControllers).Assembly.Location), "Dalsara.plus4revitDock16.addin"));
+            return start.OnStartup(host ?? new Autodesk.Revit.UI.UIControlledApplication(new Autodesk.Revit.UI.UIApplication(new Autodesk.Revit.ApplicationServices.Application())));
+        }
+    }
+
     /// <summary>Sets one setting of the theme file that the add-in reads beside its assembly.</summary>
     public static class ThemeFile
     {

@@ -55,13 +55,6 @@ namespace Dock.Tests
             return Path.Combine(folder, "SampleAddin.dll");
         }
 
-        /// <summary>The host's part: creates the add-in's IExternalApplication and starts it.</summary>
-        static void StartDock()
-        {
-            var start = (IExternalApplication)Activator.CreateInstance(typeof(ApplicationControllers).Assembly.GetType("Dalsara.plus4revitDock16.Start"), true);
-            Assert.Equal(Result.Succeeded, start.OnStartup(new UIControlledApplication(new UIApplication(new Autodesk.Revit.ApplicationServices.Application()))));
-        }
-
         RegistryKey AppKey(RegistryHive hive)
         {
             return RegistryKey.OpenBaseKey(hive, RegistryView.Registry64).OpenSubKey(RegistyConstants.PathToKeys + "\\" + guid);
@@ -120,7 +113,7 @@ namespace Dock.Tests
             string version = Path.Combine(AppFolder, "1.2.3.0");
             Install(version);
             Copy(Alternative);
-            StartDock();
+            Assert.Equal(Result.Succeeded, TestHost.StartDock());
             Assert.NotNull(Tool());
 
             // AppCommands.UninstallApplication once the user says yes (a WPF prompt, followed through the code).
@@ -130,7 +123,7 @@ namespace Dock.Tests
             Assert.True(DelayedUninstallController.Load().IsAppMarkedForUninstall(guid));
             Assert.NotNull(AppKey(RegistryHive.CurrentUser));
 
-            StartDock();
+            Assert.Equal(Result.Succeeded, TestHost.StartDock());
 
             Assert.Null(AppKey(RegistryHive.CurrentUser));
             Assert.False(Directory.Exists(AppFolder));
@@ -149,7 +142,7 @@ namespace Dock.Tests
             Assert.False(marks.MarkAppForUninstall(guid));
             Assert.Single(DelayedUninstallController.Load().AppsToUninstall, guid);
 
-            StartDock();
+            Assert.Equal(Result.Succeeded, TestHost.StartDock());
 
             Assert.Null(AppKey(RegistryHive.CurrentUser));
             Assert.False(Directory.Exists(AppFolder));
@@ -164,7 +157,7 @@ namespace Dock.Tests
             DelayedUninstallController.DelayedAppsForUninstall.MarkAppForUninstall(guid);
 
             // The keys go first; the folder's failure then shows an error message (WPF, throws under Mono).
-            StartDock();
+            Assert.Equal(Result.Succeeded, TestHost.StartDock());
 
             Assert.Null(AppKey(RegistryHive.CurrentUser));
             Assert.True(File.Exists(Path.Combine(version, "SampleAddin.dll")));
@@ -203,7 +196,7 @@ namespace Dock.Tests
             // As ApplicationControllers.AppInstalled/AppsInstalled/AppsInstalledUpdate mark an installed app.
             DelayedClearOlderAppVersionsController.DelayedAppsForUpdate.MarkAppForClearOlderAfterInstall(guid);
 
-            StartDock();
+            Assert.Equal(Result.Succeeded, TestHost.StartDock());
 
             Assert.Equal(new[] { Path.Combine(AppFolder, "1.2.3.0") }, Directory.GetDirectories(AppFolder));
             Assert.False(Directory.Exists(Alternative));
@@ -215,7 +208,7 @@ namespace Dock.Tests
         public void HideThenUnhideIsReadBack()
         {
             Install(Path.Combine(AppFolder, "1.2.3.0"));
-            StartDock();
+            Assert.Equal(Result.Succeeded, TestHost.StartDock());
 
             AppCommands.HideApplication(guid);
             Assert.False(Listed().IsVisibleInAppWindow);
@@ -229,7 +222,7 @@ namespace Dock.Tests
         {
             SettingsModel.User.InstallAppsInProgramData = true;
             Install(Path.Combine(AppFolder, "1.2.3.0"));
-            StartDock();
+            Assert.Equal(Result.Succeeded, TestHost.StartDock());
             Assert.False(Tool().IsCreateRevitToolbar);
 
             AppCommands.HideApplication(guid);
@@ -239,7 +232,7 @@ namespace Dock.Tests
             Assert.Null(AppKey(RegistryHive.CurrentUser));
             Assert.Equal("False", AppKey(RegistryHive.LocalMachine).GetValue("IsVisibleInAppWindow"));
             Assert.Equal("True", AppKey(RegistryHive.LocalMachine).GetValue("RevitToolbarIsVisible"));
-            StartDock();
+            Assert.Equal(Result.Succeeded, TestHost.StartDock());
             Assert.False(Tool().IsVisibleInAppWindow);
             Assert.True(Tool().IsCreateRevitToolbar);
         }
