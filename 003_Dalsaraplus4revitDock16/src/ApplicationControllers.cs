@@ -139,7 +139,6 @@ namespace Dalsara.plus4revitDock16
             // GetTrialRequested uses += and would gain a second subscriber.
             AppCommands.AppClicked = AppStoreButtonClick;
             AppCommands.GetTrialRequested += GetTrialClicked;
-            ActivationModel.RegisterActivationCompleatedEventHandler(ActivationCompleted);
         }
 
         #region Methods

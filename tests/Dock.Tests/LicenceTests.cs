@@ -139,9 +139,12 @@ namespace Dock.Tests
             SynchronizationContext.SetSynchronizationContext(new SynchronizationContext()); // the dock's UI thread
             try
             {
-                // A fresh start: no activation handler until the controllers are wired.
+                // A fresh start with the store unreachable: no activation handler until the dock starts.
                 typeof(ActivationModel).GetField("ActivationCompleated", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-                new ApplicationControllers(true);
+                string storeUrl = ThemeManager.GetValue("StoreUrl");
+                ThemeFile.Set("StoreUrl", "http://127.0.0.1:9/store.xml");
+                TestHost.StartDock();
+                ThemeFile.Set("StoreUrl", storeUrl);
                 var licences = typeof(ActivatedAppsController).GetField("Licences", BindingFlags.NonPublic | BindingFlags.Instance);
                 object before = licences.GetValue(ActivatedAppsController.ValidLicencesSingleton);
 

@@ -109,7 +109,7 @@ namespace Dalsara.plus4revitDock16.Models.MyApps
             {
                 if (app != null)
                 {
-                    // Installed apps start as Downloaded. They can only become Update when the
+                    // Installed apps start as Installed. They can only become UpdateAvailable when the
                     // store loop below copies the status from the matching store entry.
                     app.AppInstallStatus = AppStoreStatus.Installed;
                     FillAppActivationStatus(app);
@@ -165,7 +165,7 @@ namespace Dalsara.plus4revitDock16.Models.MyApps
                 }
             }
 
-            // For example, 5 listed apps with 2 marked Update gives 2.
+            // For example, 5 listed apps with 2 marked UpdateAvailable gives 2.
             AppUpdateCount = myApps == null ? 0 : myApps.Count(x => x.AppInstallStatus == AppStoreStatus.UpdateAvailable);
         }
 
@@ -324,7 +324,7 @@ namespace Dalsara.plus4revitDock16.Models.MyApps
                     {
                         app.AppInstallStatus = AppStoreStatus.Installed;
                         // Versions are only compared for the Notify and Auto update settings.
-                        // Otherwise an installed app stays Downloaded even when the store has a
+                        // Otherwise an installed app stays Installed even when the store has a
                         // newer one.
                         if (SettingsModel.User.UpdateActionSetting == UpdateAction.Notify || SettingsModel.User.UpdateActionSetting == UpdateAction.Auto)
                         {
