@@ -807,15 +807,15 @@ namespace Dalsara.plus4revitDock16.Views.WPF
                         return Localization.GetString("labelRestart", "Restart");
                     }
 
-                    // Only commercial tools that are neither in trial nor activated get
-                    // "Activate"; other commerce types always get "Open".
+                    // Paid tools that are neither in trial nor activated get "Activate", as a click
+                    // on them opens the activation; free and third-party tools always get "Open".
                     switch (appDescription.AppInstallStatus)
                     {
                         case AppStoreStatus.NotInstalled:
                             return Localization.GetString("labelInstall", "Install");
 
                         case AppStoreStatus.Installed:
-                            if (appDescription.AppCommerceType == AppCommercialType.Commercial)
+                            if (appDescription.AppCommerceType != AppCommercialType.Free && appDescription.AppCommerceType != AppCommercialType.ThirdPartyActivation)
                             {
                                 if (!appDescription.IsAppTrialOrActivated())
                                 {
