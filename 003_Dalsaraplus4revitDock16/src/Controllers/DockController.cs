@@ -3,24 +3,25 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Ac.Mui;
 using Dalsara.plus4revitDock16.Models;
+using Dalsara.plus4revitDock16.Views;
 
 namespace Dalsara.plus4revitDock16.Controllers
 {
     /// <summary>
     /// The dock page as Revit's dockable pane, and the Revit selection it keeps.
     /// </summary>
-    static partial class DockController
+    static class DockController
     {
-        internal static void RegisterDockableWindow(UIControlledApplication application)
-        {
-            RegisterDockPage(application, new DockablePaneId(ConstantsModel.SmartRevitDockGuid), Localization.GetString("labelTOOLS4BIMDock"));
-        }
+        internal static SmartRevitDock SmartRevitDock;
 
         /// <summary>
-        /// Creates the SmartRevitDock page and registers it as the pane's provider; in
-        /// DockController.Page.cs, which compiles with the page.
+        /// Creates the SmartRevitDock page and registers it as the pane's provider.
         /// </summary>
-        static partial void RegisterDockPage(UIControlledApplication application, DockablePaneId id, string title);
+        internal static void RegisterDockableWindow(UIControlledApplication application)
+        {
+            SmartRevitDock = new SmartRevitDock();
+            application.RegisterDockablePane(new DockablePaneId(ConstantsModel.SmartRevitDockGuid), Localization.GetString("labelTOOLS4BIMDock"), SmartRevitDock);
+        }
 
         /// <summary>
         /// Selects the given elements in the active document; a null set leaves the selection.
