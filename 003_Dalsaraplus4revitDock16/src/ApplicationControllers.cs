@@ -833,10 +833,10 @@ namespace Dalsara.plus4revitDock16
 
                 if (CollectionUtils.IsNullOrEmptyIList(appsForUpdate) == false)
                 {
-                    // The progress window stays open until AppsInstalledUpdate or an access error
-                    // in UpdateAppsClicked hides it.
+                    // The updates run on this thread; whatever they leave shown is closed after them.
                     Ac.Gui.Forms.Progress.Show(Localization.GetString("messageAutoUpdatingTools4BimApps", "Updating Dock applications"), true);
                     UpdateAppsClicked(appsForUpdate.ToList());
+                    if (Ac.Gui.Forms.Progress.IsShown) { Ac.Gui.Forms.Progress.Hide(); }
                 }
             }
             catch

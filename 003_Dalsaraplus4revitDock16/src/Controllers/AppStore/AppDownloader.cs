@@ -111,7 +111,7 @@ namespace Dalsara.plus4revitDock16.Controllers.AppStore
 
                         if(!downloaded.IsNullOrEmptyIList() && AppsDownloaded != null)
                         {
-                            AppsDownloaded(apps);
+                            AppsDownloaded(downloaded);
                         }
 
 
@@ -302,7 +302,7 @@ namespace Dalsara.plus4revitDock16.Controllers.AppStore
                             Progress.SetStatus(Ac.Mui.Localization.GetString("labelDownloadedAppsForUpdate", "Apps for update downloaded"));
                         }
                         if (AppsDownloadedForUpdate != null)
-                            AppsDownloadedForUpdate(apps);
+                            AppsDownloadedForUpdate(downloadedAppsList);
                     }
                 }
                 else
