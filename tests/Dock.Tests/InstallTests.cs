@@ -6,9 +6,13 @@ using System.Linq;
 using System.Threading;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.UI;
+using Autodesk.Windows;
 using Dalsara.plus4revitDock16;
 using Dalsara.plus4revitDock16.Controllers;
 using Dalsara.plus4revitDock16.Controllers.UpdateApp;
+using Dalsara.plus4revitDock16.Models;
+using Dalsara.plus4revitDock16.Models.Revit;
+using Dalsara.plus4revitDock16.Views.WPF;
 using Microsoft.Win32;
 using Tallenex.Dock.Api.Model.Apps;
 using Tallenex.Dock.AppRemover.Model;
@@ -101,12 +105,19 @@ namespace Dock.Tests
                 store.OnUiThread(() => ApplicationControllers.AppClicked(ApplicationControllers.MyApps.FindApp(guid)), () => store.Installed.Count == 1);
                 store.Offer("Install App", "Install Pkg", "2.0.0", guid);
                 ApplicationControllers.ReloadMyAppsFull();
-                AppDescription app = ApplicationControllers.MyApps.FindApp(guid);
+                // The tool hidden from the dock and its ribbon toolbar switched on, from My Tools (the
+                // toolbar button of a free tool first asks for client info, WPF: on from the step after).
+                AppCommands.HideApplication(guid);
+                ComponentManager.Ribbon.Tabs.Clear();
+                AppRevitToolbarManager.CreateOrHide(InstalledAppsModel.FindApp(guid));
+                // My Tools' status button hands the store's entry to the click.
+                AppDescription app = ApplicationControllers.MyApps.GetAvailableShopApps().FindApp(guid);
                 Assert.Equal(AppStoreStatus.Installed_Update_Available, app.AppInstallStatus);
 
                 store.OnUiThread(() => ApplicationControllers.AppClicked(app), () => store.Installed.Count == 2);
 
                 Assert.Equal("2.0.0", Store.AppKey(guid).GetValue("Version"));
+                Assert.Equal(new[] { "False", "True" }, new[] { "IsVisibleInAppWindow", "RevitToolbarIsVisible" }.Select(n => Store.AppKey(guid).GetValue(n)));
                 Assert.Equal(Path.Combine(Store.Root, "Install App", "2.0.0", "Install Pkg"), Store.AppKey(guid).GetValue("AppConfiguration"));
                 Assert.True(ApplicationControllers.IsAppInRestartState(guid));
                 store.Start();
@@ -116,25 +127,35 @@ namespace Dock.Tests
         }
 
         [Fact]
-        public void AutoUpdateAtStartInstallsTheNewerVersions()
+        public void AutoUpdateAtStartInstallsTheNewerVersionsAndLeavesAFailedDownloadAsItWas()
         {
             using (var store = new Store("Auto"))
             {
                 string guid = store.Offer("Install App", "Install Pkg", "1.0.0");
+                string failed = store.Offer("Install Other", "Install Other Pkg", "1.0.0");
                 store.Start();
-                store.OnUiThread(() => ApplicationControllers.AppClicked(ApplicationControllers.MyApps.FindApp(guid)), () => store.Installed.Count == 1);
+                var apps = new[] { guid, failed }.Select(ApplicationControllers.MyApps.FindApp).ToList();
+                store.OnUiThread(() => ApplicationControllers.InstallAppsClicked(apps), () => store.Installed.Count == 2);
                 store.Offer("Install App", "Install Pkg", "2.0.0", guid);
+                store.Offer("Install Other", "Install Other Pkg", "2.0.0", failed);
+                lock (store.Server.Files) store.Server.Files.Remove("InstallOtherPkg-2.0.0.msi");
 
-                // Start reaches AutoUpdateAllAps (option Auto, one update). Under Mono its progress
+                // Start reaches AutoUpdateAllAps (option Auto, two updates). Under Mono its progress
                 // window (WinForms, no display) throws there; the apps it collects go on from here.
                 store.Start();
                 var updates = ApplicationControllers.MyApps.MyApps.Where(x => x.AppInstallStatus == AppStoreStatus.Installed_Update_Available).ToList();
-                Assert.Equal(new[] { guid }, updates.Select(x => x.AppGUID));
+                Assert.Equal(new[] { guid, failed }.OrderBy(g => g), updates.Select(x => x.AppGUID).OrderBy(g => g));
                 ApplicationControllers.UpdateAppsClicked(updates);
 
                 Assert.Equal("2.0.0", Store.AppKey(guid).GetValue("Version"));
                 Assert.True(File.Exists(Path.Combine(Store.Root, "Install App", "2.0.0", "Install Pkg", "SampleAddin.dll")));
                 Assert.True(ApplicationControllers.IsAppInRestartState(guid));
+                Assert.Equal("1.0.0", Store.AppKey(failed).GetValue("Version"));
+                Assert.Equal(Path.Combine(Store.Root, "Install Other", "1.0.0", "Install Other Pkg"), Store.AppKey(failed).GetValue("AppConfiguration"));
+                Assert.False(ApplicationControllers.IsAppInRestartState(failed));
+                Assert.False(Ac.Gui.Forms.Progress.IsShown);
+                ApplicationControllers.ReloadMyAppsFull();
+                Assert.Equal(AppStoreStatus.Installed_Update_Available, ApplicationControllers.MyApps.FindApp(failed).AppInstallStatus);
             }
         }
 

@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Xml;
 using Tallenex.Dock.Api.Interfaces;
 using Tallenex.Dock.Api.Model.Apps;
+using Dalsara.plus4revitDock16.Models;
 using Microsoft.Deployment.WindowsInstaller;
 
 namespace Dalsara.plus4revitDock16.Controllers
@@ -23,9 +24,9 @@ namespace Dalsara.plus4revitDock16.Controllers
 
         /// <summary>
         /// Fills the given app (a SmartRevitAppBase is filled in place, any other description is
-        /// copied) with the assembly's location, name and version; a blank Revit version becomes
-        /// the current one and a blank name the manifest's Name. Null when the file is missing or is
-        /// no .NET assembly.
+        /// copied, keeping an installed tool's visibility flags) with the assembly's location, name
+        /// and version; a blank Revit version becomes the current one and a blank name the
+        /// manifest's Name. Null when the file is missing or is no .NET assembly.
         /// </summary>
         public SmartRevitAppBase ReadApp(AppDescription app, string fullPathToMainDll)
         {
@@ -33,6 +34,13 @@ namespace Dalsara.plus4revitDock16.Controllers
             {
                 Version version = AssemblyName.GetAssemblyName(fullPathToMainDll).Version;
                 SmartRevitAppBase readApp = app as SmartRevitAppBase ?? new SmartRevitAppBase(app);
+                // An update keeps the installed tool's own dock visibility and ribbon toolbar state.
+                SmartRevitAppModel installed = app is SmartRevitAppBase ? null : InstalledAppsModel.FindApp(app.AppGUID);
+                if (installed != null)
+                {
+                    readApp.IsVisibleInAppWindow = installed.IsVisibleInAppWindow;
+                    readApp.IsVisibleInRevitRibbon = installed.IsCreateRevitToolbar;
+                }
                 readApp.AssemblyLocation = fullPathToMainDll;
                 readApp.AssemblyName = Path.GetFileName(fullPathToMainDll);
                 readApp.AppConfigLocation = Path.GetDirectoryName(fullPathToMainDll);

@@ -100,7 +100,7 @@ namespace Dalsara.plus4revitDock16.Views
 
         /// <summary>
         /// Turns selection retrieval off before launching. The queued SetSelection below puts the
-        /// saved selection back before the command itself runs.
+        /// saved selection back before the command itself runs, and turns retrieval on again.
         /// </summary>
         void XPlorerItem_Click(object sender, RoutedEventArgs e)
         {
@@ -142,6 +142,7 @@ namespace Dalsara.plus4revitDock16.Views
                     CommandQueueController.Tasks.Enqueue(new Action(() =>
                     {
                         DockController.SetSelection(DockController.SmartRevitDock._selectedIds);
+                        DockController.SmartRevitDock.AllowSelectionRetrieve = true;
                     }));
 
                     if (startInstanceDockApi != null)
