@@ -77,6 +77,7 @@ namespace Autodesk.Revit.ApplicationServices
 {
     public class Application
     {
+        internal readonly List<Autodesk.Revit.UI.DockablePane> DockablePanes = new List<Autodesk.Revit.UI.DockablePane>();
     }
 
     /// <summary>

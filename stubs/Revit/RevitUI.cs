@@ -105,7 +105,8 @@ namespace Autodesk.Revit.UI
     {
         /// <summary>The application the host gave its UIControlledApplication.</summary>
         internal static UIApplication Host;
-        internal readonly List<DockablePane> dockablePanes = new List<DockablePane>();
+        /// <summary>The panes belong to the application: every UIApplication made from it sees them.</summary>
+        internal List<DockablePane> dockablePanes => Application.DockablePanes;
 
         public UIApplication(Application application)
         {

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Text;
+using Autodesk.Revit.ApplicationServices;
+using Autodesk.Revit.UI;
 using Dalsara.plus4revitDock16;
 using Dalsara.plus4revitDock16.Controllers;
 using Dalsara.plus4revitDock16.Models;
@@ -101,6 +103,33 @@ namespace Dock.Tests
             DateTime date = new DateTime(2016, 3, 4, 5, 6, 7);
             OptionsController.SetLattestNewsDate(date);
             Assert.Equal(date, OptionsController.GetLattestNewsDate());
+        }
+
+        // D17: once the host is up, the dock's pane is shown or hidden by "dock visible at start".
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void DockPaneFollowsTheVisibleAtStartOption(bool visible)
+        {
+            Registry.CurrentUser.CreateSubKey(DockKey).SetValue("DockDefaultVisible", visible.ToString());
+            var uiApplication = new UIApplication(new Application());
+            var host = new UIControlledApplication(uiApplication);
+            // The dock's own page can't be built under Mono, so its pane is registered here.
+            host.RegisterDockablePane(new DockablePaneId(ConstantsModel.SmartRevitDockGuid), "Dock", new PaneProvider());
+            DockablePane pane = host.GetDockablePane(new DockablePaneId(ConstantsModel.SmartRevitDockGuid));
+            if (visible) pane.Hide();
+
+            TestHost.StartDock(host);
+            Host.Program.RaiseStartupEvents(host, uiApplication);
+
+            Assert.Equal(visible, pane.IsShown());
+        }
+
+        sealed class PaneProvider : IDockablePaneProvider
+        {
+            public void SetupDockablePane(DockablePaneProviderData data)
+            {
+            }
         }
 
         // D18: the title bar's update notice follows the store's dock entry for 2016.

@@ -26,11 +26,28 @@ namespace Dalsara.plus4revitDock16.Controllers
 
         /// <summary>
         /// The first UI application, before any document is open; Revit passes its application as
-        /// the sender.
+        /// the sender. The dock's pane, reachable from now on, is shown or hidden by the user's
+        /// "dock visible at start" option.
         /// </summary>
         private void OnApplicationInitialized(object sender, ApplicationInitializedEventArgs e)
         {
-            UIApplicationModel.UIApplication = new UIApplication(sender as Application);
+            UIApplication uiApplication = new UIApplication(sender as Application);
+            UIApplicationModel.UIApplication = uiApplication;
+            try
+            {
+                DockablePane pane = uiApplication.GetDockablePane(new DockablePaneId(ConstantsModel.SmartRevitDockGuid));
+                if (SettingsModel.User.RunDockOnRevitStartup)
+                {
+                    pane.Show();
+                }
+                else
+                {
+                    pane.Hide();
+                }
+            }
+            catch
+            {
+            }
         }
 
         /// <summary>
