@@ -45,7 +45,7 @@ namespace Dock.Tests
             Directory.Delete(root, true);
         }
 
-        /// <summary>A store entry in the shape XmlSerializer reads into AppDescription, or Pack with tools.</summary>
+        /// <summary>A store entry in the shape XmlSerializer reads into AppDescription, or Pack with tools (by name).</summary>
         static string App(string guid, string name, string version, string commerce, string extra = "", params string[] tools)
         {
             return string.Format("<AppDescription {5}AppName=\"{0}\" AppGUID=\"{1}\"><Version>{2}</Version><AppCommerceType>{3}</AppCommerceType>{4}{6}</AppDescription>",
@@ -95,7 +95,7 @@ namespace Dock.Tests
             Serve("store.xml", new[] {
                 App(Alpha, "Alpha Tool", "1.0.0.0", "Free", Installer("a.msi")),
                 App(Beta, "Beta Tool", "1.0.0.0", "Commercial", Installer("b.msi")),
-                App(Gamma, "Gamma Pack", "1.0.0.0", "Commercial", Installer("p.msi"), Alpha, Beta) },
+                App(Gamma, "Gamma Pack", "1.0.0.0", "Commercial", Installer("p.msi"), "Alpha Tool", "Beta Tool") },
                 App(Guid.NewGuid().ToString(), "Older Host Tool", "1.0.0.0", "Free"));
             Serve("list.xml", new[] {
                 App(Beta, "Beta Tool", "2.0.0.0", "Commercial", Installer("b2.msi")),
@@ -114,7 +114,8 @@ namespace Dock.Tests
                 shop.Apps.Select(a => a.AppName + " " + a.Version + " " + (a.AppInstallStatus == AppStoreStatus.ComingSoon ? "ComingSoon" : a.InstallerUrl)));
             var pack = Assert.IsType<Pack>(shop.FindApp(Gamma));
             Assert.Equal(ToolGroup.Pack, pack.ToolGroup);
-            Assert.Equal(new[] { "Alpha Tool", "Beta Tool" }, pack.ToolsInPack.Select(id => shop.FindApp(id).AppName));
+            // The pack lists its tools by name, as the pack install finds them.
+            Assert.Equal(new[] { Alpha, Beta }, pack.ToolsInPack.Select(name => shop.Apps.Single(x => x.AppName == name).AppGUID));
             Assert.Equal("Older Host Tool", ApplicationControllers.MyApps.AppSource.GetAvailableApps("2017").Apps.Single().AppName);
         }
 
@@ -126,7 +127,7 @@ namespace Dock.Tests
             Serve("store.xml", new[] {
                 App(Alpha, "Alpha Tool", Installed.ToString(), "Free", Installer("a.msi")),
                 App(Beta, "Beta Tool", Newer, "Commercial", Installer("b.msi")),
-                App(Gamma, "Gamma Pack", "1.0.0.0", "Commercial", Installer("p.msi") + "<ToolGroup>Pack</ToolGroup><VisibleInListsOnlyAfterActivation>true</VisibleInListsOnlyAfterActivation>", Alpha, Beta) });
+                App(Gamma, "Gamma Pack", "1.0.0.0", "Commercial", Installer("p.msi") + "<ToolGroup>Pack</ToolGroup><VisibleInListsOnlyAfterActivation>true</VisibleInListsOnlyAfterActivation>", "Alpha Tool", "Beta Tool") });
 
             StartDock();
 
