@@ -34,7 +34,7 @@ namespace Microsoft.Deployment.WindowsInstaller
     /// <summary>
     /// Supports the one query shape the callers use: SELECT column FROM table [WHERE column = 'value'].
     /// </summary>
-    public class View
+    public class View : IDisposable
     {
         static readonly Regex Query = new Regex(
             @"^\s*SELECT\s+`?(\w+)`?\s+FROM\s+`?(\w+)`?(?:\s+WHERE\s+`?(\w+)`?\s*=\s*'([^']*)')?\s*$", RegexOptions.IgnoreCase);
@@ -51,6 +51,10 @@ namespace Microsoft.Deployment.WindowsInstaller
             {
                 throw new NotSupportedException("Unsupported query: " + sql);
             }
+        }
+
+        public void Dispose()
+        {
         }
 
         public void Execute()

@@ -76,13 +76,15 @@ namespace Dock.Tests
         {
             using (var store = new Store("Allow"))
             {
+                // An app whose assembly can't be read registers nothing; the apps after it still do.
+                string unreadable = store.Offer("Install Broken", "Install Broken Pkg", "1.0.0", unreadable: true);
                 string named = store.Offer("Install App", "Install Pkg", "1.0.0");
                 // With no name in the store, the folder takes the package's ProductName.
                 string unnamed = store.Offer(null, "Install Other Pkg", "2.0.0");
                 store.Start();
 
-                var apps = new[] { named, unnamed }.Select(ApplicationControllers.MyApps.FindApp).ToList();
-                store.OnUiThread(() => ApplicationControllers.InstallAppsClicked(apps), () => store.Installed.Count == 2);
+                var apps = new[] { unreadable, named, unnamed }.Select(ApplicationControllers.MyApps.FindApp).ToList();
+                store.OnUiThread(() => ApplicationControllers.InstallAppsClicked(apps), () => store.Installed.Count == 3);
 
                 string namedFolder = Path.Combine(Store.Root, "Install App", "1.0.0", "Install Pkg");
                 string unnamedFolder = Path.Combine(Store.Root, "Install Other Pkg", "2.0.0", "Install Other Pkg");
@@ -92,6 +94,7 @@ namespace Dock.Tests
                 Assert.Equal("2.0.0", Store.AppKey(unnamed).GetValue("Version"));
                 Assert.Equal(new[] { named }, InstallInfo.Load(namedFolder).AddedRegistryKeys);
                 Assert.Equal(new[] { unnamed }, InstallInfo.Load(unnamedFolder).AddedRegistryKeys);
+                Assert.Null(Store.AppKey(unreadable));
             }
         }
 
@@ -212,6 +215,7 @@ namespace Dock.Tests
                 string bin = Path.GetDirectoryName(typeof(Store).Assembly.Location);
                 File.Copy(Path.Combine(bin, "SampleAddin.dll"), Path.Combine(dir, "SampleAddin.dll"));
                 File.Copy(Path.Combine(bin, "SampleAddin.addin"), Path.Combine(dir, "SampleAddin.addin"));
+                File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(dir, "unreadable")).FullName, "SampleAddin.dll"), "no assembly");
                 ThemeFile.Set("StoreUrl", Server.BaseUrl + "store.xml");
                 MsiAppInstaller.AppInstalled += Single;
                 MsiAppInstaller.AppsInstalled += Batch;
@@ -232,11 +236,11 @@ namespace Dock.Tests
             }
 
             /// <summary>Builds and serves a package of the sample add-in and lists it in the store.</summary>
-            public string Offer(string appName, string productName, string version, string guid = null)
+            public string Offer(string appName, string productName, string version, string guid = null, bool unreadable = false)
             {
                 guid = guid ?? Guid.NewGuid().ToString();
                 string file = productName.Replace(" ", "") + "-" + version + ".msi";
-                byte[] package = File.ReadAllBytes(Packages.Build(dir, productName, version, "SampleAddin.dll", "SampleAddin.addin"));
+                byte[] package = File.ReadAllBytes(Packages.Build(dir, productName, version, unreadable ? "unreadable/SampleAddin.dll" : "SampleAddin.dll", "SampleAddin.addin"));
                 lock (Server.Files) Server.Files[file] = package;
                 folders.Add(appName ?? productName);
                 files.Add(file);

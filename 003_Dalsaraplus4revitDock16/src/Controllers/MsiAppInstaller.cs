@@ -146,7 +146,7 @@ namespace Dalsara.plus4revitDock16.Controllers
                     {
                         try
                         {
-                            XmlReader reader = XmlReader.Create(item);
+                            using XmlReader reader = XmlReader.Create(item);
 
                             // Only the file name of the Assembly path is kept. For example,
                             // ".\bin\Tool.dll" becomes "Tool.dll". The name is then used as a
@@ -341,16 +341,16 @@ namespace Dalsara.plus4revitDock16.Controllers
                                 appName = GetAppName(selectedApp.InstallTempFilePath);
                             }
 
-                            // Throws if this app's folder was never created. The outer catch then
-                            // ends processing of every remaining app.
-                            string[] files = Directory.GetFiles(selectedApp.InstallPathFinal, "*.addin", SearchOption.AllDirectories);
+                            // A folder that was never created is reported below as holding no
+                            // manifest, and the remaining apps go on.
+                            string[] files = Directory.Exists(selectedApp.InstallPathFinal) ? Directory.GetFiles(selectedApp.InstallPathFinal, "*.addin", SearchOption.AllDirectories) : null;
                             if (files != null && files.Count() > 0)
                             {
                                 try
                                 {
                                     foreach (var item in files)
                                     {
-                                        XmlReader reader = XmlReader.Create(item);
+                                        using XmlReader reader = XmlReader.Create(item);
 
                                         string assemblyPath = AppsController.RetrieveXmlElementValue(reader, "Assembly").Split('\\').Last();
                                         string parentDir = Path.GetDirectoryName(item);
@@ -359,13 +359,15 @@ namespace Dalsara.plus4revitDock16.Controllers
                                         {
                                             string dllAssemblyPath = parentDirFiles.OrderBy(x => x.Length).First();
 
-                                            // Every manifest with a matching assembly is
-                                            // registered. Here the result is not checked for null:
-                                            // a null read throws and the catch below reports it.
+                                            // Every manifest with a matching, readable assembly is
+                                            // registered.
                                             var app = appReaderController.ReadApp(selectedApp, dllAssemblyPath);
-                                            app.Version = Path.GetFileName(selectedApp.InstallPathFinal);
+                                            if (app != null)
+                                            {
+                                                app.Version = Path.GetFileName(selectedApp.InstallPathFinal);
 
-                                            appRegisterController.RegisterApp(app);
+                                                appRegisterController.RegisterApp(app);
+                                            }
                                         }
                                         else
                                         {
@@ -377,8 +379,8 @@ namespace Dalsara.plus4revitDock16.Controllers
                                 {
                                     ModalContentMessageBoxUtils.ShowMessage(string.Format(Localization.GetString("messageUnexpectedError", "Unexpected error occurred:\n{0}"), ex.Message));
                                     // An error in one manifest skips the rest of this app's
-                                    // manifests and every app after it.
-                                    break;
+                                    // manifests only. Later apps are still registered.
+                                    continue;
                                 }
                             }
                             else
@@ -463,14 +465,14 @@ namespace Dalsara.plus4revitDock16.Controllers
                                 Progress.SetComment(string.Format(Localization.GetString("labelInstallingApp", "Installing {0} app"), appName));
                             }
 
-                            string[] files = Directory.GetFiles(selectedApp.InstallPathFinal, "*.addin", SearchOption.AllDirectories);
+                            string[] files = Directory.Exists(selectedApp.InstallPathFinal) ? Directory.GetFiles(selectedApp.InstallPathFinal, "*.addin", SearchOption.AllDirectories) : null;
                             if (files != null && files.Count() > 0)
                             {
                                 try
                                 {
                                     foreach (var item in files)
                                     {
-                                        XmlReader reader = XmlReader.Create(item);
+                                        using XmlReader reader = XmlReader.Create(item);
 
                                         string assemblyPath = AppsController.RetrieveXmlElementValue(reader, "Assembly").Split('\\').Last();
                                         string parentDir = Path.GetDirectoryName(item);
@@ -480,13 +482,16 @@ namespace Dalsara.plus4revitDock16.Controllers
                                             string dllAssemblyPath = parentDirFiles.OrderBy(x => x.Length).First();
 
                                             var app = appReaderController.ReadApp(selectedApp, dllAssemblyPath);
-                                            app.Version = Path.GetFileName(selectedApp.InstallPathFinal);
+                                            if (app != null)
+                                            {
+                                                app.Version = Path.GetFileName(selectedApp.InstallPathFinal);
 
-                                            appRegisterController.RegisterApp(app);
+                                                appRegisterController.RegisterApp(app);
 
-                                            // Added only after RegisterApp returns. An app whose
-                                            // registration throws is not in the returned list.
-                                            installedApps.Add(app);
+                                                // Added only after RegisterApp returns. An app whose
+                                                // registration throws is not in the returned list.
+                                                installedApps.Add(app);
+                                            }
                                         }
                                         else
                                         {
@@ -514,9 +519,9 @@ namespace Dalsara.plus4revitDock16.Controllers
                                         MessageBoxButtons.OK,
                                         MessageBoxIcon.Asterisk);
 
-                                    // As in InstallApps, the break also abandons the apps not yet
-                                    // processed.
-                                    break;
+                                    // As in InstallApps, only this app's remaining manifests are
+                                    // skipped.
+                                    continue;
                                 }
                             }
                             else
@@ -590,7 +595,7 @@ namespace Dalsara.plus4revitDock16.Controllers
                     // The property name is inserted as a literal. Callers here pass only the
                     // constants "ProductName" and "ProductVersion".
                     string query = string.Format("SELECT Value FROM Property WHERE Property='{0}'", propertyName);
-                    Microsoft.Deployment.WindowsInstaller.View productView = msiDatabase.OpenView(query);
+                    using Microsoft.Deployment.WindowsInstaller.View productView = msiDatabase.OpenView(query);
 
                     productView.Execute();
 
@@ -730,9 +735,12 @@ namespace Dalsara.plus4revitDock16.Controllers
                         // input and the scan list stay in step.
                         allMsiInstallPath.Add(new Tuple<App, string>(app, finalLocation));
                     }
-                    catch
+                    catch (Exception ex)
                     {
-
+                        if (session != null)
+                        {
+                            session.Log($"ERROR : Preparing app {app.FinalLocation} error message:\n{ex.Message}.\nStack trace:\n{ex.StackTrace}");
+                        }
                     }
                 }
 
@@ -768,8 +776,7 @@ namespace Dalsara.plus4revitDock16.Controllers
                                     session.Log($"TOOlS4BIM DOCK : Analyzing app directory : {item.Item2}");
                                 }
 
-                                // The folder check replaces the exception the other variants
-                                // raise. A missing folder is logged, and the next app goes on.
+                                // A missing folder is logged, and the next app goes on.
                                 if (Directory.Exists(item.Item2))
                                 {
                                     if (session != null)
@@ -789,7 +796,7 @@ namespace Dalsara.plus4revitDock16.Controllers
                                                     session.Log($"TOOlS4BIM DOCK : App Addin file found: {file}");
                                                 }
 
-                                                XmlReader reader = XmlReader.Create(file);
+                                                using XmlReader reader = XmlReader.Create(file);
 
                                                 string assemblyPath = AppsController.RetrieveXmlElementValue(reader, "Assembly").Split('\\').Last();
                                                 string parentDir = Path.GetDirectoryName(file);
