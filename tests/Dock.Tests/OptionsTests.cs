@@ -164,6 +164,43 @@ namespace Dock.Tests
             }
         }
 
+        // D18: the dialog's update: a download that fails runs no installer and reports no install step.
+        [Fact]
+        public void FailedDockUpdateDownloadRunsNoInstaller()
+        {
+            using (var server = new LocalServer())
+            {
+                var steps = new System.Collections.Generic.List<string>();
+                var reports = new Reports();
+                System.Threading.SynchronizationContext previous = System.Threading.SynchronizationContext.Current;
+                System.Threading.SynchronizationContext.SetSynchronizationContext(reports);
+                try
+                {
+                    new UpdateCheckController(new Dalsara.plus4revitDock16.Models.AppStore.Dock { InstallerUrl = server.BaseUrl + "dock.msi" })
+                        .DownloadAndInstallDockUpdate(progress => { }, () => steps.Add("installing"), code => steps.Add("installed"));
+                }
+                finally
+                {
+                    System.Threading.SynchronizationContext.SetSynchronizationContext(previous);
+                }
+
+                // The report is a WPF message box, which throws here.
+                Assert.True(reports.Escaped.Wait(30000));
+                Assert.Empty(steps);
+            }
+        }
+
+        sealed class Reports : System.Threading.SynchronizationContext
+        {
+            public readonly System.Threading.ManualResetEventSlim Escaped = new System.Threading.ManualResetEventSlim();
+
+            public override void Post(System.Threading.SendOrPostCallback d, object state)
+            {
+                try { d(state); }
+                catch { Escaped.Set(); }
+            }
+        }
+
         // D19: the installer's custom action applies the folder's InstallOptions and installs the
         // listed tool, logging to the session.
         [Fact]

@@ -118,8 +118,9 @@ namespace Dalsara.plus4revitDock16.Controllers
                 }
                 wc.DownloadFileAsync(new Uri(InstallerUrl), localFile, localFile);
             }
-            catch
+            catch (Exception ex)
             {
+                MessageBoxUtils.ShowErrorMessage(String.Format(Localization.GetString("messageUnexpectedError", "Unexpected error occurred:\n{0}"), ex.Message));
             }
         }
 
@@ -149,12 +150,17 @@ namespace Dalsara.plus4revitDock16.Controllers
         {
             try
             {
+                // A failed or cancelled download is reported, and no installer runs on its file.
+                if (e.Error != null || e.Cancelled)
+                {
+                    throw e.Error ?? new OperationCanceledException();
+                }
                 if (downloadCompleated != null)
                 {
                     downloadCompleated();
                 }
                 string localFile = e.UserState as string;
-                Process msiProc = new Process();
+                using Process msiProc = new Process();
                 msiProc.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
                 msiProc.StartInfo.FileName = "msiexec";
                 msiProc.StartInfo.Verb = "runas";
