@@ -17,7 +17,7 @@ namespace Dalsara.plus4revitDock16
 {
   /// <summary>
   /// Revit entry point. Every startup step runs inside one try, so a throw skips all the steps
-  /// after it, including the ribbon and dock panel.
+  /// after it, including the ribbon and dock panel, and the host is told the start failed.
   /// </summary>
   class Start: IExternalApplication
   {
@@ -85,8 +85,9 @@ namespace Dalsara.plus4revitDock16
 
       }
       catch
-      { }
-      // Succeeded is returned even when a step above has thrown.
+      {
+        return Result.Failed;
+      }
       return Result.Succeeded;
     }
 

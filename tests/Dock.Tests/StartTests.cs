@@ -51,7 +51,7 @@ namespace Dock.Tests
                 Application = new UIControlledApplication(UIApplication);
                 AddIn = Program.Load(Path.Combine(Bin, "Dalsara.plus4revitDock16.addin"));
 
-                Assert.Equal(Result.Succeeded, AddIn.OnStartup(Application));
+                Assert.Equal(Result.Failed, AddIn.OnStartup(Application));
                 Program.RaiseStartupEvents(Application, UIApplication);
             }
 

@@ -59,7 +59,10 @@ namespace Dock.Tests
         }
     }
 
-    /// <summary>The host starts the add-in that its .addin names, as at each start of the host.</summary>
+    /// <summary>
+    /// The host starts the add-in that its .addin names, as at each start of the host. Here the dock
+    /// page (WPF) throws, last of the start's steps but the options, so the start reports Failed.
+    /// </summary>
     public static class TestHost
     {
         public static Autodesk.Revit.UI.Result StartDock(Autodesk.Revit.UI.UIControlledApplication host = null)

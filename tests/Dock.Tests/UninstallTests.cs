@@ -113,7 +113,7 @@ namespace Dock.Tests
             string version = Path.Combine(AppFolder, "1.2.3.0");
             Install(version);
             Copy(Alternative);
-            Assert.Equal(Result.Succeeded, TestHost.StartDock());
+            Assert.Equal(Result.Failed, TestHost.StartDock());
             Assert.NotNull(Tool());
 
             // AppCommands.UninstallApplication once the user says yes (a WPF prompt, followed through the code).
@@ -123,7 +123,7 @@ namespace Dock.Tests
             Assert.True(DelayedUninstallController.Load().IsAppMarkedForUninstall(guid));
             Assert.NotNull(AppKey(RegistryHive.CurrentUser));
 
-            Assert.Equal(Result.Succeeded, TestHost.StartDock());
+            Assert.Equal(Result.Failed, TestHost.StartDock());
 
             Assert.Null(AppKey(RegistryHive.CurrentUser));
             Assert.False(Directory.Exists(AppFolder));
@@ -142,7 +142,7 @@ namespace Dock.Tests
             Assert.False(marks.MarkAppForUninstall(guid));
             Assert.Single(DelayedUninstallController.Load().AppsToUninstall, guid);
 
-            Assert.Equal(Result.Succeeded, TestHost.StartDock());
+            Assert.Equal(Result.Failed, TestHost.StartDock());
 
             Assert.Null(AppKey(RegistryHive.CurrentUser));
             Assert.False(Directory.Exists(AppFolder));
@@ -157,7 +157,7 @@ namespace Dock.Tests
             DelayedUninstallController.DelayedAppsForUninstall.MarkAppForUninstall(guid);
 
             // The keys go first; the folder's failure then shows an error message (WPF, throws under Mono).
-            Assert.Equal(Result.Succeeded, TestHost.StartDock());
+            Assert.Equal(Result.Failed, TestHost.StartDock());
 
             Assert.Null(AppKey(RegistryHive.CurrentUser));
             Assert.True(File.Exists(Path.Combine(version, "SampleAddin.dll")));
@@ -196,7 +196,7 @@ namespace Dock.Tests
             // As ApplicationControllers.AppInstalled/AppsInstalled/AppsInstalledUpdate mark an installed app.
             DelayedClearOlderAppVersionsController.DelayedAppsForUpdate.MarkAppForClearOlderAfterInstall(guid);
 
-            Assert.Equal(Result.Succeeded, TestHost.StartDock());
+            Assert.Equal(Result.Failed, TestHost.StartDock());
 
             Assert.Equal(new[] { Path.Combine(AppFolder, "1.2.3.0") }, Directory.GetDirectories(AppFolder));
             Assert.False(Directory.Exists(Alternative));
@@ -208,7 +208,7 @@ namespace Dock.Tests
         public void HideThenUnhideIsReadBack()
         {
             Install(Path.Combine(AppFolder, "1.2.3.0"));
-            Assert.Equal(Result.Succeeded, TestHost.StartDock());
+            Assert.Equal(Result.Failed, TestHost.StartDock());
 
             AppCommands.HideApplication(guid);
             Assert.False(Listed().IsVisibleInAppWindow);
@@ -222,7 +222,7 @@ namespace Dock.Tests
         {
             SettingsModel.User.InstallAppsInProgramData = true;
             Install(Path.Combine(AppFolder, "1.2.3.0"));
-            Assert.Equal(Result.Succeeded, TestHost.StartDock());
+            Assert.Equal(Result.Failed, TestHost.StartDock());
             Assert.False(Tool().IsCreateRevitToolbar);
 
             AppCommands.HideApplication(guid);
@@ -232,7 +232,7 @@ namespace Dock.Tests
             Assert.Null(AppKey(RegistryHive.CurrentUser));
             Assert.Equal("False", AppKey(RegistryHive.LocalMachine).GetValue("IsVisibleInAppWindow"));
             Assert.Equal("True", AppKey(RegistryHive.LocalMachine).GetValue("RevitToolbarIsVisible"));
-            Assert.Equal(Result.Succeeded, TestHost.StartDock());
+            Assert.Equal(Result.Failed, TestHost.StartDock());
             Assert.False(Tool().IsVisibleInAppWindow);
             Assert.True(Tool().IsCreateRevitToolbar);
         }
