@@ -204,14 +204,16 @@ namespace Dock.Tests
             readonly List<string> folders = new List<string>();
             readonly List<string> files = new List<string>();
             readonly UIControlledApplication host = new UIControlledApplication(new UIApplication(new Application()));
-            readonly RegistryKey options = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\DALSARA\plus4revitDock\2016\Dock");
+            const string Options = @"SOFTWARE\DALSARA\plus4revitDock\2016\Dock";
             readonly object updateSetting;
             IExternalApplication start;
 
             public Store(string updateSetting)
             {
-                this.updateSetting = options.GetValue("UpdateSettings");
-                options.SetValue("UpdateSettings", updateSetting);
+                // Under Mono a writable key closed by the dock drops every other writable handle to
+                // it, so the options key is opened for each use.
+                this.updateSetting = Registry.CurrentUser.CreateSubKey(Options).GetValue("UpdateSettings");
+                Registry.CurrentUser.CreateSubKey(Options).SetValue("UpdateSettings", updateSetting);
                 string bin = Path.GetDirectoryName(typeof(Store).Assembly.Location);
                 File.Copy(Path.Combine(bin, "SampleAddin.dll"), Path.Combine(dir, "SampleAddin.dll"));
                 File.Copy(Path.Combine(bin, "SampleAddin.addin"), Path.Combine(dir, "SampleAddin.addin"));
@@ -319,8 +321,8 @@ namespace Dock.Tests
                 {
                     File.Delete(file);
                 }
-                if (updateSetting == null) options.DeleteValue("UpdateSettings", false);
-                else options.SetValue("UpdateSettings", updateSetting);
+                if (updateSetting == null) Registry.CurrentUser.CreateSubKey(Options).DeleteValue("UpdateSettings", false);
+                else Registry.CurrentUser.CreateSubKey(Options).SetValue("UpdateSettings", updateSetting);
                 Server.Dispose();
                 Directory.Delete(dir, true);
             }

@@ -41,7 +41,7 @@ namespace Dalsara.plus4revitDock16.Controllers
         {
             // The key is opened writable because the lookup creates any missing part of the path;
             // a null key leaves every setting at its current model value.
-            RegistryKey key = GetDockSettingsKey(true, RegistryHive.CurrentUser);
+            using RegistryKey key = GetDockSettingsKey(true, RegistryHive.CurrentUser);
 
             SettingsModel.User.RunDockOnRevitStartup = RetrieveBoolValue(key, "DockDefaultVisible", SettingsModel.User.RunDockOnRevitStartup);
             SettingsModel.User.UseNetworkLicences = RetrieveBoolValue(key, "UseNetworkLicences", SettingsModel.User.UseNetworkLicences);
@@ -61,7 +61,7 @@ namespace Dalsara.plus4revitDock16.Controllers
             {
                 // Opened read-only, since a normal user usually cannot create keys under
                 // LocalMachine; when the path is missing the user value stays.
-                RegistryKey key = GetDockSettingsKey(false, RegistryHive.LocalMachine);
+                using RegistryKey key = GetDockSettingsKey(false, RegistryHive.LocalMachine);
                 if (key != null)
                 {
                     SettingsModel.User.InstallAppsInProgramData = RetrieveBoolValue(key, "InstallAppsInProgramData", SettingsModel.User.InstallAppsInProgramData);
@@ -190,7 +190,7 @@ namespace Dalsara.plus4revitDock16.Controllers
                 try
                 {
                     // Reached only when the user key could not be opened or the write to it threw.
-                    RegistryKey key1 = GetDockSettingsKey(true, RegistryHive.LocalMachine);
+                    using RegistryKey key1 = GetDockSettingsKey(true, RegistryHive.LocalMachine);
                     if (key1 != null)
                     {
                         CreateUpdateValueKey(key1, "InstallAppsInProgramData", value.ToString());
@@ -220,25 +220,25 @@ namespace Dalsara.plus4revitDock16.Controllers
         {
             try
             {
-                RegistryKey CompanyKey = GetBaseRegisterKey(registryHive);
+                using RegistryKey CompanyKey = GetBaseRegisterKey(registryHive);
 
                 if (CompanyKey != null)
                 {
                     // Each level is opened, or created when missing, in turn; any null or
                     // exception along the path makes the whole result null.
-                    RegistryKey LauncherKey = RetrieveCreateRegisterKey(CompanyKey, RegistyConstants.Software, writable);
+                    using RegistryKey LauncherKey = RetrieveCreateRegisterKey(CompanyKey, RegistyConstants.Software, writable);
 
                     if (LauncherKey != null)
                     {
-                        RegistryKey VersionKey = RetrieveCreateRegisterKey(LauncherKey, RegistyConstants.Owner, writable);
+                        using RegistryKey VersionKey = RetrieveCreateRegisterKey(LauncherKey, RegistyConstants.Owner, writable);
                         if (VersionKey != null)
                         {
-                            RegistryKey LauncherKey2 = RetrieveCreateRegisterKey(VersionKey, RegistyConstants.LauncherName, writable);
+                            using RegistryKey LauncherKey2 = RetrieveCreateRegisterKey(VersionKey, RegistyConstants.LauncherName, writable);
                             if (LauncherKey2 != null)
                             {
                                 // Settings are kept per Revit version, so each version has its own
                                 // Dock key.
-                                RegistryKey Year = RetrieveCreateRegisterKey(LauncherKey2, ConstantsModel.RevitVersion, writable);
+                                using RegistryKey Year = RetrieveCreateRegisterKey(LauncherKey2, ConstantsModel.RevitVersion, writable);
 
                                 if (Year != null)
                                 {
@@ -258,7 +258,7 @@ namespace Dalsara.plus4revitDock16.Controllers
         {
             try
             {
-                RegistryKey key = GetDockSettingsKey(true, RegistryHive.CurrentUser);
+                using RegistryKey key = GetDockSettingsKey(true, RegistryHive.CurrentUser);
                 // Stored in the current culture's format, and read back with TryParse in the same
                 // culture.
                 CreateUpdateValueKey(key, "LastNewsDate" , date.ToString());
@@ -270,7 +270,7 @@ namespace Dalsara.plus4revitDock16.Controllers
         {
             try
             {
-                RegistryKey key = GetDockSettingsKey(true, RegistryHive.CurrentUser);
+                using RegistryKey key = GetDockSettingsKey(true, RegistryHive.CurrentUser);
                 // Unreadable, missing or unparsable values yield the current time instead of an
                 // error.
                 DateTime result = DateTime.Now;
@@ -291,7 +291,7 @@ namespace Dalsara.plus4revitDock16.Controllers
         {
             try
             {
-                RegistryKey key = GetDockSettingsKey(true, RegistryHive.CurrentUser);
+                using RegistryKey key = GetDockSettingsKey(true, RegistryHive.CurrentUser);
                 CreateUpdateValueKey(key, "UseNetworkLicences", useNetwork.ToString());
             } catch { }
         }
@@ -302,7 +302,7 @@ namespace Dalsara.plus4revitDock16.Controllers
         internal static void SetStoreTabVisible(bool value)
         {
             // Unlike SetUseNetwork, failures here are not caught and reach the caller.
-            RegistryKey key = GetDockSettingsKey(true, RegistryHive.CurrentUser);
+            using RegistryKey key = GetDockSettingsKey(true, RegistryHive.CurrentUser);
             CreateUpdateValueKey(key, "StoreTabVisible", value.ToString());
         }
 
@@ -311,7 +311,7 @@ namespace Dalsara.plus4revitDock16.Controllers
         /// </summary>
         internal static void SetUpdatePermissions(string value)
         {
-            RegistryKey key = GetDockSettingsKey(true, RegistryHive.CurrentUser);
+            using RegistryKey key = GetDockSettingsKey(true, RegistryHive.CurrentUser);
             CreateUpdateValueKey(key, "UpdateSettings", value);
         }
 
@@ -320,7 +320,7 @@ namespace Dalsara.plus4revitDock16.Controllers
         /// </summary>
         internal static void SetDockDefaultVisible(bool value)
         {
-            RegistryKey key = GetDockSettingsKey(true, RegistryHive.CurrentUser);
+            using RegistryKey key = GetDockSettingsKey(true, RegistryHive.CurrentUser);
             CreateUpdateValueKey(key, "DockDefaultVisible", value.ToString());
         }
 

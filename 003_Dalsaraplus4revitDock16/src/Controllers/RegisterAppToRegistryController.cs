@@ -38,8 +38,9 @@ namespace Dalsara.plus4revitDock16.Controllers
         #region Implementation of IRegisterApp
 
         /// <summary>
-        /// Registry and install-info failures are swallowed, so a failed registration leaves no
-        /// trace for the caller; if the registry write throws, the install info is never updated.
+        /// Registry and install-info failures reach the caller, which reports them and does not
+        /// take the app as registered; if the registry write throws, the install info is never
+        /// updated.
         /// </summary>
         public void RegisterApp(SmartRevitAppBase app)
         {
@@ -52,7 +53,7 @@ namespace Dalsara.plus4revitDock16.Controllers
             }
             catch
             {
-
+                throw;
             }
         }
 
@@ -91,7 +92,7 @@ namespace Dalsara.plus4revitDock16.Controllers
         private void CreateUpdateAppRegistryValues(SmartRevitAppBase app)
         {
             string path = "";
-            RegistryKey userBaseKey = RegistryUtils.GetBaseRegisterKey(SettingsModel.User.GetRegistryHive());
+            using RegistryKey userBaseKey = RegistryUtils.GetBaseRegisterKey(SettingsModel.User.GetRegistryHive());
             // Logging is best effort; a failure while logging must not stop registration.
             try
             {
@@ -104,14 +105,14 @@ namespace Dalsara.plus4revitDock16.Controllers
             {
             }
 
-            RegistryKey roootSoftwareKey = RegistryUtils.RetrieveCreateRegisterKey(userBaseKey, RegistyConstants.Software, true, ref path);
-            RegistryKey rootOwnerKey = RegistryUtils.RetrieveCreateRegisterKey(roootSoftwareKey, RegistyConstants.Owner, true, ref path);
-            RegistryKey appLauncherKey = RegistryUtils.RetrieveCreateRegisterKey(rootOwnerKey, RegistyConstants.LauncherName, true, ref path);
-            RegistryKey appsKey = RegistryUtils.RetrieveCreateRegisterKey(appLauncherKey, RegistyConstants.Apps, true, ref path);
+            using RegistryKey roootSoftwareKey = RegistryUtils.RetrieveCreateRegisterKey(userBaseKey, RegistyConstants.Software, true, ref path);
+            using RegistryKey rootOwnerKey = RegistryUtils.RetrieveCreateRegisterKey(roootSoftwareKey, RegistyConstants.Owner, true, ref path);
+            using RegistryKey appLauncherKey = RegistryUtils.RetrieveCreateRegisterKey(rootOwnerKey, RegistyConstants.LauncherName, true, ref path);
+            using RegistryKey appsKey = RegistryUtils.RetrieveCreateRegisterKey(appLauncherKey, RegistyConstants.Apps, true, ref path);
             // Keys are grouped per Revit version, so the same GUID can be registered separately
             // for each version; this dock registers and lists (PathToKeys) under its own.
-            RegistryKey yearKey = RegistryUtils.RetrieveCreateRegisterKey(appsKey, ApplicationControllers.CurrentRevitVersion, true, ref path);
-            RegistryKey appKey = RegistryUtils.RetrieveCreateRegisterKey(yearKey, app.AppGUID.ToString(), true, ref path);
+            using RegistryKey yearKey = RegistryUtils.RetrieveCreateRegisterKey(appsKey, ApplicationControllers.CurrentRevitVersion, true, ref path);
+            using RegistryKey appKey = RegistryUtils.RetrieveCreateRegisterKey(yearKey, app.AppGUID.ToString(), true, ref path);
 
             RegistryUtils.CreateUpdateValueKey(appKey, "AppName", app.AppName);
             RegistryUtils.CreateUpdateValueKey(appKey, "Version", app.Version.ToString());
@@ -266,10 +267,10 @@ namespace Dalsara.plus4revitDock16.Controllers
         public List<SmartRevitAppModel> GetInstalledApps()
         {
             List<SmartRevitAppModel> apps = new List<SmartRevitAppModel>();
-            RegistryKey userBaseKey = RegistryUtils.GetBaseRegisterKey(SettingsModel.User.GetRegistryHive());
+            using RegistryKey userBaseKey = RegistryUtils.GetBaseRegisterKey(SettingsModel.User.GetRegistryHive());
             // When the apps key does not exist, the result is an empty list; a null base key would
             // throw here, because this call is outside any try block.
-            RegistryKey appsPath = userBaseKey.OpenSubKey(RegistyConstants.PathToKeys);
+            using RegistryKey appsPath = userBaseKey.OpenSubKey(RegistyConstants.PathToKeys);
             if (appsPath != null)
             {
                 string[] appGuids = appsPath.GetSubKeyNames();
@@ -279,7 +280,7 @@ namespace Dalsara.plus4revitDock16.Controllers
                     {
                         try
                         {
-                            RegistryKey appKey = appsPath.OpenSubKey(appGuid);
+                            using RegistryKey appKey = appsPath.OpenSubKey(appGuid);
                             SmartRevitAppModel app = new SmartRevitAppModel();
                             app.AppGUID = appGuid;
                             app.AppConfigLocation = RegistryUtils.RetrieveRegisterValue(appKey, "AppConfiguration");
