@@ -306,10 +306,10 @@ namespace Dalsara.plus4revitDock16
                                 var shopApps = MyApps.GetAvailableShopApps();
                                 foreach (var packToolId in pack.ToolsInPack)
                                 {
-                                    // A tool name not found in the shop list makes this throw, and
-                                    // the outer catch stops the remaining tools silently.
+                                    // A tool name not found in the shop list is skipped, and the
+                                    // remaining tools still install.
                                     var product = shopApps.Apps.FirstOrDefault(x => x.AppName == packToolId);
-                                    if (product.IsAppInstalled() == false)
+                                    if (product != null && product.IsAppInstalled() == false)
                                     {
                                         DownloadAndInstallApp(product);
                                     }

@@ -162,7 +162,7 @@ namespace Tallenex.Dock.AppRemover.Controllers
         public InstallResult DeleteRegistryInformation(bool ignoreErrors, bool localMachineMode, List<string> deleteKeys, List<string> usedRootRegistryKeys)
         {
             CommonMemLog.WriteLine(string.Concat(".DeleteRegistryInformation('", ignoreErrors, "')."));
-            RegistryKey registryKey = RegistryUtils.GetBaseRegisterKey(localMachineMode ? RegistryHive.LocalMachine : RegistryHive.CurrentUser);
+            using RegistryKey registryKey = RegistryUtils.GetBaseRegisterKey(localMachineMode ? RegistryHive.LocalMachine : RegistryHive.CurrentUser);
             if (deleteKeys != null && deleteKeys.Count > 0)
             {
                 foreach (string deleteKey in deleteKeys)
@@ -171,7 +171,8 @@ namespace Tallenex.Dock.AppRemover.Controllers
                     try
                     {
                         // Deleting a subtree that is absent throws, so existence is checked first.
-                        if (registryKey.OpenSubKey(str) != null)
+                        using RegistryKey existingKey = registryKey.OpenSubKey(str);
+                        if (existingKey != null)
                         {
                             registryKey.DeleteSubKeyTree(str);
                             CommonMemLog.WriteLine(string.Concat(".DeleteRegistryInformation() deleted key '", str, "'."));
@@ -201,7 +202,7 @@ namespace Tallenex.Dock.AppRemover.Controllers
                         // Path.Combine joins with a backslash, which also works as the registry
                         // separator: "A" and "B" give "A\B".
                         empty = Path.Combine(empty, usedRootRegistryKey);
-                        RegistryKey registryKey1 = registryKey.OpenSubKey(empty, RegistryKeyPermissionCheck.ReadSubTree);
+                        using RegistryKey registryKey1 = registryKey.OpenSubKey(empty, RegistryKeyPermissionCheck.ReadSubTree);
                         if (registryKey1 != null && registryKey1.SubKeyCount == 0)
                         {
                             try

@@ -44,22 +44,22 @@ namespace Tallenex.Dock.AppRemover.Utils
         {
             RegistryKey registryKey;
             string str = "";
-            RegistryKey registryKey1 = RegistryUtils.GetBaseRegisterKey(registryHive);
+            using RegistryKey registryKey1 = RegistryUtils.GetBaseRegisterKey(registryHive);
             if (registryKey1 != null)
             {
-                RegistryKey registryKey2 = RegistryUtils.RetrieveCreateRegisterKey(registryKey1, RegistyConstants.Software, createIfNotExist, ref str);
+                using RegistryKey registryKey2 = RegistryUtils.RetrieveCreateRegisterKey(registryKey1, RegistyConstants.Software, createIfNotExist, ref str);
                 if (registryKey2 != null)
                 {
-                    RegistryKey registryKey3 = RegistryUtils.RetrieveCreateRegisterKey(registryKey2, RegistyConstants.Owner, createIfNotExist, ref str);
+                    using RegistryKey registryKey3 = RegistryUtils.RetrieveCreateRegisterKey(registryKey2, RegistyConstants.Owner, createIfNotExist, ref str);
                     if (registryKey3 != null)
                     {
-                        RegistryKey registryKey4 = RegistryUtils.RetrieveCreateRegisterKey(registryKey3, RegistyConstants.LauncherName, createIfNotExist, ref str);
+                        using RegistryKey registryKey4 = RegistryUtils.RetrieveCreateRegisterKey(registryKey3, RegistyConstants.LauncherName, createIfNotExist, ref str);
                         if (registryKey4 != null)
                         {
-                            RegistryKey registryKey5 = RegistryUtils.RetrieveCreateRegisterKey(registryKey4, RegistyConstants.Apps, createIfNotExist, ref str);
+                            using RegistryKey registryKey5 = RegistryUtils.RetrieveCreateRegisterKey(registryKey4, RegistyConstants.Apps, createIfNotExist, ref str);
                             if (registryKey5 != null)
                             {
-                                RegistryKey registryKey6 = RegistryUtils.RetrieveCreateRegisterKey(registryKey5, revitVersion, createIfNotExist, ref str);
+                                using RegistryKey registryKey6 = RegistryUtils.RetrieveCreateRegisterKey(registryKey5, revitVersion, createIfNotExist, ref str);
                                 if (registryKey6 != null)
                                 {
                                     registryKey = RegistryUtils.RetrieveCreateRegisterKey(registryKey6, AppGuid, createIfNotExist, ref str);
@@ -77,19 +77,19 @@ namespace Tallenex.Dock.AppRemover.Utils
         public static RegistryKey GetAppsRegistryKey(RegistryHive registryHive, string revitVersion, bool createIfNotExist, ref string errorMessage)
         {
             RegistryKey registryKey;
-            RegistryKey registryKey1 = RegistryUtils.GetBaseRegisterKey(registryHive);
+            using RegistryKey registryKey1 = RegistryUtils.GetBaseRegisterKey(registryHive);
             if (registryKey1 != null)
             {
-                RegistryKey registryKey2 = RegistryUtils.RetrieveCreateRegisterKey(registryKey1, RegistyConstants.Software, createIfNotExist, ref errorMessage);
+                using RegistryKey registryKey2 = RegistryUtils.RetrieveCreateRegisterKey(registryKey1, RegistyConstants.Software, createIfNotExist, ref errorMessage);
                 if (registryKey2 != null)
                 {
-                    RegistryKey registryKey3 = RegistryUtils.RetrieveCreateRegisterKey(registryKey2, RegistyConstants.Owner, createIfNotExist, ref errorMessage);
+                    using RegistryKey registryKey3 = RegistryUtils.RetrieveCreateRegisterKey(registryKey2, RegistyConstants.Owner, createIfNotExist, ref errorMessage);
                     if (registryKey3 != null)
                     {
-                        RegistryKey registryKey4 = RegistryUtils.RetrieveCreateRegisterKey(registryKey3, RegistyConstants.LauncherName, createIfNotExist, ref errorMessage);
+                        using RegistryKey registryKey4 = RegistryUtils.RetrieveCreateRegisterKey(registryKey3, RegistyConstants.LauncherName, createIfNotExist, ref errorMessage);
                         if (registryKey4 != null)
                         {
-                            RegistryKey registryKey5 = RegistryUtils.RetrieveCreateRegisterKey(registryKey4, RegistyConstants.Apps, createIfNotExist, ref errorMessage);
+                            using RegistryKey registryKey5 = RegistryUtils.RetrieveCreateRegisterKey(registryKey4, RegistyConstants.Apps, createIfNotExist, ref errorMessage);
                             if (registryKey5 != null)
                             {
                                 RegistryKey registryKey6 = RegistryUtils.RetrieveCreateRegisterKey(registryKey5, revitVersion, createIfNotExist, ref errorMessage);

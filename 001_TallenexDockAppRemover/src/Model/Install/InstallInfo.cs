@@ -67,9 +67,8 @@ namespace Tallenex.Dock.AppRemover.Model.Install
             {
                 CommonMemLog.WriteLine(string.Concat(typeof(InstallInfo).ToString(), ".Save() error creating file."));
                 CommonMemLog.WriteLine(exception1.ToString());
+                return false;
             }
-            // Returns true when the file cannot be created. Only a serialization failure returns
-            // false.
             return true;
         }
 
