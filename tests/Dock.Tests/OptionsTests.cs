@@ -223,6 +223,32 @@ namespace Dock.Tests
             }
         }
 
+        // D19 without an installer session: the listed tool still installs.
+        [Fact]
+        public void DeploymentWithoutSessionInstallsTheListedTool()
+        {
+            string folder = TestFolders.New();
+            string bin = Path.GetDirectoryName(typeof(OptionsTests).Assembly.Location);
+            string installed = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), MsiAppInstaller.FolderDockTools, "2016", "OptionsNoSessionTool");
+            try
+            {
+                File.Copy(Path.Combine(bin, "SampleAddin.dll"), Path.Combine(folder, "SampleAddin.dll"));
+                Packages.Build(folder, "OptionsNoSessionTool 2016", "1.0.0", "SampleAddin.dll");
+                File.WriteAllText(Path.Combine(folder, "InstallOptions.xml"),
+                    "<InstallOptions><DockAppOptions><InstallTools><App Name=\"Sample Addin\" File=\"OptionsNoSessionTool 2016.msi\" /></InstallTools></DockAppOptions></InstallOptions>");
+
+                MsiAppInstaller.InstallAppsFromMsiFilesInFolder(null, folder);
+
+                Assert.True(File.Exists(Path.Combine(installed, "1.0.0", "OptionsNoSessionTool 2016", "SampleAddin.dll")));
+            }
+            finally
+            {
+                Registry.CurrentUser.DeleteSubKeyTree(RegistyConstants.PathToKeys + "\\" + SampleGuid, false);
+                if (Directory.Exists(installed)) Directory.Delete(installed, true);
+                Directory.Delete(folder, true);
+            }
+        }
+
         // D19 rules: a missing folder and an XML that is no InstallOptions are logged and skipped;
         // options the file leaves out take DockConfig's defaults; a listed file that is not there
         // starts no extraction.

@@ -61,15 +61,15 @@ namespace Dalsara.plus4revitDock16.Models
                 {
                     if (!CollectionUtils.IsNullOrEmptyIList(VisibleToolsInFavorites) && !CollectionUtils.IsNullOrEmptyIList(VisibleToolsInRevitRibbonMenu))
                     {
-                        session.Log($"TOOlS4BIM DOCK : Setting apps visibility in 'Favorite Tools' and 'Revit ribbon menu' error message:\n{ex.Message}.\nStack trace:\n{ex.StackTrace}");
+                        session?.Log($"TOOlS4BIM DOCK : Setting apps visibility in 'Favorite Tools' and 'Revit ribbon menu' error message:\n{ex.Message}.\nStack trace:\n{ex.StackTrace}");
                     }
                     else if (!CollectionUtils.IsNullOrEmptyIList(VisibleToolsInFavorites))
                     {
-                        session.Log($"TOOlS4BIM DOCK : Setting apps visibility in 'Favorite Tools' error message:\n{ex.Message}.\nStack trace:\n{ex.StackTrace}");
+                        session?.Log($"TOOlS4BIM DOCK : Setting apps visibility in 'Favorite Tools' error message:\n{ex.Message}.\nStack trace:\n{ex.StackTrace}");
                     }
                     else if (!CollectionUtils.IsNullOrEmptyIList(VisibleToolsInRevitRibbonMenu))
                     {
-                        session.Log($"TOOlS4BIM DOCK : Setting apps visibility in 'FRevit ribbon menu' error message:\n{ex.Message}.\nStack trace:\n{ex.StackTrace}");
+                        session?.Log($"TOOlS4BIM DOCK : Setting apps visibility in 'FRevit ribbon menu' error message:\n{ex.Message}.\nStack trace:\n{ex.StackTrace}");
                     }
                 }
             }
@@ -99,7 +99,7 @@ namespace Dalsara.plus4revitDock16.Models
                             configDirPath = "";
                             try
                             {
-                                session.Log($"TOOlS4BIM DOCK : Reading File - {app.File}");
+                                session?.Log($"TOOlS4BIM DOCK : Reading File - {app.File}");
                                 // A File that does not exist as given is retried relative to the
                                 // configuration folder, e.g. "tools\a.msi" with folder "C:\cfg"
                                 // becomes "C:\cfg\tools\a.msi". If neither exists, the entry is
@@ -109,7 +109,7 @@ namespace Dalsara.plus4revitDock16.Models
                                     configDirPath = Path.Combine(configDirectory, app.File);
                                     if (File.Exists(configDirPath))
                                     {
-                                        session.Log($"TOOlS4BIM DOCK : Adding File - {configDirPath} for install");
+                                        session?.Log($"TOOlS4BIM DOCK : Adding File - {configDirPath} for install");
                                         // FinalLocation holds the resolved path; File keeps the
                                         // value from the configuration.
                                         app.FinalLocation = configDirPath;
@@ -118,14 +118,14 @@ namespace Dalsara.plus4revitDock16.Models
                                 }
                                 else if(File.Exists(app.File))
                                 {
-                                    session.Log($"TOOlS4BIM DOCK : Adding File - {app.File} for install");
+                                    session?.Log($"TOOlS4BIM DOCK : Adding File - {app.File} for install");
                                     app.FinalLocation = app.File;
                                     installApps.Add(app);
                                 }
                             }
                             catch (Exception exAdd)
                             {
-                                session.Log($"ERROR TOOlS4BIM DOCK : Additional app read error message:\n{exAdd.Message}.\nStack trace:\n{exAdd.StackTrace}");
+                                session?.Log($"ERROR TOOlS4BIM DOCK : Additional app read error message:\n{exAdd.Message}.\nStack trace:\n{exAdd.StackTrace}");
                             }
                         }
 #pragma warning restore S2583 // Conditionally executed code should be reachable
@@ -138,7 +138,7 @@ namespace Dalsara.plus4revitDock16.Models
                 }
                 catch (Exception ex)
                 {
-                    session.Log($"ERROR TOOlS4BIM DOCK : Installing additional apps error message:\n{ex.Message}.\nStack trace:\n{ex.StackTrace}");
+                    session?.Log($"ERROR TOOlS4BIM DOCK : Installing additional apps error message:\n{ex.Message}.\nStack trace:\n{ex.StackTrace}");
                 }
             }
         }
