@@ -38,9 +38,8 @@ namespace Dalsara.plus4revitDock16.Utils
             {
                // Save document
                var filename = saveFileDialog.FileName;
-               // SafeFileName has no directory, so the temporary XPS file is created relative to
-               // the current working directory, not next to the chosen PDF.
-               var safeName = saveFileDialog.SafeFileName;
+               // The temporary XPS file goes to the temp folder, so it never is the chosen PDF.
+               var safeName = Path.Combine(Path.GetTempPath(), Path.ChangeExtension(saveFileDialog.SafeFileName, ".xps"));
                // Open document
                var pdfPackage = new XpsDocument(safeName, FileAccess.Write);
                // Get a document-writer for this package
