@@ -367,13 +367,13 @@ namespace Dalsara.plus4revitDock16.Models.Revit
 
         /// <summary>
         /// Expected order: [panel, tab, fallback tab]; e.g. ["P", "", "T"] gives panel "P" and tab
-        /// "T". Fewer than two entries throws and leaves the names unchanged.
+        /// "T". Fewer than two entries leave the names unchanged.
         /// </summary>
         private void SetCreatedToolbarInfo(List<String> panelAndTabNames)
         {
             try
             {
-                if (panelAndTabNames != null && panelAndTabNames.Count > 0)
+                if (panelAndTabNames != null && panelAndTabNames.Count > 1)
                 {
                     CreatedPanelName = panelAndTabNames[0];
                     CreatedTabName = panelAndTabNames[1];
