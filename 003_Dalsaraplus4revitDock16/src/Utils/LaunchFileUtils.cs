@@ -38,7 +38,10 @@ namespace Dalsara.plus4revitDock16.Utils
                     MessageBoxUtils.ShowErrorMessage(string.Format(Localization.GetString("messageFileNotFound", "File:\n{0}\nwas not found"), pathToExecutable));
                 }
             }
-            catch { }
+            catch (Exception ex)
+            {
+                MessageBoxUtils.ShowErrorMessage(string.Format(Localization.GetString("messageUnexpectedError", "Unexpected error occurred:\n{0}"), ex.Message));
+            }
         }
 
         /// <summary>
@@ -53,10 +56,16 @@ namespace Dalsara.plus4revitDock16.Utils
                 Process[] activeProcesses = Process.GetProcesses();
                 foreach (Process p in activeProcesses)
                 {
-                    if (p != null && p.StartInfo != null && p.StartInfo.FileName == pathToExecutable)
+                    // StartInfo is empty for processes started elsewhere; the main module names
+                    // their file. Processes whose module cannot be read are skipped.
+                    try
                     {
-                        return p;
+                        if (p != null && p.MainModule.FileName == pathToExecutable)
+                        {
+                            return p;
+                        }
                     }
+                    catch { }
                 }
             }
             catch { }
