@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -144,6 +145,16 @@ namespace Dock.Tests
             Assert.Equal(Installed.ToString(), installedBeta.Version);
             Assert.Equal("http://127.0.0.1/b.msi", installedBeta.InstallerUrl);
             Assert.Equal(AppCommercialType.Commercial, installedBeta.AppCommerceType);
+
+            // A reload clears the loaded apps and reads them anew; a cleared one reports no more changes.
+            var reported = new List<object>();
+            PropertyChangedEventHandler report = (sender, e) => reported.Add(sender);
+            InstalledAppsModel.LoadedApps.ItemPropertyChanged += report;
+            ApplicationControllers.ReloadMyAppsLite();
+            installedBeta.InstalProgress = 50;
+            InstalledAppsModel.LoadedApps.ItemPropertyChanged -= report;
+            Assert.NotSame(installedBeta, myApps.FindApp(Beta));
+            Assert.DoesNotContain(installedBeta, reported);
         }
 
         [Theory]

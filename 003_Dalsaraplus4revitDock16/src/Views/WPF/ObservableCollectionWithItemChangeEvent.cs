@@ -50,6 +50,18 @@ namespace Dalsara.plus4revitDock16.Views.WPF
             }
         }
 
+        /// <summary>
+        /// Clear raises a Reset with no OldItems, so the items are unsubscribed here first.
+        /// </summary>
+        protected override void ClearItems()
+        {
+            foreach (T item in this)
+            {
+                item.PropertyChanged -= item_PropertyChanged;
+            }
+            base.ClearItems();
+        }
+
         public event PropertyChangedEventHandler ItemPropertyChanged;
 
         private void item_PropertyChanged(object sender, PropertyChangedEventArgs e)
