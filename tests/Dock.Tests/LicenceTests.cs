@@ -124,6 +124,28 @@ namespace Dock.Tests
             }
         }
 
+        [Fact]
+        public void ActivateFromTheStoreAsksOnceWhenMyToolsLoads()
+        {
+            var activationAsked = new List<AppDescription>();
+            Action<AppDescription> onActivate = app => activationAsked.Add(app);
+            ApplicationControllers.ActivateAppClick += onActivate;
+            try
+            {
+                var paid = new AppDescription { AppGUID = Guid.NewGuid().ToString(), AppName = "Paid Tool" };
+                // The store's activate command opens My Tools (no frame here), whose page then loads;
+                // later the tab is shown again.
+                Dalsara.plus4revitDock16.Views.WPF.AppCommands.OpenActivateAppInMyToolsTab.Execute(paid);
+                ApplicationControllers.RaiseStoreTabLoaded();
+                ApplicationControllers.RaiseStoreTabLoaded();
+                Assert.Equal(new[] { paid }, activationAsked);
+            }
+            finally
+            {
+                ApplicationControllers.ActivateAppClick -= onActivate;
+            }
+        }
+
         // The key box keeps the model of the last well-formed key; ActivateApplication activates it.
         static void ActivateFromKeyBox(ActivationModel model)
         {

@@ -561,12 +561,13 @@ namespace Dalsara.plus4revitDock16.Views.WPF
                         Action a = null;
                         a = () =>
                         {
+                            ApplicationControllers.StoreTabLoaded -= a;
                             ApplicationControllers.RaiseActivateAppClick(app);
                         };
 
                         // The handler is attached before OpenMyToolsTab, so a StoreTabLoaded
-                        // raised while the tab opens still triggers activation of this app. It is
-                        // not detached here, so it also runs on every later StoreTabLoaded.
+                        // raised while the tab opens still triggers activation of this app. It
+                        // detaches itself, so it runs on the next StoreTabLoaded only.
                         ApplicationControllers.StoreTabLoaded += a;
 
                         ApplicationControllers.OpenMyToolsTab();
