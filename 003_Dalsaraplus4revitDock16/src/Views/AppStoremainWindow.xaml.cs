@@ -87,8 +87,8 @@ namespace Dalsara.plus4revitDock16.Views
             {
                 availabelApps = new CollectionViewSource { Source = availableApps.Apps };
                 // Each app's PropertyChanged is handled so that a change in ActivationStatus
-                // refreshes the view and re-runs the filter and sort.
-                availableApps.Apps.ForEach(x => x.PropertyChanged += AppStoremainWindow_PropertyChanged);//add listeners to collection
+                // refreshes the view and re-runs the filter and sort; a rebind keeps one handler.
+                availableApps.Apps.ForEach(x => { x.PropertyChanged -= AppStoremainWindow_PropertyChanged; x.PropertyChanged += AppStoremainWindow_PropertyChanged; });//add listeners to collection
                 availabelApps.View.Filter = UserFilter;
 
                 // The sort keys apply in order: ToolGroup, then ToolPriorityInGroup, then AppName.
@@ -122,8 +122,10 @@ namespace Dalsara.plus4revitDock16.Views
             }
 
 
-            // The filter panel is bound whether the store is online or offline.
+            // The filter panel is bound whether the store is online or offline; a rebind keeps one
+            // filter handler.
             groupBoxFilters.DataContext = ApplicationControllers.MyApps.AppStoreFilter;
+            ApplicationControllers.MyApps.AppStoreFilter.PropertyChanged -= FilterPropertyChanged;
             ApplicationControllers.MyApps.AppStoreFilter.PropertyChanged += FilterPropertyChanged;
 
         }
@@ -178,17 +180,17 @@ namespace Dalsara.plus4revitDock16.Views
 
                                     // A single app goes through the same AppClicked path as
                                     // clicking it, and two or more go as one list. The progress
-                                    // wait is shown before either call, and any exception from
-                                    // them is swallowed.
+                                    // wait is shown before either call, and an exception from
+                                    // them replaces it with the error message.
                                     if (apps.Count() == 1)
                                     {
                                         try
                                         {
                                             ApplicationControllers.AppClicked(apps.FirstOrDefault());
                                         }
-                                        catch
+                                        catch (Exception ex)
                                         {
-
+                                            Utils.ModalContentMessageBoxUtils.ShowMessage(string.Format(Localization.GetString("messageUnexpectedError", "Unexpected error occurred:\n{0}"), ex.Message));
                                         }
                                     }
                                     else
@@ -197,9 +199,9 @@ namespace Dalsara.plus4revitDock16.Views
                                         {
                                             ApplicationControllers.InstallAppsClicked(apps.ToList());
                                         }
-                                        catch
+                                        catch (Exception ex)
                                         {
-
+                                            Utils.ModalContentMessageBoxUtils.ShowMessage(string.Format(Localization.GetString("messageUnexpectedError", "Unexpected error occurred:\n{0}"), ex.Message));
                                         }
                                     }
                                 }
@@ -593,6 +595,16 @@ namespace Dalsara.plus4revitDock16.Views
             this.appDescriptionPanel.Visibility = Visibility.Collapsed;
 
             Views.Themes.ThemeManager.ApplyCurrentTheme(this);
+
+            // Page_Unloaded removed the handlers and the list; a page shown again takes them back,
+            // each handler once.
+            ApplicationControllers.AppsReloaded -= RefreshBindings;
+            ApplicationControllers.AppsReloaded += RefreshBindings;
+            ApplicationControllers.ActivateAppClick += ActivateAppClick;
+            if (this.DataContext == null)
+            {
+                RefreshBindings();
+            }
 
             // This is raised after the theme has been applied, so listeners see the page fully
             // styled.
