@@ -59,8 +59,8 @@ namespace Dalsara.plus4revitDock16.Views
             this.InitializeComponent();
 
             // Subscribed before the first BindData so a reload raised during construction still
-            // rebinds. Both handlers are removed in Page_Unloaded; without that the static events
-            // would keep this page alive.
+            // rebinds. Both handlers are removed in Page_Unloaded (without that the static events
+            // would keep this page alive) and added again in Page_Loaded_1.
             ApplicationControllers.AppsReloaded += RefreshBindings;
             this.BindData();
             ApplicationControllers.ActivateAppClick += ActivateAppClick;
@@ -133,8 +133,8 @@ namespace Dalsara.plus4revitDock16.Views
 
                                 if (appsToInstall != null && appsToInstall.Count()>0)
                                 {
-                                    // The waiting overlay is shown before either path; both paths
-                                    // return right after, whether the call succeeds or throws.
+                                    // The waiting overlay is shown before either path; a throw
+                                    // replaces it with the error message.
                                     ModalContentMessageBoxUtils.ShowProgressWaiting();
 
                                     // A single app goes through the same path as a click on its
@@ -146,7 +146,11 @@ namespace Dalsara.plus4revitDock16.Views
                                             ApplicationControllers.AppClicked(appsToInstall.FirstOrDefault());
                                             return;
                                         }
-                                        catch { return; }
+                                        catch (Exception ex)
+                                        {
+                                            ModalContentMessageBoxUtils.ShowMessage(string.Format(Localization.GetString("messageUnexpectedError", "Unexpected error occurred:\n{0}"), ex.Message));
+                                            return;
+                                        }
                                     }
                                     else
                                     {
@@ -155,7 +159,11 @@ namespace Dalsara.plus4revitDock16.Views
                                             ApplicationControllers.InstallAppsClicked(appsToInstall.ToList());
                                             return;
                                         }
-                                        catch { return; }
+                                        catch (Exception ex)
+                                        {
+                                            ModalContentMessageBoxUtils.ShowMessage(string.Format(Localization.GetString("messageUnexpectedError", "Unexpected error occurred:\n{0}"), ex.Message));
+                                            return;
+                                        }
                                     }
                                 }
 
@@ -485,6 +493,11 @@ namespace Dalsara.plus4revitDock16.Views
             this.appDescriptionPanel.Visibility = Visibility.Hidden;
 
             ThemeManager.ApplyCurrentTheme(this);
+
+            // Page_Unloaded removed these handlers; a page shown again takes them back, each once.
+            ApplicationControllers.AppsReloaded -= RefreshBindings;
+            ApplicationControllers.AppsReloaded += RefreshBindings;
+            ApplicationControllers.ActivateAppClick += ActivateAppClick;
             
             // Raised after the theme is applied, so listeners see a fully set up page.
             ApplicationControllers.RaiseStoreTabLoaded();
