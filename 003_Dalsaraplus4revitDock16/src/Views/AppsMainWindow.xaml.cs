@@ -177,9 +177,10 @@ namespace Dalsara.plus4revitDock16.Views
                     ExternalEventsController.GiveFocusToRevitWindow();
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                //ignored
+                DockController.SmartRevitDock.AllowSelectionRetrieve = true;
+                ModalContentMessageBoxUtils.ShowMessage(string.Format(Localization.GetString("messageUnexpectedError", "Unexpected error occurred:\n{0}"), ex.Message));
             }
         }
 
@@ -210,9 +211,11 @@ namespace Dalsara.plus4revitDock16.Views
                     {
                         foreach (var child in MenuPanel.Children)
                         {
-                            if (child is XPlorerBar)
+                            // BindCommands puts the bar inside a Border.
+                            var bar = child is Border ? ((Border)child).Child : child;
+                            if (bar is XPlorerBar)
                             {
-                                var menuBar = (XPlorerBar)child;
+                                var menuBar = (XPlorerBar)bar;
                                 if (menuBar == null) break;
                                 foreach (var menuItem in menuBar.Items)
                                 {
