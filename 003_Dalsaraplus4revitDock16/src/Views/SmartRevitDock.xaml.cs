@@ -162,7 +162,7 @@ namespace Dalsara.plus4revitDock16.Views
         #region Bindable Properties General App.cs Apps Panel Revit Dock Shell
         /// <summary>
         /// Device-pixel scale read in Page_Loaded; 1 until then. At 150% display scaling M11 is
-        /// 1.5, so a page 900 wide gives the presenter a width of 600.
+        /// 1.5. The presenter's size is not divided by it: WPF sizes are device-independent.
         /// </summary>
         double dx = 1;
         double dy = 1;
@@ -216,9 +216,9 @@ namespace Dalsara.plus4revitDock16.Views
         #region Page Events
         private void Page_SizeChanged(object sender, SizeChangedEventArgs e)
         {
-            // Before Page_Loaded, dx and dy are 1, so no scaling is applied yet.
-            modalPresenter.Width = this.Width / dx;
-            modalPresenter.Height = this.Height / dy;
+            // Width and Height are device-independent, as the presenter's are.
+            modalPresenter.Width = this.Width;
+            modalPresenter.Height = this.Height;
         }
 
         private void Page_Loaded(object sender, RoutedEventArgs e)
@@ -229,13 +229,17 @@ namespace Dalsara.plus4revitDock16.Views
             dx = m.M11;
             dy = m.M22;
 
-            modalPresenter.Width = this.Width / dx;
-            modalPresenter.Height = this.Height / dy;
+            modalPresenter.Width = this.Width;
+            modalPresenter.Height = this.Height;
 
-            // The prompt adorners are drawn on the adorner layer above the button grid.
+            // The prompt adorners are drawn on the adorner layer above the button grid, once: a
+            // pane shown again loads the page again.
             AdornerLayer layer = AdornerLayer.GetAdornerLayer(gridButtonsContainer);
-            layer.Add(new Views.Update.PromptAdorner(btnMyTools));
-            layer.Add(new Views.Update.PromptAdorner(btnNews));
+            if (layer.GetAdorners(btnMyTools) == null)
+            {
+                layer.Add(new Views.Update.PromptAdorner(btnMyTools));
+                layer.Add(new Views.Update.PromptAdorner(btnNews));
+            }
         }
         #endregion // Page Events
 
