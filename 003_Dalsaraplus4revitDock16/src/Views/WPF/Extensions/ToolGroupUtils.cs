@@ -40,9 +40,7 @@ namespace Dalsara.plus4revitDock16.Views.WPF.Extensions
                 case ToolGroup.BimSolution:
                     return Ac.Mui.Localization.GetString("groupBIMSolution", "BIM Solution");
                 case ToolGroup.Tool:
-                    // Shares the key "groupTools" with the plural heading, while the default case
-                    // below uses "groupTool".
-                    return Ac.Mui.Localization.GetString("groupTools", "Tool");
+                    return Ac.Mui.Localization.GetString("groupTool", "Tool");
                 case ToolGroup.Pack:
                     return Ac.Mui.Localization.GetString("groupBIMToolPack", "BIM Tool Pack");
                 case ToolGroup.ThirdParty:
