@@ -77,7 +77,8 @@ namespace Dalsara.plus4revitDock16.Views.WPF.MarkupExtensions
         /// </returns>
         public override Object ProvideValue(IServiceProvider serviceProvider)
         {
-            Array enumValues = Enum.GetValues(EnumType);
+            // A nullable enum type lists the values of its enum.
+            Array enumValues = Enum.GetValues(Nullable.GetUnderlyingType(EnumType) ?? EnumType);
 
             // OrderBy uses the default culture-sensitive string comparison on Description, so the
             // order follows the localized text, not the numeric enum values.
