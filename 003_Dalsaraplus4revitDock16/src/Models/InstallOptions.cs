@@ -35,9 +35,7 @@ namespace Dalsara.plus4revitDock16.Models
             }
             catch (Exception ex)
             {
-                // Unlike the calls above, this dereferences session directly, so a null session
-                // here throws out of the catch.
-                session.Log($"ERROR TOOlS4BIM DOCK : Installing additional apps error message:\n{ex.Message}.\nStack trace:\n{ex.StackTrace}");
+                session?.Log($"ERROR TOOlS4BIM DOCK : Installing additional apps error message:\n{ex.Message}.\nStack trace:\n{ex.StackTrace}");
             }
         }
     }
