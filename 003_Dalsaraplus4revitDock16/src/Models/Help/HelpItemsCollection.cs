@@ -450,7 +450,7 @@ namespace Dalsara.plus4revitDock16.Models.Help
             helpItem.Text = "Met QuickSupport kunnen wij met u meekijken op uw scherm. Start deze tool als een supportmedewerker hierom vraagt.";
             // The link points at an executable download, and LinkText labels the action shown for
             // it.
-            helpItem.Link = new Uri("http://www.reseller-nl.example/downloads/QuickSupport.exe");
+            helpItem.Link = new Uri("https://www.reseller-nl.example/downloads/QuickSupport.exe");
             helpItem.LinkText = "starten";
             helpItem.ImageSource = "/Dalsara.plus4revitDock16;component/Resources/Help/QuickSupport.png";
 
