@@ -600,6 +600,7 @@ namespace Dalsara.plus4revitDock16.Views
             // each handler once.
             ApplicationControllers.AppsReloaded -= RefreshBindings;
             ApplicationControllers.AppsReloaded += RefreshBindings;
+            ApplicationControllers.ActivateAppClick -= ActivateAppClick;
             ApplicationControllers.ActivateAppClick += ActivateAppClick;
             if (this.DataContext == null)
             {

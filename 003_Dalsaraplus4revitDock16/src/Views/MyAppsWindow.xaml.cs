@@ -497,6 +497,7 @@ namespace Dalsara.plus4revitDock16.Views
             // Page_Unloaded removed these handlers; a page shown again takes them back, each once.
             ApplicationControllers.AppsReloaded -= RefreshBindings;
             ApplicationControllers.AppsReloaded += RefreshBindings;
+            ApplicationControllers.ActivateAppClick -= ActivateAppClick;
             ApplicationControllers.ActivateAppClick += ActivateAppClick;
             
             // Raised after the theme is applied, so listeners see a fully set up page.
