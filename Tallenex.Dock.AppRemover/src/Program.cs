@@ -12,13 +12,11 @@ namespace Tallenex.Dock.AppRemover
         {
             try
             {
-                string[] strArrays = args;
-                for (int i = 0; i < (int)strArrays.Length; i++)
+                foreach (string folder in args)
                 {
-                    string str = strArrays[i];
                     try
                     {
-                        (new UninstallAppController(str, "")).UninstallApp(null, false);
+                        (new UninstallAppController(folder, "")).UninstallApp(null, false);
                     }
                     catch
                     {

@@ -28,8 +28,7 @@ namespace Tallenex.Dock.AppRemover.Controllers
         /// </summary>
         public UninstallAppController(string pathToUninstallInfo, string installedAppVersionFolder) 
         {
-            string str = "";
-            Info = InstallInfo.Load(pathToUninstallInfo, true, out str);
+            Info = InstallInfo.Load(pathToUninstallInfo, true, out _);
             if (Info == null && !string.IsNullOrWhiteSpace(installedAppVersionFolder))
             {
                 Info = InstallInfo.LookupForInfo(installedAppVersionFolder);
@@ -51,12 +50,12 @@ namespace Tallenex.Dock.AppRemover.Controllers
             {
                 // Passing false makes the first failing folder or registry key stop that step, but
                 // the next step still runs.
-                bool flag = false;
+                bool ignoreErrors = false;
                 // Files go first so that the folder pass can find the install folders empty and
                 // remove them.
                 DeleteCopiedFiles();
-                DeleteUsedRootFolders(flag);
-                DeleteRegistryInformation(flag, localMachineMode, Info.AddedRegistryKeys, Info.UsedRootRegistryKeys);
+                DeleteUsedRootFolders(ignoreErrors);
+                DeleteRegistryInformation(ignoreErrors, localMachineMode, Info.AddedRegistryKeys, Info.UsedRootRegistryKeys);
                 CommonMemLog.WriteLine(".UnInstall() completing.");
             }
         }
@@ -108,13 +107,13 @@ namespace Tallenex.Dock.AppRemover.Controllers
         /// </summary>
         private InstallResult DeleteEmptyFolders(string path, bool ignoreErrors)
         {
-            CommonMemLog.WriteLine(string.Concat(new object[] { ".DeleteEmptyFolders('", path, "','", ignoreErrors, "')." }));
+            CommonMemLog.WriteLine(string.Concat(".DeleteEmptyFolders('", path, "','", ignoreErrors, "')."));
             try
             {
                 if (Directory.Exists(path))
                 {
                     string[] directories = Directory.GetDirectories(path);
-                    for (int i = 0; i < (int)directories.Length; i++)
+                    for (int i = 0; i < directories.Length; i++)
                     {
                         InstallResult installResult = DeleteEmptyFolders(directories[i], ignoreErrors);
                         if (installResult != InstallResult.Completed)
@@ -136,19 +135,19 @@ namespace Tallenex.Dock.AppRemover.Controllers
             {
                 // Deletes without recursion, so a folder that gained content after the check makes
                 // Delete throw instead of removing files.
-                if (Directory.Exists(path) && (int)Directory.GetFiles(path).Length == 0 && (int)Directory.GetDirectories(path).Length == 0)
+                if (Directory.Exists(path) && Directory.GetFiles(path).Length == 0 && Directory.GetDirectories(path).Length == 0)
                 {
                     Directory.Delete(path, false);
                     CommonMemLog.WriteLine(string.Concat(".DeleteEmptyFolders() deleted folder '", path, "'."));
                 }
             }
-            catch (Exception exception1)
+            catch (Exception exception)
             {
                 CommonMemLog.WriteLine(string.Concat(".DeleteEmptyFolders() failed to delete folder '", path, "'."));
-                CommonMemLog.WriteLine(string.Concat(".DeleteEmptyFolders() exception ", exception1.ToString(), "."));
+                CommonMemLog.WriteLine(string.Concat(".DeleteEmptyFolders() exception ", exception.ToString(), "."));
                 if (!ignoreErrors)
                 {
-                    ErrorMessage = string.Format("Error deleting file - {0} . Error message - {1}", path, exception1.Message);
+                    ErrorMessage = string.Format("Error deleting file - {0} . Error message - {1}", path, exception.Message);
                     return InstallResult.Failed;
                 }
             }
@@ -162,29 +161,29 @@ namespace Tallenex.Dock.AppRemover.Controllers
         public InstallResult DeleteRegistryInformation(bool ignoreErrors, bool localMachineMode, List<string> deleteKeys, List<string> usedRootRegistryKeys)
         {
             CommonMemLog.WriteLine(string.Concat(".DeleteRegistryInformation('", ignoreErrors, "')."));
-            using RegistryKey registryKey = RegistryUtils.GetBaseRegisterKey(localMachineMode ? RegistryHive.LocalMachine : RegistryHive.CurrentUser);
+            using RegistryKey baseKey = RegistryUtils.GetBaseRegisterKey(localMachineMode ? RegistryHive.LocalMachine : RegistryHive.CurrentUser);
             if (deleteKeys != null && deleteKeys.Count > 0)
             {
                 foreach (string deleteKey in deleteKeys)
                 {
-                    string str = string.Concat(RegistyConstants.PathToKeys, "\\", deleteKey);
+                    string keyPath = string.Concat(RegistyConstants.PathToKeys, "\\", deleteKey);
                     try
                     {
                         // Deleting a subtree that is absent throws, so existence is checked first.
-                        using RegistryKey existingKey = registryKey.OpenSubKey(str);
+                        using RegistryKey existingKey = baseKey.OpenSubKey(keyPath);
                         if (existingKey != null)
                         {
-                            registryKey.DeleteSubKeyTree(str);
-                            CommonMemLog.WriteLine(string.Concat(".DeleteRegistryInformation() deleted key '", str, "'."));
+                            baseKey.DeleteSubKeyTree(keyPath);
+                            CommonMemLog.WriteLine(string.Concat(".DeleteRegistryInformation() deleted key '", keyPath, "'."));
                         }
                     }
                     catch (Exception exception)
                     {
                         if (!ignoreErrors)
                         {
-                            CommonMemLog.WriteLine(string.Concat(".DeleteRegistryInformation() failed to delete registry key '", str, "'."));
+                            CommonMemLog.WriteLine(string.Concat(".DeleteRegistryInformation() failed to delete registry key '", keyPath, "'."));
                             CommonMemLog.WriteLine(string.Concat(".DeleteRegistryInformation() exception ", exception.ToString(), "."));
-                            ErrorMessage = string.Format("Error deleting registry key - {0} . Error message - {1}", str, exception.Message);
+                            ErrorMessage = string.Format("Error deleting registry key - {0} . Error message - {1}", keyPath, exception.Message);
                             return InstallResult.Failed;
                         }
                     }
@@ -194,30 +193,30 @@ namespace Tallenex.Dock.AppRemover.Controllers
             // no subkeys and then starts again from the top.
             if (usedRootRegistryKeys != null && usedRootRegistryKeys.Count > 0)
             {
-                string empty = "";
-                while (string.IsNullOrEmpty(empty))
+                string rootKeyPath = "";
+                while (string.IsNullOrEmpty(rootKeyPath))
                 {
                     foreach (string usedRootRegistryKey in usedRootRegistryKeys)
                     {
                         // Path.Combine joins with a backslash, which also works as the registry
                         // separator: "A" and "B" give "A\B".
-                        empty = Path.Combine(empty, usedRootRegistryKey);
-                        using RegistryKey registryKey1 = registryKey.OpenSubKey(empty, RegistryKeyPermissionCheck.ReadSubTree);
-                        if (registryKey1 != null && registryKey1.SubKeyCount == 0)
+                        rootKeyPath = Path.Combine(rootKeyPath, usedRootRegistryKey);
+                        using RegistryKey rootKey = baseKey.OpenSubKey(rootKeyPath, RegistryKeyPermissionCheck.ReadSubTree);
+                        if (rootKey != null && rootKey.SubKeyCount == 0)
                         {
                             try
                             {
-                                registryKey.DeleteSubKeyTree(empty);
-                                empty = "";
+                                baseKey.DeleteSubKeyTree(rootKeyPath);
+                                rootKeyPath = "";
                                 break;
                             }
-                            catch (Exception exception1)
+                            catch (Exception exception)
                             {
                                 if (!ignoreErrors)
                                 {
-                                    CommonMemLog.WriteLine(string.Concat(".DeleteRegistryInformation() failed to delete registry key '", empty, "'."));
-                                    CommonMemLog.WriteLine(string.Concat(".DeleteRegistryInformation() exception ", exception1.ToString(), "."));
-                                    ErrorMessage = string.Format("Error deleting registry key - {0} . Error message - {1}", empty, exception1.Message);
+                                    CommonMemLog.WriteLine(string.Concat(".DeleteRegistryInformation() failed to delete registry key '", rootKeyPath, "'."));
+                                    CommonMemLog.WriteLine(string.Concat(".DeleteRegistryInformation() exception ", exception.ToString(), "."));
+                                    ErrorMessage = string.Format("Error deleting registry key - {0} . Error message - {1}", rootKeyPath, exception.Message);
                                     return InstallResult.Failed;
                                 }
                             }
@@ -236,28 +235,26 @@ namespace Tallenex.Dock.AppRemover.Controllers
         {
             try
             {
-                string str = Path.Combine(rootFolder, toolsFolder, revitVersion, appName);
-                if (Directory.Exists(str))
+                string appFolder = Path.Combine(rootFolder, toolsFolder, revitVersion, appName);
+                if (Directory.Exists(appFolder))
                 {
-                    string[] directories = Directory.GetDirectories(str);
-                    if (directories != null && (int)directories.Length > 1)
+                    string[] directories = Directory.GetDirectories(appFolder);
+                    if (directories != null && directories.Length > 1)
                     {
-                        string[] strArrays = directories;
-                        for (int i = 0; i < (int)strArrays.Length; i++)
+                        foreach (string versionFolder in directories)
                         {
-                            string str1 = strArrays[i];
                             try
                             {
-                                DirectoryInfo directoryInfo = new DirectoryInfo(str1);
+                                DirectoryInfo directoryInfo = new DirectoryInfo(versionFolder);
                                 if (directoryInfo != null)
                                 {
                                     string name = directoryInfo.Name;
                                     // Compares against the folder name exactly and case
                                     // sensitively, so "1.0" and "1.0.0" count as different
                                     // versions.
-                                    if (name != productVersion && Directory.Exists(str1))
+                                    if (name != productVersion && Directory.Exists(versionFolder))
                                     {
-                                        Directory.Delete(str1, true);
+                                        Directory.Delete(versionFolder, true);
                                     }
                                 }
                             }
@@ -273,21 +270,21 @@ namespace Tallenex.Dock.AppRemover.Controllers
                             // The alternative folder is removed only when it has no subfolders.
                             // Otherwise only its version\appName folder is removed, and only when
                             // that folder is empty.
-                            string str3 = Path.Combine(rootFolder, toolFolderAlternative);
-                            if (Directory.Exists(str3))
+                            string alternativeFolder = Path.Combine(rootFolder, toolFolderAlternative);
+                            if (Directory.Exists(alternativeFolder))
                             {
-                                string[] strArrays1 = Directory.GetDirectories(str3);
-                                if (strArrays1 != null && (int)strArrays1.Length > 0)
+                                string[] alternativeSubfolders = Directory.GetDirectories(alternativeFolder);
+                                if (alternativeSubfolders != null && alternativeSubfolders.Length > 0)
                                 {
-                                    string str4 = Path.Combine(str3, revitVersion, appName);
-                                    if (Directory.Exists(str4))
+                                    string alternativeAppFolder = Path.Combine(alternativeFolder, revitVersion, appName);
+                                    if (Directory.Exists(alternativeAppFolder))
                                     {
-                                        Directory.Delete(str4);
+                                        Directory.Delete(alternativeAppFolder);
                                     }
                                 }
                                 else
                                 {
-                                    Directory.Delete(str3);
+                                    Directory.Delete(alternativeFolder);
                                 }
                             }
                         }
