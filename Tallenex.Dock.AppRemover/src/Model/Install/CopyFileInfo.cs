@@ -15,11 +15,11 @@ namespace Tallenex.Dock.AppRemover.Model.Install
 
         public string FileName;
 
-        public CopyFileInfo(string sourceRootFolder, string sourceFolder, string targetRoofFolder, string targetFolder, string fileName)
+        public CopyFileInfo(string sourceRootFolder, string sourceFolder, string targetRootFolder, string targetFolder, string fileName)
         {
             SourceRootFolder = sourceRootFolder;
             SourceFolder = sourceFolder;
-            TargetRootFolder = targetRoofFolder;
+            TargetRootFolder = targetRootFolder;
             TargetFolder = targetFolder;
             FileName = fileName;
         }

@@ -37,14 +37,14 @@ namespace Tallenex.Dock.AppRemover.Model.Install
 
         public bool Save(string folderPath)
         {
-            string str = Path.Combine(folderPath, InstallInfo.FileName);
+            string filePath = Path.Combine(folderPath, InstallInfo.FileName);
             // Adds the record itself to CopiedFiles before serializing, so the uninstall also
             // deletes this file.
-            CopiedFiles.Add(str);
+            CopiedFiles.Add(filePath);
             try
             {
                 XmlSerializer xmlSerializer = new XmlSerializer(typeof(InstallInfo));
-                FileStream fileStream = new FileStream(str, FileMode.Create, FileAccess.Write);
+                FileStream fileStream = new FileStream(filePath, FileMode.Create, FileAccess.Write);
                 try
                 {
                     try
@@ -63,10 +63,10 @@ namespace Tallenex.Dock.AppRemover.Model.Install
                     fileStream.Close();
                 }
             }
-            catch (Exception exception1)
+            catch (Exception exception)
             {
                 CommonMemLog.WriteLine(string.Concat(typeof(InstallInfo).ToString(), ".Save() error creating file."));
-                CommonMemLog.WriteLine(exception1.ToString());
+                CommonMemLog.WriteLine(exception.ToString());
                 return false;
             }
             return true;
@@ -77,46 +77,11 @@ namespace Tallenex.Dock.AppRemover.Model.Install
         /// </summary>
         public static InstallInfo Load(string folderPath)
         {
-            string str = Path.Combine(folderPath, InstallInfo.FileName);
-            InstallInfo installInfo1 = null;
-            try
-            {
-                XmlSerializer xmlSerializer = new XmlSerializer(typeof(InstallInfo));
-                if (File.Exists(str))
-                {
-                    FileStream fileStream = new FileStream(str, FileMode.Open, FileAccess.Read);
-                    try
-                    {
-                        try
-                        {
-                            installInfo1 = xmlSerializer.Deserialize(fileStream) as InstallInfo;
-                        }
-                        catch (Exception exception)
-                        {
-                            CommonMemLog.WriteLine(string.Concat(typeof(InstallInfo).ToString(), ".Load() error deserializing file."));
-                            CommonMemLog.WriteLine(exception.ToString());
-                        }
-                    }
-                    finally
-                    {
-                        fileStream.Close();
-                    }
-                }
-            }
-            catch (Exception exception1)
-            {
-                CommonMemLog.WriteLine(string.Concat(typeof(InstallInfo).ToString(), ".Load() error opening file."));
-                CommonMemLog.WriteLine(exception1.ToString());
-            }
-            return installInfo1;
-        }
-
-        public static InstallInfo LoadFromFile(string filePath)
-        {
+            string filePath = Path.Combine(folderPath, InstallInfo.FileName);
             InstallInfo installInfo = null;
             try
             {
-                XmlSerializer xmlSerializer1 = new XmlSerializer(typeof(InstallInfo));
+                XmlSerializer xmlSerializer = new XmlSerializer(typeof(InstallInfo));
                 if (File.Exists(filePath))
                 {
                     FileStream fileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read);
@@ -124,7 +89,7 @@ namespace Tallenex.Dock.AppRemover.Model.Install
                     {
                         try
                         {
-                            installInfo = xmlSerializer1.Deserialize(fileStream) as InstallInfo;
+                            installInfo = xmlSerializer.Deserialize(fileStream) as InstallInfo;
                         }
                         catch (Exception exception)
                         {
@@ -138,10 +103,45 @@ namespace Tallenex.Dock.AppRemover.Model.Install
                     }
                 }
             }
-            catch (Exception exception1)
+            catch (Exception exception)
             {
                 CommonMemLog.WriteLine(string.Concat(typeof(InstallInfo).ToString(), ".Load() error opening file."));
-                CommonMemLog.WriteLine(exception1.ToString());
+                CommonMemLog.WriteLine(exception.ToString());
+            }
+            return installInfo;
+        }
+
+        public static InstallInfo LoadFromFile(string filePath)
+        {
+            InstallInfo installInfo = null;
+            try
+            {
+                XmlSerializer xmlSerializer = new XmlSerializer(typeof(InstallInfo));
+                if (File.Exists(filePath))
+                {
+                    FileStream fileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read);
+                    try
+                    {
+                        try
+                        {
+                            installInfo = xmlSerializer.Deserialize(fileStream) as InstallInfo;
+                        }
+                        catch (Exception exception)
+                        {
+                            CommonMemLog.WriteLine(string.Concat(typeof(InstallInfo).ToString(), ".Load() error deserializing file."));
+                            CommonMemLog.WriteLine(exception.ToString());
+                        }
+                    }
+                    finally
+                    {
+                        fileStream.Close();
+                    }
+                }
+            }
+            catch (Exception exception)
+            {
+                CommonMemLog.WriteLine(string.Concat(typeof(InstallInfo).ToString(), ".Load() error opening file."));
+                CommonMemLog.WriteLine(exception.ToString());
             }
             return installInfo;
         }
@@ -156,50 +156,49 @@ namespace Tallenex.Dock.AppRemover.Model.Install
             // Holds folderPath when nothing is found, so callers must test the result rather than
             // this value.
             foundInFolderPath = folderPath;
-            string str = Path.Combine(folderPath, InstallInfo.FileName);
-            InstallInfo installInfo1 = InstallInfo.Load(folderPath);
-            int num = 0;
-            while (installInfo1 == null && num < 7)
+            InstallInfo installInfo = InstallInfo.Load(folderPath);
+            int levelsUp = 0;
+            while (installInfo == null && levelsUp < 7)
             {
-                num++;
+                levelsUp++;
                 try
                 {
                     folderPath = Path.GetDirectoryName(folderPath);
-                    str = Path.Combine(folderPath, InstallInfo.FileName);
-                    if (File.Exists(str))
+                    string filePath = Path.Combine(folderPath, InstallInfo.FileName);
+                    if (File.Exists(filePath))
                     {
                         foundInFolderPath = folderPath;
-                        installInfo1 = InstallInfo.Load(folderPath);
+                        installInfo = InstallInfo.Load(folderPath);
                     }
                 }
                 catch
                 {
                 }
             }
-            return installInfo1;
+            return installInfo;
         }
 
         public static InstallInfo LookupForInfo(string installedAppVersionFolder)
         {
-            InstallInfo fileIo = null;
+            InstallInfo installInfo = null;
             try
             {
                 if (!string.IsNullOrWhiteSpace(installedAppVersionFolder))
                 {
                     string[] files = Directory.GetFiles(installedAppVersionFolder, InstallInfo.FileName, SearchOption.AllDirectories);
-                    if (files != null && (int)files.Length > 0)
+                    if (files != null && files.Length > 0)
                     {
                         // Sorts by shortest path so that the shallowest record is tried first. The
                         // first one that loads wins.
-                        files = files.OrderBy<string, int>((string x) => x.Length).ToArray<string>();
-                        foreach (string str in files)
+                        files = files.OrderBy(x => x.Length).ToArray();
+                        foreach (string file in files)
                         {
                             try
                             {
-                                if (File.Exists(str))
+                                if (File.Exists(file))
                                 {
-                                    fileIo = InstallInfo.LoadFromFile(str);
-                                    if (fileIo != null)
+                                    installInfo = InstallInfo.LoadFromFile(file);
+                                    if (installInfo != null)
                                     {
                                         break;
                                     }
@@ -215,7 +214,7 @@ namespace Tallenex.Dock.AppRemover.Model.Install
             catch
             {
             }
-            return fileIo;
+            return installInfo;
         }
     }
 }

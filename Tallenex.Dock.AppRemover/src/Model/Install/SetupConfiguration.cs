@@ -55,18 +55,18 @@ namespace Tallenex.Dock.AppRemover.Model.Install
 
         public static SetupConfiguration Load()
         {
-            Tallenex.Logging.CommonMemLog.WriteLine(string.Concat(typeof(SetupConfiguration).ToString(), ".Load()."));
+            CommonMemLog.WriteLine(string.Concat(typeof(SetupConfiguration).ToString(), ".Load()."));
             string location = Assembly.GetExecutingAssembly().Location;
-            string str = Path.GetDirectoryName(location);
+            string assemblyFolder = Path.GetDirectoryName(location);
             // The config file is expected next to the running assembly, not in the working
             // directory.
-            string str1 = Path.Combine(str, SetupConfiguration.ConfigFileName);
-            Tallenex.Logging.CommonMemLog.WriteLine(string.Concat(new string[] { typeof(SetupConfiguration).ToString(), ".Load() loading from file '", str1, "'" }));
+            string configFilePath = Path.Combine(assemblyFolder, SetupConfiguration.ConfigFileName);
+            CommonMemLog.WriteLine(string.Concat(typeof(SetupConfiguration).ToString(), ".Load() loading from file '", configFilePath, "'"));
             SetupConfiguration configuration = null;
             try
             {
                 XmlSerializer xmlSerializer = new XmlSerializer(typeof(SetupConfiguration));
-                FileStream fileStream = new FileStream(str1, FileMode.Open, FileAccess.Read);
+                FileStream fileStream = new FileStream(configFilePath, FileMode.Open, FileAccess.Read);
                 try
                 {
                     try
@@ -74,16 +74,16 @@ namespace Tallenex.Dock.AppRemover.Model.Install
                         configuration = xmlSerializer.Deserialize(fileStream) as SetupConfiguration;
                         if (configuration != null)
                         {
-                            configuration.LoadedFromFile = str1;
+                            configuration.LoadedFromFile = configFilePath;
                         }
                         // When deserializing returns null, this throws a NullReferenceException,
                         // which the catch below logs, and null is returned.
-                        Tallenex.Logging.CommonMemLog.WriteLine(string.Concat(new string[] { typeof(SetupConfiguration).ToString(), ".Load() loaded '", configuration.ToString(), "'" }));
+                        CommonMemLog.WriteLine(string.Concat(typeof(SetupConfiguration).ToString(), ".Load() loaded '", configuration.ToString(), "'"));
                     }
                     catch (Exception exception)
                     {
-                        Tallenex.Logging.CommonMemLog.WriteLine(string.Concat(typeof(SetupConfiguration).ToString(), ".Load() error deserializing file."));
-                        Tallenex.Logging.CommonMemLog.WriteLine(exception.ToString());
+                        CommonMemLog.WriteLine(string.Concat(typeof(SetupConfiguration).ToString(), ".Load() error deserializing file."));
+                        CommonMemLog.WriteLine(exception.ToString());
                     }
                 }
                 finally
@@ -91,17 +91,17 @@ namespace Tallenex.Dock.AppRemover.Model.Install
                     fileStream.Close();
                 }
             }
-            catch (Exception exception1)
+            catch (Exception exception)
             {
-                Tallenex.Logging.CommonMemLog.WriteLine(string.Concat(typeof(SetupConfiguration).ToString(), ".Load() error opening file."));
-                Tallenex.Logging.CommonMemLog.WriteLine(exception1.ToString());
+                CommonMemLog.WriteLine(string.Concat(typeof(SetupConfiguration).ToString(), ".Load() error opening file."));
+                CommonMemLog.WriteLine(exception.ToString());
             }
             return configuration;
         }
 
         public override string ToString()
         {
-            return string.Concat(new object[] { "Configuration(Languages = '", this.Languages, "',LicenceAgreementFileName = '", this.LicenceAgreementFileName, "',AllowComponentsOfTheSameVersionOnly = '", this.AllowComponentsOfTheSameVersionOnly, "',AllowComponentsOfTheSameOrNewerVersionOnly = '", this.AllowComponentsOfTheSameOrNewerVersionOnly, "',LoadedFromFile = '", this.LoadedFromFile, "',FolderSourceAddins = '", this.FolderSourceAddins, "',FolderSourceProgram = '", this.FolderSourceProgram, "',FolderSourceLibrary = '", this.FolderSourceLibrary, "',FolderTargetSetup = '", this.FolderTargetSetup, "')" });
+            return string.Concat("Configuration(Languages = '", this.Languages, "',LicenceAgreementFileName = '", this.LicenceAgreementFileName, "',AllowComponentsOfTheSameVersionOnly = '", this.AllowComponentsOfTheSameVersionOnly, "',AllowComponentsOfTheSameOrNewerVersionOnly = '", this.AllowComponentsOfTheSameOrNewerVersionOnly, "',LoadedFromFile = '", this.LoadedFromFile, "',FolderSourceAddins = '", this.FolderSourceAddins, "',FolderSourceProgram = '", this.FolderSourceProgram, "',FolderSourceLibrary = '", this.FolderSourceLibrary, "',FolderTargetSetup = '", this.FolderTargetSetup, "')");
         }
     }
 }
