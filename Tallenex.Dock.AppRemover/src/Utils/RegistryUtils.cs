@@ -11,29 +11,26 @@ namespace Tallenex.Dock.AppRemover.Utils
         /// </summary>
         public static string RetrieveRegisterValue(RegistryKey RegisterKey, string ValueName)
         {
-            string str;
-            string str1 = "";
+            string text = "";
             try
             {
                 object value = RegisterKey.GetValue(ValueName);
                 if (value != null)
                 {
-                    str1 = value.ToString();
+                    text = value.ToString();
                 }
-                str = str1;
             }
             catch
             {
-                str = "";
+                text = "";
             }
-            return str;
+            return text;
         }
         public static RegistryKey GetBaseRegisterKey(RegistryHive registryHive = RegistryHive.CurrentUser)
         {
             // Always opens the 64-bit view, so a 32-bit process still sees the same keys as a
             // 64-bit one.
-            RegistryKey registryKey = RegistryKey.OpenBaseKey(registryHive, RegistryView.Registry64);
-            return registryKey;
+            return RegistryKey.OpenBaseKey(registryHive, RegistryView.Registry64);
         }
 
         /// <summary>
@@ -42,93 +39,86 @@ namespace Tallenex.Dock.AppRemover.Utils
         /// </summary>
         public static RegistryKey GetAppRegistryKey(RegistryHive registryHive, string revitVersion, string AppGuid, bool createIfNotExist)
         {
-            RegistryKey registryKey;
-            string str = "";
-            using RegistryKey registryKey1 = RegistryUtils.GetBaseRegisterKey(registryHive);
-            if (registryKey1 != null)
+            string errorMessage = "";
+            using RegistryKey baseKey = RegistryUtils.GetBaseRegisterKey(registryHive);
+            if (baseKey != null)
             {
-                using RegistryKey registryKey2 = RegistryUtils.RetrieveCreateRegisterKey(registryKey1, RegistyConstants.Software, createIfNotExist, ref str);
-                if (registryKey2 != null)
+                using RegistryKey softwareKey = RegistryUtils.RetrieveCreateRegisterKey(baseKey, RegistyConstants.Software, createIfNotExist, ref errorMessage);
+                if (softwareKey != null)
                 {
-                    using RegistryKey registryKey3 = RegistryUtils.RetrieveCreateRegisterKey(registryKey2, RegistyConstants.Owner, createIfNotExist, ref str);
-                    if (registryKey3 != null)
+                    using RegistryKey ownerKey = RegistryUtils.RetrieveCreateRegisterKey(softwareKey, RegistyConstants.Owner, createIfNotExist, ref errorMessage);
+                    if (ownerKey != null)
                     {
-                        using RegistryKey registryKey4 = RegistryUtils.RetrieveCreateRegisterKey(registryKey3, RegistyConstants.LauncherName, createIfNotExist, ref str);
-                        if (registryKey4 != null)
+                        using RegistryKey launcherKey = RegistryUtils.RetrieveCreateRegisterKey(ownerKey, RegistyConstants.LauncherName, createIfNotExist, ref errorMessage);
+                        if (launcherKey != null)
                         {
-                            using RegistryKey registryKey5 = RegistryUtils.RetrieveCreateRegisterKey(registryKey4, RegistyConstants.Apps, createIfNotExist, ref str);
-                            if (registryKey5 != null)
+                            using RegistryKey appsKey = RegistryUtils.RetrieveCreateRegisterKey(launcherKey, RegistyConstants.Apps, createIfNotExist, ref errorMessage);
+                            if (appsKey != null)
                             {
-                                using RegistryKey registryKey6 = RegistryUtils.RetrieveCreateRegisterKey(registryKey5, revitVersion, createIfNotExist, ref str);
-                                if (registryKey6 != null)
+                                using RegistryKey versionKey = RegistryUtils.RetrieveCreateRegisterKey(appsKey, revitVersion, createIfNotExist, ref errorMessage);
+                                if (versionKey != null)
                                 {
-                                    registryKey = RegistryUtils.RetrieveCreateRegisterKey(registryKey6, AppGuid, createIfNotExist, ref str);
-                                    return registryKey;
+                                    return RegistryUtils.RetrieveCreateRegisterKey(versionKey, AppGuid, createIfNotExist, ref errorMessage);
                                 }
                             }
                         }
                     }
                 }
             }
-            registryKey = null;
-            return registryKey;
+            return null;
         }
 
         public static RegistryKey GetAppsRegistryKey(RegistryHive registryHive, string revitVersion, bool createIfNotExist, ref string errorMessage)
         {
-            RegistryKey registryKey;
-            using RegistryKey registryKey1 = RegistryUtils.GetBaseRegisterKey(registryHive);
-            if (registryKey1 != null)
+            using RegistryKey baseKey = RegistryUtils.GetBaseRegisterKey(registryHive);
+            if (baseKey != null)
             {
-                using RegistryKey registryKey2 = RegistryUtils.RetrieveCreateRegisterKey(registryKey1, RegistyConstants.Software, createIfNotExist, ref errorMessage);
-                if (registryKey2 != null)
+                using RegistryKey softwareKey = RegistryUtils.RetrieveCreateRegisterKey(baseKey, RegistyConstants.Software, createIfNotExist, ref errorMessage);
+                if (softwareKey != null)
                 {
-                    using RegistryKey registryKey3 = RegistryUtils.RetrieveCreateRegisterKey(registryKey2, RegistyConstants.Owner, createIfNotExist, ref errorMessage);
-                    if (registryKey3 != null)
+                    using RegistryKey ownerKey = RegistryUtils.RetrieveCreateRegisterKey(softwareKey, RegistyConstants.Owner, createIfNotExist, ref errorMessage);
+                    if (ownerKey != null)
                     {
-                        using RegistryKey registryKey4 = RegistryUtils.RetrieveCreateRegisterKey(registryKey3, RegistyConstants.LauncherName, createIfNotExist, ref errorMessage);
-                        if (registryKey4 != null)
+                        using RegistryKey launcherKey = RegistryUtils.RetrieveCreateRegisterKey(ownerKey, RegistyConstants.LauncherName, createIfNotExist, ref errorMessage);
+                        if (launcherKey != null)
                         {
-                            using RegistryKey registryKey5 = RegistryUtils.RetrieveCreateRegisterKey(registryKey4, RegistyConstants.Apps, createIfNotExist, ref errorMessage);
-                            if (registryKey5 != null)
+                            using RegistryKey appsKey = RegistryUtils.RetrieveCreateRegisterKey(launcherKey, RegistyConstants.Apps, createIfNotExist, ref errorMessage);
+                            if (appsKey != null)
                             {
-                                RegistryKey registryKey6 = RegistryUtils.RetrieveCreateRegisterKey(registryKey5, revitVersion, createIfNotExist, ref errorMessage);
-                                if (registryKey6 != null)
+                                RegistryKey versionKey = RegistryUtils.RetrieveCreateRegisterKey(appsKey, revitVersion, createIfNotExist, ref errorMessage);
+                                if (versionKey != null)
                                 {
-                                    registryKey = registryKey6;
-                                    return registryKey;
+                                    return versionKey;
                                 }
                             }
                         }
                     }
                 }
             }
-            registryKey = null;
-            return registryKey;
+            return null;
         }
 
         public static RegistryKey RetrieveCreateRegisterKey(RegistryKey BaseKey, string KeyName, bool create, ref string errorMessage)
         {
-            RegistryKey registryKey;
-            RegistryKey registryKey1 = null;
+            RegistryKey subKey = null;
             try
             {
                 // Opens the key for writing, so a key that is readable but not writable ends in
                 // the catch and returns null.
-                registryKey1 = BaseKey.OpenSubKey(KeyName, true);
+                subKey = BaseKey.OpenSubKey(KeyName, true);
                 // Falls back to the mixed-case spelling of SOFTWARE.
-                if (registryKey1 == null && KeyName == "SOFTWARE")
+                if (subKey == null && KeyName == "SOFTWARE")
                 {
-                    registryKey1 = BaseKey.OpenSubKey("Software", true);
+                    subKey = BaseKey.OpenSubKey("Software", true);
                 }
-                if (registryKey1 == null)
+                if (subKey == null)
                 {
                     if (create)
                     {
-                        registryKey1 = BaseKey.CreateSubKey(KeyName);
+                        subKey = BaseKey.CreateSubKey(KeyName);
                     }
                 }
-                registryKey = registryKey1;
+                return subKey;
             }
             catch (Exception exception)
             {
@@ -140,9 +130,8 @@ namespace Tallenex.Dock.AppRemover.Utils
                 {
                 }
                 errorMessage = exception.Message;
-                registryKey = null;
+                return null;
             }
-            return registryKey;
         }
 
         public static void CreateUpdateValueKey(RegistryKey BaseKey, string KeyName, string value)
