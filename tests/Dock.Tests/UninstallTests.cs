@@ -30,7 +30,7 @@ namespace Dock.Tests
         string locked;
 
         static string AppData => Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-        static string AppFolder => Path.Combine(SettingsModel.User.GetRooFolderForInstall(), MsiAppInstaller.FolderDockTools, ApplicationControllers.CurrentRevitVersion, Name);
+        static string AppFolder => Path.Combine(SettingsModel.User.GetRootFolderForInstall(), MsiAppInstaller.FolderDockTools, ApplicationControllers.CurrentRevitVersion, Name);
         static string Alternative => Path.Combine(AppData, MsiAppInstaller.FolderDockToolsAlternative, ApplicationControllers.CurrentRevitVersion, Name + " " + ApplicationControllers.CurrentRevitVersion);
 
         public UninstallTests()

@@ -72,7 +72,7 @@ namespace Dalsara.plus4revitDock16.Controllers
 
         }
 
-        private static bool RetrieveBoolValue(RegistryKey BaseKey, string KeyName, bool SettingsModelKey)
+        private static bool RetrieveBoolValue(RegistryKey BaseKey, string KeyName, bool defaultValue)
         {
             try
             {
@@ -80,12 +80,12 @@ namespace Dalsara.plus4revitDock16.Controllers
                 {
                     // The cast throws for a non-string value such as a DWORD; the catch then falls
                     // back to the model value.
-                    string DockDefaultVisibleS = (string)BaseKey.GetValue(KeyName, "NotFound");
-                    if (DockDefaultVisibleS != "NotFound")
+                    string storedValue = (string)BaseKey.GetValue(KeyName, "NotFound");
+                    if (storedValue != "NotFound")
                     {
                         // Matching is exact and case-sensitive against bool.ToString(), so "true"
                         // or any other text reads as false.
-                        if (DockDefaultVisibleS == "True")
+                        if (storedValue == "True")
                         {
                             return true;
                         }
@@ -96,16 +96,16 @@ namespace Dalsara.plus4revitDock16.Controllers
                     }
                     else
                     {
-                        return SettingsModelKey;
+                        return defaultValue;
                     }
                 }
             }
             catch { }
 
-            return SettingsModelKey;
+            return defaultValue;
         }
 
-        private static UpdateAction RetrieveEnumValue(RegistryKey BaseKey, string KeyName, UpdateAction SettingsModelKey)
+        private static UpdateAction RetrieveEnumValue(RegistryKey BaseKey, string KeyName, UpdateAction defaultValue)
         {
             try
             {
@@ -118,18 +118,18 @@ namespace Dalsara.plus4revitDock16.Controllers
                         // model value; TryParse also accepts numeric strings, even ones outside
                         // the defined members.
                         UpdateAction resultEnum = UpdateAction.Allow;
-                        if (Enum.TryParse<UpdateAction>(value, out resultEnum))
+                        if (Enum.TryParse(value, out resultEnum))
                         {
                             return resultEnum;
                         }
                     } else
                     {
-                        return SettingsModelKey;
+                        return defaultValue;
                     }
                 }
             } catch { }
 
-            return SettingsModelKey;
+            return defaultValue;
         }
 
         /// <summary>
@@ -190,10 +190,10 @@ namespace Dalsara.plus4revitDock16.Controllers
                 try
                 {
                     // Reached only when the user key could not be opened or the write to it threw.
-                    using RegistryKey key1 = GetDockSettingsKey(true, RegistryHive.LocalMachine);
-                    if (key1 != null)
+                    using RegistryKey localMachineKey = GetDockSettingsKey(true, RegistryHive.LocalMachine);
+                    if (localMachineKey != null)
                     {
-                        CreateUpdateValueKey(key1, "InstallAppsInProgramData", value.ToString());
+                        CreateUpdateValueKey(localMachineKey, "InstallAppsInProgramData", value.ToString());
                         return true;
                     } else
                     {
@@ -220,29 +220,29 @@ namespace Dalsara.plus4revitDock16.Controllers
         {
             try
             {
-                using RegistryKey CompanyKey = GetBaseRegisterKey(registryHive);
+                using RegistryKey baseKey = GetBaseRegisterKey(registryHive);
 
-                if (CompanyKey != null)
+                if (baseKey != null)
                 {
                     // Each level is opened, or created when missing, in turn; any null or
                     // exception along the path makes the whole result null.
-                    using RegistryKey LauncherKey = RetrieveCreateRegisterKey(CompanyKey, RegistyConstants.Software, writable);
+                    using RegistryKey softwareKey = RetrieveCreateRegisterKey(baseKey, RegistyConstants.Software, writable);
 
-                    if (LauncherKey != null)
+                    if (softwareKey != null)
                     {
-                        using RegistryKey VersionKey = RetrieveCreateRegisterKey(LauncherKey, RegistyConstants.Owner, writable);
-                        if (VersionKey != null)
+                        using RegistryKey ownerKey = RetrieveCreateRegisterKey(softwareKey, RegistyConstants.Owner, writable);
+                        if (ownerKey != null)
                         {
-                            using RegistryKey LauncherKey2 = RetrieveCreateRegisterKey(VersionKey, RegistyConstants.LauncherName, writable);
-                            if (LauncherKey2 != null)
+                            using RegistryKey launcherKey = RetrieveCreateRegisterKey(ownerKey, RegistyConstants.LauncherName, writable);
+                            if (launcherKey != null)
                             {
                                 // Settings are kept per Revit version, so each version has its own
                                 // Dock key.
-                                using RegistryKey Year = RetrieveCreateRegisterKey(LauncherKey2, ConstantsModel.RevitVersion, writable);
+                                using RegistryKey yearKey = RetrieveCreateRegisterKey(launcherKey, ConstantsModel.RevitVersion, writable);
 
-                                if (Year != null)
+                                if (yearKey != null)
                                 {
-                                    return RetrieveCreateRegisterKey(Year, "Dock", writable);
+                                    return RetrieveCreateRegisterKey(yearKey, "Dock", writable);
                                 }
                             }
                         }
@@ -359,19 +359,15 @@ namespace Dalsara.plus4revitDock16.Controllers
         {
             try
             {
-                RegistryKey date;
-
                 // A 64-bit Revit reads the 64-bit registry view; any other value of
                 // RevitBitVersion uses the process's default view.
                 if (SettingsModel.Application.RevitBitVersion == "64-bit")
                 {
-                    date = RegistryKey.OpenBaseKey(registryHive, RegistryView.Registry64);
-                    return date;
+                    return RegistryKey.OpenBaseKey(registryHive, RegistryView.Registry64);
                 }
                 else
                 {
-                    date = RegistryKey.OpenBaseKey(registryHive, RegistryView.Default);
-                    return date;
+                    return RegistryKey.OpenBaseKey(registryHive, RegistryView.Default);
                 }
             }
             catch { return null; }

@@ -91,7 +91,7 @@ namespace Dalsara.plus4revitDock16.Controllers
         /// </summary>
         private void CreateUpdateAppRegistryValues(SmartRevitAppBase app)
         {
-            string path = "";
+            string errorMessage = "";
             using RegistryKey userBaseKey = RegistryUtils.GetBaseRegisterKey(SettingsModel.User.GetRegistryHive());
             // Logging is best effort; a failure while logging must not stop registration.
             try
@@ -105,14 +105,14 @@ namespace Dalsara.plus4revitDock16.Controllers
             {
             }
 
-            using RegistryKey roootSoftwareKey = RegistryUtils.RetrieveCreateRegisterKey(userBaseKey, RegistyConstants.Software, true, ref path);
-            using RegistryKey rootOwnerKey = RegistryUtils.RetrieveCreateRegisterKey(roootSoftwareKey, RegistyConstants.Owner, true, ref path);
-            using RegistryKey appLauncherKey = RegistryUtils.RetrieveCreateRegisterKey(rootOwnerKey, RegistyConstants.LauncherName, true, ref path);
-            using RegistryKey appsKey = RegistryUtils.RetrieveCreateRegisterKey(appLauncherKey, RegistyConstants.Apps, true, ref path);
+            using RegistryKey rootSoftwareKey = RegistryUtils.RetrieveCreateRegisterKey(userBaseKey, RegistyConstants.Software, true, ref errorMessage);
+            using RegistryKey rootOwnerKey = RegistryUtils.RetrieveCreateRegisterKey(rootSoftwareKey, RegistyConstants.Owner, true, ref errorMessage);
+            using RegistryKey appLauncherKey = RegistryUtils.RetrieveCreateRegisterKey(rootOwnerKey, RegistyConstants.LauncherName, true, ref errorMessage);
+            using RegistryKey appsKey = RegistryUtils.RetrieveCreateRegisterKey(appLauncherKey, RegistyConstants.Apps, true, ref errorMessage);
             // Keys are grouped per Revit version, so the same GUID can be registered separately
             // for each version; this dock registers and lists (PathToKeys) under its own.
-            using RegistryKey yearKey = RegistryUtils.RetrieveCreateRegisterKey(appsKey, ApplicationControllers.CurrentRevitVersion, true, ref path);
-            using RegistryKey appKey = RegistryUtils.RetrieveCreateRegisterKey(yearKey, app.AppGUID.ToString(), true, ref path);
+            using RegistryKey yearKey = RegistryUtils.RetrieveCreateRegisterKey(appsKey, ApplicationControllers.CurrentRevitVersion, true, ref errorMessage);
+            using RegistryKey appKey = RegistryUtils.RetrieveCreateRegisterKey(yearKey, app.AppGUID.ToString(), true, ref errorMessage);
 
             RegistryUtils.CreateUpdateValueKey(appKey, "AppName", app.AppName);
             RegistryUtils.CreateUpdateValueKey(appKey, "Version", app.Version.ToString());
@@ -218,22 +218,22 @@ namespace Dalsara.plus4revitDock16.Controllers
         {
             try
             {
-                string path = "";
+                string errorMessage = "";
                 RegistryKey appsRegistryKey = null;
                 RegistryKey baseKey = RegistryUtils.GetBaseRegisterKey(SettingsModel.User.GetRegistryHive());
                 if (baseKey != null)
                 {
 
-                    RegistryKey softwareRegistryKey = RegistryUtils.RetrieveCreateRegisterKey(baseKey, RegistyConstants.Software, true, ref path);
+                    RegistryKey softwareRegistryKey = RegistryUtils.RetrieveCreateRegisterKey(baseKey, RegistyConstants.Software, true, ref errorMessage);
                     if (softwareRegistryKey != null)
                     {
-                        RegistryKey ownerRegistryKey = RegistryUtils.RetrieveCreateRegisterKey(softwareRegistryKey, RegistyConstants.Owner, true, ref path);
+                        RegistryKey ownerRegistryKey = RegistryUtils.RetrieveCreateRegisterKey(softwareRegistryKey, RegistyConstants.Owner, true, ref errorMessage);
                         if (ownerRegistryKey != null)
                         {
-                            RegistryKey appLauncherRegistryKey = RegistryUtils.RetrieveCreateRegisterKey(ownerRegistryKey, RegistyConstants.LauncherName, true, ref path);
+                            RegistryKey appLauncherRegistryKey = RegistryUtils.RetrieveCreateRegisterKey(ownerRegistryKey, RegistyConstants.LauncherName, true, ref errorMessage);
                             if (appLauncherRegistryKey != null)
                             {
-                                appsRegistryKey = RegistryUtils.RetrieveCreateRegisterKey(appLauncherRegistryKey, RegistyConstants.Apps, true, ref path);
+                                appsRegistryKey = RegistryUtils.RetrieveCreateRegisterKey(appLauncherRegistryKey, RegistyConstants.Apps, true, ref errorMessage);
                             }
                         }
                     }
@@ -270,17 +270,17 @@ namespace Dalsara.plus4revitDock16.Controllers
             using RegistryKey userBaseKey = RegistryUtils.GetBaseRegisterKey(SettingsModel.User.GetRegistryHive());
             // When the apps key does not exist, the result is an empty list; a null base key would
             // throw here, because this call is outside any try block.
-            using RegistryKey appsPath = userBaseKey.OpenSubKey(RegistyConstants.PathToKeys);
-            if (appsPath != null)
+            using RegistryKey appsKey = userBaseKey.OpenSubKey(RegistyConstants.PathToKeys);
+            if (appsKey != null)
             {
-                string[] appGuids = appsPath.GetSubKeyNames();
+                string[] appGuids = appsKey.GetSubKeyNames();
                 if (appGuids != null && appGuids.Length > 0)
                 {
                     foreach (string appGuid in appGuids)
                     {
                         try
                         {
-                            using RegistryKey appKey = appsPath.OpenSubKey(appGuid);
+                            using RegistryKey appKey = appsKey.OpenSubKey(appGuid);
                             SmartRevitAppModel app = new SmartRevitAppModel();
                             app.AppGUID = appGuid;
                             app.AppConfigLocation = RegistryUtils.RetrieveRegisterValue(appKey, "AppConfiguration");
@@ -315,7 +315,7 @@ namespace Dalsara.plus4revitDock16.Controllers
                                         if (!string.IsNullOrWhiteSpace(appCommerceType))
                                         {
                                             AppCommercialType commercialType = AppCommercialType.Commercial;
-                                            if (Enum.TryParse<AppCommercialType>(appCommerceType, out commercialType))
+                                            if (Enum.TryParse(appCommerceType, out commercialType))
                                             {
                                                 app.AppCommerceType = commercialType;
                                             }
@@ -419,17 +419,17 @@ namespace Dalsara.plus4revitDock16.Controllers
             try
             {
                 RegistryKey userBaseKey = RegistryUtils.GetBaseRegisterKey(SettingsModel.User.GetRegistryHive());
-                RegistryKey appsPath = userBaseKey.OpenSubKey(RegistyConstants.PathToKeys);
-                if (appsPath != null)
+                RegistryKey appsKey = userBaseKey.OpenSubKey(RegistyConstants.PathToKeys);
+                if (appsKey != null)
                 {
-                    string[] appGuids = appsPath.GetSubKeyNames();
+                    string[] appGuids = appsKey.GetSubKeyNames();
                     if (appGuids != null && appGuids.Length > 0)
                     {
                         foreach (string appGuid in appGuids)
                         {
                             try
                             {
-                                RegistryKey appKey = appsPath.OpenSubKey(appGuid, true);
+                                RegistryKey appKey = appsKey.OpenSubKey(appGuid, true);
                                 {
                                     string appName = RegistryUtils.RetrieveRegisterValue(appKey, "AppName");
                                     if (!string.IsNullOrWhiteSpace(appName))

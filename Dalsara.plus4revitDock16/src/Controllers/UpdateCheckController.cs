@@ -57,11 +57,11 @@ namespace Dalsara.plus4revitDock16.Controllers
         {
             if(lattestDockVersion != null)
             {
-                Version currVers = null;
-                Version lattVers = null;
-                if (Version.TryParse(lattestDockVersion.Version, out currVers) && Version.TryParse(currentDockVersion.Version, out lattVers))
+                Version latestVersion = null;
+                Version currentVersion = null;
+                if (Version.TryParse(lattestDockVersion.Version, out latestVersion) && Version.TryParse(currentDockVersion.Version, out currentVersion))
                 {
-                    if (lattVers.CompareTo(currVers) < 0)
+                    if (currentVersion.CompareTo(latestVersion) < 0)
                     {
                         this.IsDockUpdateAvailable = true;
                     }
@@ -72,10 +72,9 @@ namespace Dalsara.plus4revitDock16.Controllers
         Version GetCurrentVersion()
         {
             RegistryKey baseKey = RegistryUtils.GetBaseRegisterKey(RegistryHive.CurrentUser);
-            RegistryKey softwareKey = baseKey.OpenSubKey(@"SOFTWARE\DALSARA\plus4revitDock\" + ApplicationControllers.CurrentRevitVersion  + @"\Dock\Release");
-            string version = softwareKey.GetValue("Version").ToString();
-            var ver = new Version(version);
-            return ver;
+            RegistryKey releaseKey = baseKey.OpenSubKey(@"SOFTWARE\DALSARA\plus4revitDock\" + ApplicationControllers.CurrentRevitVersion  + @"\Dock\Release");
+            string version = releaseKey.GetValue("Version").ToString();
+            return new Version(version);
         }
 
         public void DownloadAndInstallDockUpdate(Action<int> downloadProgressChanged, Action downloadCompleated, Action<int> installCompleated)
@@ -96,7 +95,7 @@ namespace Dalsara.plus4revitDock16.Controllers
                 Directory.CreateDirectory(tempDir);
                 String filename = System.IO.Path.GetFileName(InstallerUrl);
                 String localFile = tempDir + @"\" + filename;
-                wc.DownloadFileCompleted += wc_DownloadProgressCompleated;
+                wc.DownloadFileCompleted += wc_DownloadFileCompleted;
                 wc.DownloadProgressChanged += wc_DownloadProgressChanged;
 
                 //Use proxy server for downloading
@@ -146,7 +145,7 @@ namespace Dalsara.plus4revitDock16.Controllers
             }
         }
 
-        void wc_DownloadProgressCompleated(object sender, AsyncCompletedEventArgs e)
+        void wc_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
         {
             try
             {

@@ -66,7 +66,7 @@ namespace Dalsara.plus4revitDock16.Models
             /// method and GetRegistryHive switch on InstallAppsInProgramData: machine-wide
             /// ProgramData goes with LocalMachine, and per-user goes with CurrentUser.
             /// </summary>
-            public static string GetRooFolderForInstall(Environment.SpecialFolderOption options = Environment.SpecialFolderOption.None)
+            public static string GetRootFolderForInstall(Environment.SpecialFolderOption options = Environment.SpecialFolderOption.None)
             {
                 if (InstallAppsInProgramData)
                 {

@@ -78,7 +78,7 @@ namespace Dalsara.plus4revitDock16.Controllers.UninstallApp
         {
             try
             {
-                string filePath = Path.Combine(Path.Combine(SettingsModel.User.GetRooFolderForInstall(Environment.SpecialFolderOption.Create), MsiAppInstaller.FolderDockTools, ApplicationControllers.CurrentRevitVersion), "DelayedAppsForUninstall.xml");
+                string filePath = Path.Combine(Path.Combine(SettingsModel.User.GetRootFolderForInstall(Environment.SpecialFolderOption.Create), MsiAppInstaller.FolderDockTools, ApplicationControllers.CurrentRevitVersion), "DelayedAppsForUninstall.xml");
                 if (!Directory.Exists(Path.GetDirectoryName(filePath)))
                 {
                     Directory.CreateDirectory(Path.GetDirectoryName(filePath));
@@ -107,7 +107,7 @@ namespace Dalsara.plus4revitDock16.Controllers.UninstallApp
 
         public static DelayedUninstallController Load()
         {
-            String filePath = Path.Combine(Path.Combine(SettingsModel.User.GetRooFolderForInstall(Environment.SpecialFolderOption.Create), MsiAppInstaller.FolderDockTools, ApplicationControllers.CurrentRevitVersion), "DelayedAppsForUninstall.xml");
+            String filePath = Path.Combine(Path.Combine(SettingsModel.User.GetRootFolderForInstall(Environment.SpecialFolderOption.Create), MsiAppInstaller.FolderDockTools, ApplicationControllers.CurrentRevitVersion), "DelayedAppsForUninstall.xml");
             DelayedUninstallController reloadController = null;
             try
             {
@@ -195,8 +195,8 @@ namespace Dalsara.plus4revitDock16.Controllers.UninstallApp
                     else
                     {
                         UninstallAppController uninstaller = new UninstallAppController();
-                        var settings = new List<string>() { app.AppGUID };
-                        var pathToDelete = new List<string>()
+                        var deleteKeys = new List<string>() { app.AppGUID };
+                        var usedRootRegistryKeys = new List<string>()
                                            {
                                            RegistyConstants.Software,
                                            RegistyConstants.Owner,
@@ -204,7 +204,7 @@ namespace Dalsara.plus4revitDock16.Controllers.UninstallApp
                                            RegistyConstants.Apps,
                                            app.RevitVersion
                                            };
-                        if (uninstaller.DeleteRegistryInformation(false, SettingsModel.User.InstallAppsInProgramData, settings, pathToDelete) == InstallResult.Completed)
+                        if (uninstaller.DeleteRegistryInformation(false, SettingsModel.User.InstallAppsInProgramData, deleteKeys, usedRootRegistryKeys) == InstallResult.Completed)
                         {
                             DeleteFolders(appsDirectory, true);
                         }

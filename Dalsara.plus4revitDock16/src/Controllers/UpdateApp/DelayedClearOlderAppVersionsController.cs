@@ -53,9 +53,9 @@ namespace Dalsara.plus4revitDock16.Controllers.UpdateApp
         }
 
         /// <summary>
-        /// This gives the same result as IsAppMarkedForUpdate; it does not check uninstall state.
+        /// This gives the same result as IsAppMarkedForUpdate.
         /// </summary>
-        public bool IsAppInstalledAndMarkedForUninstall(string appGuid)
+        public bool IsAppInstalledAndMarkedForUpdate(string appGuid)
         {
             return this.IsAppMarkedForUpdate(appGuid);
         }
@@ -88,7 +88,7 @@ namespace Dalsara.plus4revitDock16.Controllers.UpdateApp
                 // Revit version, so each Revit version keeps its own list.
                 string path = Path.Combine(
                                                                 Path.Combine(
-                                                                SettingsModel.User.GetRooFolderForInstall(System.Environment.SpecialFolderOption.Create),
+                                                                SettingsModel.User.GetRootFolderForInstall(System.Environment.SpecialFolderOption.Create),
                                                                 MsiAppInstaller.FolderDockTools,
                                                                 ApplicationControllers.CurrentRevitVersion),
     "DelayedAppsForClearAfterUpdate.xml");
@@ -108,7 +108,7 @@ namespace Dalsara.plus4revitDock16.Controllers.UpdateApp
         {
             string path = Path.Combine(
                                                                 Path.Combine(
-                                                                SettingsModel.User.GetRooFolderForInstall(System.Environment.SpecialFolderOption.Create),
+                                                                SettingsModel.User.GetRootFolderForInstall(System.Environment.SpecialFolderOption.Create),
                                                                 MsiAppInstaller.FolderDockTools,
                                                                 ApplicationControllers.CurrentRevitVersion),
     "DelayedAppsForClearAfterUpdate.xml");
