@@ -35,8 +35,8 @@ namespace Dalsara.plus4revitDock16
         {
             // Unlike the two events below, this one keeps every subscriber; adding the same
             // handler twice makes it run twice per reload.
-            add { _AppsReloaded = (Action)Delegate.Combine(_AppsReloaded, value); }
-            remove { _AppsReloaded = (Action)Delegate.Remove(_AppsReloaded, value); }
+            add { _AppsReloaded += value; }
+            remove { _AppsReloaded -= value; }
         }
         #endregion
 
@@ -304,11 +304,11 @@ namespace Dalsara.plus4revitDock16
                             {
                                 var pack = app as Pack;
                                 var shopApps = MyApps.GetAvailableShopApps();
-                                foreach (var packToolId in pack.ToolsInPack)
+                                foreach (var packToolName in pack.ToolsInPack)
                                 {
                                     // A tool name not found in the shop list is skipped, and the
                                     // remaining tools still install.
-                                    var product = shopApps.Apps.FirstOrDefault(x => x.AppName == packToolId);
+                                    var product = shopApps.Apps.FirstOrDefault(x => x.AppName == packToolName);
                                     if (product != null && product.IsAppInstalled() == false)
                                     {
                                         DownloadAndInstallApp(product);

@@ -142,8 +142,7 @@ namespace Dalsara.plus4revitDock16
 
     public Result OnShutdown(UIControlledApplication uiaApp)
     {
-      EventsController eventsController = oEventsController;
-      eventsController?.UnRegisterEvents(uiaApp);
+      oEventsController?.UnRegisterEvents(uiaApp);
       return Result.Succeeded;
     }
 

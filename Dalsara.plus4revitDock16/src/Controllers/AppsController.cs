@@ -21,16 +21,16 @@ namespace Dalsara.plus4revitDock16.Controllers
     {
         public static int duplicateFactor = 1;
 
-        private static IInstaledAppsReader _installedAppReder;
+        private static IInstaledAppsReader _installedAppReader;
         internal static IInstaledAppsReader InstalledAppReader 
         { 
             get
             {
-                return _installedAppReder;
+                return _installedAppReader;
             }
             set
             {
-                _installedAppReder = value;
+                _installedAppReader = value;
             }
         }
 
@@ -76,8 +76,7 @@ namespace Dalsara.plus4revitDock16.Controllers
 
         public static Assembly LoadAssembly(string AssemblyLocation)
         {
-            Assembly AddinAssembly = Assembly.LoadFrom(AssemblyLocation);
-            return AddinAssembly;
+            return Assembly.LoadFrom(AssemblyLocation);
         }
 
         /// this is needed when a dll isn't loaded into the current context

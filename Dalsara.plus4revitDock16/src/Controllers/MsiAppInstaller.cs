@@ -31,7 +31,7 @@ namespace Dalsara.plus4revitDock16.Controllers
         /// through this folder.
         /// </summary>
         public static string FolderDockTools = "TOOLS 4 BIM";
-        public static string FolderDockToolsAlternative = $"Dock_Apps";
+        public static string FolderDockToolsAlternative = "Dock_Apps";
 
         #region Events
         /// <summary>
@@ -72,7 +72,7 @@ namespace Dalsara.plus4revitDock16.Controllers
                 if (System.IO.File.Exists(fullPathToMSI))
                 {
                     MsiAppInstaller msiApp = new MsiAppInstaller(fullPathToMSI);
-                    msiApp.InstallApp(app, new ReadAppFromDtxController(), new RegisterAppToRegistryController() as IRegisterApp);
+                    msiApp.InstallApp(app, new ReadAppFromDtxController(), new RegisterAppToRegistryController());
 
                     if (AppInstalled != null)
                     {
@@ -116,7 +116,7 @@ namespace Dalsara.plus4revitDock16.Controllers
                 string appProductVersion = GetProductVersion(this.fullPathToMSI);
 
                 string finalLocation = System.IO.Path.Combine(
-                    SettingsModel.User.GetRooFolderForInstall(),
+                    SettingsModel.User.GetRootFolderForInstall(),
                     FolderDockTools,
                     ApplicationControllers.CurrentRevitVersion,
                     appFolderName,
@@ -205,7 +205,7 @@ namespace Dalsara.plus4revitDock16.Controllers
                 if (CollectionUtils.IsNullOrEmptyIList(apps) == false && apps.Any(x => InputOutputUtils.FileExists(x.InstallTempFilePath)))
                 {
                     MsiAppInstaller msiApp = new MsiAppInstaller();
-                    msiApp.InstallApps(apps, new ReadAppFromDtxController(), new RegisterAppToRegistryController() as IRegisterApp);
+                    msiApp.InstallApps(apps, new ReadAppFromDtxController(), new RegisterAppToRegistryController());
 
                     if (AppsInstalled != null)
                     {
@@ -238,7 +238,7 @@ namespace Dalsara.plus4revitDock16.Controllers
                         Progress.SetStatus(Localization.GetString("labelInstallingdAppsForUpdate", "Installing apps for update"));
                     }
                     MsiAppInstaller msiApp = new MsiAppInstaller();
-                    var installedApps = msiApp.InstallAppsForUpdate(apps, new ReadAppFromDtxController(), new RegisterAppToRegistryController() as IRegisterApp);
+                    var installedApps = msiApp.InstallAppsForUpdate(apps, new ReadAppFromDtxController(), new RegisterAppToRegistryController());
 
                     // AppsUpdateInstalled is raised only when at least one app was registered.
                     if(CollectionUtils.IsNullOrEmptyIList(installedApps) == false && AppsUpdateInstalled != null)
@@ -297,7 +297,7 @@ namespace Dalsara.plus4revitDock16.Controllers
                     string appProductVersion = GetProductVersion(app.InstallTempFilePath);
 
                     string finalLocation = System.IO.Path.Combine(
-                        SettingsModel.User.GetRooFolderForInstall(),
+                        SettingsModel.User.GetRootFolderForInstall(),
                         FolderDockTools,
                         ApplicationControllers.CurrentRevitVersion,
                         appFolderName,
@@ -420,7 +420,7 @@ namespace Dalsara.plus4revitDock16.Controllers
                     string appProductVersion = GetProductVersion(app.InstallTempFilePath);
 
                     string finalLocation = System.IO.Path.Combine(
-                        SettingsModel.User.GetRooFolderForInstall(),
+                        SettingsModel.User.GetRootFolderForInstall(),
                         FolderDockTools,
                         ApplicationControllers.CurrentRevitVersion,
                         appFolderName,
@@ -586,7 +586,7 @@ namespace Dalsara.plus4revitDock16.Controllers
         {
             // "." is the result for an unreadable package or a missing property. It keeps
             // Path.Combine from receiving null.
-            string pName = ".";
+            string propertyValue = ".";
 
             try
             {
@@ -603,13 +603,13 @@ namespace Dalsara.plus4revitDock16.Controllers
                     // Fetch returns null when no row matches, so the default is kept.
                     if (record != null)
                     { 
-                        pName = record.GetString(1);
+                        propertyValue = record.GetString(1);
                     }
                 }
             }
             catch { }
 
-            return pName;
+            return propertyValue;
         }
         #endregion
         #region Install TOOLS Package.CONT Verion
@@ -714,7 +714,7 @@ namespace Dalsara.plus4revitDock16.Controllers
                         string appProductVersion = GetProductVersion(app.FinalLocation);
 
                         string finalLocation = System.IO.Path.Combine(
-                            SettingsModel.User.GetRooFolderForInstall(),
+                            SettingsModel.User.GetRootFolderForInstall(),
                             FolderDockTools,
                             ApplicationControllers.CurrentRevitVersion,
                             appFolderName,

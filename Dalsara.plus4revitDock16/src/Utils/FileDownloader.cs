@@ -79,7 +79,7 @@ namespace Dalsara.plus4revitDock16.Utils
         {
             string saveLocationPath = ApplicationControllers.GetTemporaryPath() + Path.GetFileName(url);
 
-            this.DownloadCompleated = new AsyncCompletedEventHandler(wc_DownloadProgressCompleated);
+            this.DownloadCompleated = new AsyncCompletedEventHandler(wc_DownloadFileCompleted);
             this.DownloadProgressChanged = new DownloadProgressChangedEventHandler(wc_DownloadProgressChanged);
 
             ModalContentMessageBoxUtils.ShowProgressWaiting();
@@ -112,7 +112,7 @@ namespace Dalsara.plus4revitDock16.Utils
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        void wc_DownloadProgressCompleated(object sender, AsyncCompletedEventArgs e)
+        void wc_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
         {
             try
             {

@@ -39,19 +39,19 @@ namespace Dalsara.plus4revitDock16.Utils
                // Save document
                var filename = saveFileDialog.FileName;
                // The temporary XPS file goes to the temp folder, so it never is the chosen PDF.
-               var safeName = Path.Combine(Path.GetTempPath(), Path.ChangeExtension(saveFileDialog.SafeFileName, ".xps"));
+               var xpsPath = Path.Combine(Path.GetTempPath(), Path.ChangeExtension(saveFileDialog.SafeFileName, ".xps"));
                // Open document
-               var pdfPackage = new XpsDocument(safeName, FileAccess.Write);
+               var xpsPackage = new XpsDocument(xpsPath, FileAccess.Write);
                // Get a document-writer for this package
-               var pdfWrt = XpsDocument.CreateXpsDocumentWriter(pdfPackage);
+               var xpsWriter = XpsDocument.CreateXpsDocumentWriter(xpsPackage);
                // Write the document paginator (visual of our document) to the package
-               pdfWrt.Write(doc);
+               xpsWriter.Write(doc);
                // Close the package
-               pdfPackage.Close();
+               xpsPackage.Close();
                // Convert this XPS package to PDF
-               PdfSharp.Xps.XpsConverter.Convert(safeName, filename, 0);
+               PdfSharp.Xps.XpsConverter.Convert(xpsPath, filename, 0);
                // and delete old xps file after convertion
-               File.Delete(safeName);
+               File.Delete(xpsPath);
             }
          }
          catch (Exception ex)

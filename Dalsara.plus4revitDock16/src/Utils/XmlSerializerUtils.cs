@@ -13,7 +13,7 @@ namespace Dalsara.plus4revitDock16.Utils
    {
       public static XmlReader CreateXmlReader( string url )
       {
-         XmlReader item=null;
+         XmlReader reader=null;
          try
          {
             // A proxy-aware reader is built only when the default proxy sends this url through a
@@ -36,20 +36,20 @@ namespace Dalsara.plus4revitDock16.Utils
                xmlSettings.XmlResolver = resolver;
 
 
-               item = XmlReader.Create( url, xmlSettings );
+               reader = XmlReader.Create( url, xmlSettings );
             }
          }catch
          {
             // After a proxy failure, UseDefaultProxy is turned off for the rest of the session,
             // and this call falls back to a direct reader.
             Start.UseDefaultProxy = false;
-            item=null;
+            reader=null;
          }
          
-         if(item==null)
-            item = XmlReader.Create( url );
+         if(reader==null)
+            reader = XmlReader.Create( url );
          
-         return item;
+         return reader;
       }
 
       #region Serialize XML

@@ -51,7 +51,7 @@ namespace Dalsara.plus4revitDock16.Controllers.AppStore
 
                     Directory.CreateDirectory(tempFolder);
                     string fileName = Path.GetFileName(url);
-                    wc.DownloadFileCompleted += wc_DownloadProgressCompleated;
+                    wc.DownloadFileCompleted += wc_DownloadFileCompleted;
                     wc.DownloadProgressChanged += wc_DownloadProgressChanged;
                     wc.DownloadFileAsync(
                         // Param1 = Link of file
@@ -134,7 +134,7 @@ namespace Dalsara.plus4revitDock16.Controllers.AppStore
         //Async task for single download
         public async Task<AppDescription> DownloadAppTask(AppDescription app, string tempFolder)
         {
-            using (WebClient wc2 = new WebClient())
+            using (WebClient wc = new WebClient())
             {
 
                 string url = app.InstallerUrl;
@@ -147,7 +147,7 @@ namespace Dalsara.plus4revitDock16.Controllers.AppStore
                             var uri = WebRequest.DefaultWebProxy.GetProxy(new Uri(url));
                             WebProxy proxy = new WebProxy(uri, false);
                             proxy.Credentials = CredentialCache.DefaultNetworkCredentials;
-                            wc2.Proxy = proxy;
+                            wc.Proxy = proxy;
                         }
                     }
 
@@ -156,8 +156,8 @@ namespace Dalsara.plus4revitDock16.Controllers.AppStore
                 catch { }
 
                 string fileName = Path.GetFileName(url);
-                wc2.DownloadProgressChanged += wc_DownloadProgressChangedTask;
-                await wc2.DownloadFileTaskAsync(
+                wc.DownloadProgressChanged += wc_DownloadProgressChangedTask;
+                await wc.DownloadFileTaskAsync(
                     // Param1 = Link of file
                     new System.Uri(url),
                     // Param2 = Path to save
@@ -204,7 +204,7 @@ namespace Dalsara.plus4revitDock16.Controllers.AppStore
             catch { }
         }
 
-        private void wc_DownloadProgressCompleated(object sender, AsyncCompletedEventArgs e)
+        private void wc_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
         {
             try
             {
@@ -344,7 +344,7 @@ namespace Dalsara.plus4revitDock16.Controllers.AppStore
 
         public AppDescription DownloadAppSync(AppDescription app, string tempFolder)
         {
-            using (WebClient wc2 = new WebClient())
+            using (WebClient wc = new WebClient())
             {
 
                 string url = app.InstallerUrl;
@@ -357,7 +357,7 @@ namespace Dalsara.plus4revitDock16.Controllers.AppStore
                             var uri = WebRequest.DefaultWebProxy.GetProxy(new Uri(url));
                             WebProxy proxy = new WebProxy(uri, false);
                             proxy.Credentials = CredentialCache.DefaultNetworkCredentials;
-                            wc2.Proxy = proxy;
+                            wc.Proxy = proxy;
                         }
                     }
 
@@ -366,8 +366,8 @@ namespace Dalsara.plus4revitDock16.Controllers.AppStore
                 catch { }
 
                 string fileName = Path.GetFileName(url);
-                wc2.DownloadProgressChanged += wc_DownloadProgressChangedTask;
-                wc2.DownloadFile(
+                wc.DownloadProgressChanged += wc_DownloadProgressChangedTask;
+                wc.DownloadFile(
                     // Param1 = Link of file
                     new Uri(url),
                     // Param2 = Path to save
