@@ -29,7 +29,7 @@ namespace Dalsara.plus4revitDock16.Models
 
             // The trailing backslash on InstallFolder makes this resolve inside it. Without it,
             // "C:\X" would resolve to "C:\Config\...".
-            icDefaultUserConfig = new Uri(icInstallFolder, String.Format("Config\\DefaultUserConfig.xml"));
+            icDefaultUserConfig = new Uri(icInstallFolder, "Config\\DefaultUserConfig.xml");
 
             // Gives one config per Revit version under
             // ApplicationData\ManufacturerName\ProgramName\RevitVersion. ManufacturerName reads

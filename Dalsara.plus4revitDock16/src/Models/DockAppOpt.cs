@@ -87,7 +87,7 @@ namespace Dalsara.plus4revitDock16.Models
                 {
                     MsiAppInstaller installer = new MsiAppInstaller();
                     List<App> installApps = new List<App>();
-                    string configDirPath;
+                    string pathInConfigDirectory;
                     foreach (App app in InstallTools)
                     {
 #pragma warning disable S2583 // Conditionally executed code should be reachable
@@ -96,7 +96,7 @@ namespace Dalsara.plus4revitDock16.Models
                         {
                             // Reset per entry so a path resolved for an earlier app never carries
                             // over.
-                            configDirPath = "";
+                            pathInConfigDirectory = "";
                             try
                             {
                                 session?.Log($"TOOlS4BIM DOCK : Reading File - {app.File}");
@@ -106,13 +106,13 @@ namespace Dalsara.plus4revitDock16.Models
                                 // dropped without a log line.
                                 if (!File.Exists(app.File) && !string.IsNullOrWhiteSpace(configDirectory))
                                 {
-                                    configDirPath = Path.Combine(configDirectory, app.File);
-                                    if (File.Exists(configDirPath))
+                                    pathInConfigDirectory = Path.Combine(configDirectory, app.File);
+                                    if (File.Exists(pathInConfigDirectory))
                                     {
-                                        session?.Log($"TOOlS4BIM DOCK : Adding File - {configDirPath} for install");
+                                        session?.Log($"TOOlS4BIM DOCK : Adding File - {pathInConfigDirectory} for install");
                                         // FinalLocation holds the resolved path; File keeps the
                                         // value from the configuration.
-                                        app.FinalLocation = configDirPath;
+                                        app.FinalLocation = pathInConfigDirectory;
                                         installApps.Add(app);
                                     }
                                 }

@@ -61,8 +61,7 @@ namespace Dalsara.plus4revitDock16.Models
                 }
                 else
                 {
-                    int retval = string.Compare(x.AppName, y.AppName);
-                    return retval;
+                    return string.Compare(x.AppName, y.AppName);
                 }
             }
         }

@@ -263,7 +263,7 @@ namespace Dalsara.plus4revitDock16.Models.AppStore
                        
                     }
                     // Runs for every local app, matched or not. An app with no installer URL is
-                    // marked Unavailable even when the server had no entry for it.
+                    // marked ComingSoon even when the server had no entry for it.
                     if (app != null && string.IsNullOrWhiteSpace(app.InstallerUrl))
                     {
                         app.AppInstallStatus = AppStoreStatus.ComingSoon;
@@ -288,22 +288,22 @@ namespace Dalsara.plus4revitDock16.Models.AppStore
             string url = ThemeManager.GetValue("StoreListUrl") ?? @"https://api.dock-store.example/v1/products/dock/list";
             try
             {
-                HttpWebResponse response = PostRequestAndGetResponse(url);
-                var postRequest = string.Empty;
+                HttpWebResponse response = SendRequestAndGetResponse(url);
+                var responseText = string.Empty;
                 if (response != null)
                 {
                     using (response)
                     using (var stream = response.GetResponseStream())
                     using (var sr = new System.IO.StreamReader(stream))
                     {
-                        postRequest = sr.ReadToEnd();
+                        responseText = sr.ReadToEnd();
                         sr.Close();
                         stream.Close();
                     }
                 }
-                if (!string.IsNullOrWhiteSpace(postRequest))
+                if (!string.IsNullOrWhiteSpace(responseText))
                 {
-                    retVal = XmlSerializerUtils.DeserializeXml(postRequest, typeof(AppStoreSource)) as AppStoreSource;
+                    retVal = XmlSerializerUtils.DeserializeXml(responseText, typeof(AppStoreSource)) as AppStoreSource;
                 }
             }
             catch (Exception ex)
@@ -313,7 +313,7 @@ namespace Dalsara.plus4revitDock16.Models.AppStore
             return retVal;
         }
 
-        private static HttpWebResponse PostRequestAndGetResponse(string storeUrl)
+        private static HttpWebResponse SendRequestAndGetResponse(string storeUrl)
         {
             var webRequest = (HttpWebRequest)WebRequest.Create(storeUrl);
             try
@@ -339,8 +339,7 @@ namespace Dalsara.plus4revitDock16.Models.AppStore
             webRequest.Method = "GET";
             // GetResponse throws on HTTP error statuses. Those exceptions reach the caller's
             // catch.
-            HttpWebResponse response = (HttpWebResponse)webRequest.GetResponse();
-            return response;
+            return (HttpWebResponse)webRequest.GetResponse();
         }
     }
 

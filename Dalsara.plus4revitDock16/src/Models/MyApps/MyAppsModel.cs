@@ -122,9 +122,9 @@ namespace Dalsara.plus4revitDock16.Models.MyApps
                     // commerce flags.
                     if (shopApps != null)
                     {
-                        UpdateInstalledHelpURL(shopApps, app, vendor);
+                        UpdateInstalledAppFromShop(shopApps, app, vendor);
                     }
-                    // Must run after UpdateInstalledHelpURL, which overwrites OnlyCommercial with
+                    // Must run after UpdateInstalledAppFromShop, which overwrites OnlyCommercial with
                     // the store value.
                     SetOnlyCommerceIfSpecific(app);
                 }
@@ -204,7 +204,7 @@ namespace Dalsara.plus4revitDock16.Models.MyApps
         /// The store entry wins for OnlyCommercial, description, tool group and commerce type. A
         /// blank store help URL never overwrites the local one.
         /// </summary>
-        private void UpdateInstalledHelpURL(AvailableApps shopApps, SmartRevitAppModel installedApp, string vendor)
+        private void UpdateInstalledAppFromShop(AvailableApps shopApps, SmartRevitAppModel installedApp, string vendor)
         {
             if (shopApps != null && installedApp != null && !string.IsNullOrWhiteSpace(installedApp.AppGUID))
             {
@@ -257,15 +257,15 @@ namespace Dalsara.plus4revitDock16.Models.MyApps
         {
             try
             {
-                SmartRevitAppModel mRAp = existing as SmartRevitAppModel;
-                if (mRAp != null)
+                SmartRevitAppModel smartRevitApp = existing as SmartRevitAppModel;
+                if (smartRevitApp != null)
                 {
                     // GetTemporaryPath is joined by plain concatenation, so it has to end with a
                     // directory separator.
-                    string temp = ApplicationControllers.GetTemporaryPath() + Path.GetFileName(appInStore.IconUrl);
-                    var currentIconLocation = mRAp.IconLocation;
+                    string cachedIconPath = ApplicationControllers.GetTemporaryPath() + Path.GetFileName(appInStore.IconUrl);
+                    var currentIconLocation = smartRevitApp.IconLocation;
                     // An icon already cached is reused and never downloaded again.
-                    if (!File.Exists(temp))
+                    if (!File.Exists(cachedIconPath))
                     {
                         using (WebClient webClient = new WebClient())
                         {
@@ -287,14 +287,14 @@ namespace Dalsara.plus4revitDock16.Models.MyApps
                             }
                             catch { }
 
-                            webClient.DownloadFile(appInStore.IconUrl, temp);
+                            webClient.DownloadFile(appInStore.IconUrl, cachedIconPath);
                         }
                     }
 
                     // If the download failed, IconLocation keeps its previous value.
-                    if (File.Exists(temp))
+                    if (File.Exists(cachedIconPath))
                     {
-                        mRAp.IconLocation = temp;
+                        smartRevitApp.IconLocation = cachedIconPath;
                     }
                 }
             }
@@ -332,8 +332,8 @@ namespace Dalsara.plus4revitDock16.Models.MyApps
                             Version shopVersion;
 
                             // Comparison is numeric per part, so installed "1.2.0" against store
-                            // "1.10.0" gives Update. If either version does not parse, the status
-                            // stays Downloaded.
+                            // "1.10.0" gives UpdateAvailable. If either version does not parse, the status
+                            // stays Installed.
                             if (Version.TryParse(installedApp.Version, out installVersion) && Version.TryParse(app.Version, out shopVersion))
                             {
                                 // Comparing versions

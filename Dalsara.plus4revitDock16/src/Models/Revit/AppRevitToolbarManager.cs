@@ -71,10 +71,10 @@ namespace Dalsara.plus4revitDock16.Models.Revit
             catch { }
             if (revitToolbarCreator == null)
             {
-                RevitToolbarCreatorFromReflection tcr = new RevitToolbarCreatorFromReflection(appAssembly);
-                if (tcr.IsValid())
+                RevitToolbarCreatorFromReflection reflectionCreator = new RevitToolbarCreatorFromReflection(appAssembly);
+                if (reflectionCreator.IsValid())
                 {
-                    revitToolbarCreator = tcr;
+                    revitToolbarCreator = reflectionCreator;
                 }
             }
             return revitToolbarCreator;
@@ -240,14 +240,14 @@ namespace Dalsara.plus4revitDock16.Models.Revit
             try
             {
                 // The panel found here is never used; the lookup only runs after Create.
-                var creatifloating = new Action(() =>
+                var createFloating = new Action(() =>
                 {
                     Create(app);
                     RibbonTab rt;
                     RibbonPanel rp;
                     RevitRibbonUtils.Find(CreatedTabName, CreatedPanelName, out rt, out rp);
                 });
-                CommandQueueController.EnqueueTask(creatifloating);
+                CommandQueueController.EnqueueTask(createFloating);
             }
             catch { }
         }
@@ -312,10 +312,10 @@ namespace Dalsara.plus4revitDock16.Models.Revit
             {
                 if (rp != null)
                 {
-                    var x = rp.Source;
-                    if (x != null)
+                    var panelSource = rp.Source;
+                    if (panelSource != null)
                     {
-                        Hide(x.Items);
+                        Hide(panelSource.Items);
                     }
                 }
             }

@@ -28,10 +28,10 @@ namespace Dalsara.plus4revitDock16.Models.Revit
                     createMenuMethod = type.GetMethod("Create");
                     if (createMenuMethod!=null)
                     {
-                        ReadAppFromDtxController rafdc = new ReadAppFromDtxController();
+                        ReadAppFromDtxController appReader = new ReadAppFromDtxController();
                         // Menu settings are read only when Create exists; otherwise the list stays
                         // empty and IsValid reports false.
-                        panelAndTabNames = rafdc.ReadAppsMenuSettings(appAssembly.Location);
+                        panelAndTabNames = appReader.ReadAppsMenuSettings(appAssembly.Location);
                     }   
                 }
             }

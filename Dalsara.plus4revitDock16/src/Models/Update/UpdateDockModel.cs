@@ -16,14 +16,14 @@ namespace Dalsara.plus4revitDock16.Models.Update
             // built.
             Current.Ver = new Version(AssemblyAttributeUtils.AssemblyVersion);
 
-            Dock currentDockFromShop = ApplicationControllers.MyApps.GetLattestDockFromShop();
+            Dock newestDockFromShop = ApplicationControllers.MyApps.GetLattestDockFromShop();
             Newest = new DockVersion();
             // With no dock from the shop, Newest keeps version 0.0 and an empty description, so it
             // never compares newer than Current.
-            if (currentDockFromShop!=null)
+            if (newestDockFromShop!=null)
             {
-                Newest.Ver = new Version(currentDockFromShop.Version);
-                Newest.Description = currentDockFromShop.Description;
+                Newest.Ver = new Version(newestDockFromShop.Version);
+                Newest.Description = newestDockFromShop.Description;
             }
 
         }
