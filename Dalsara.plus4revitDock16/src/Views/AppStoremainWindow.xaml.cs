@@ -165,7 +165,7 @@ namespace Dalsara.plus4revitDock16.Views
                                 )
                             {
                                 // This selects the apps that are neither Installed nor waiting for
-                                // a restart. Apps that are marked TobeUpdated are still included.
+                                // a restart. Apps that are marked UpdateAvailable are still included.
                                 // The query is deferred, so every Count() call runs the filter
                                 // over the group's items again.
                                 var apps = group.Items.Where(x => x != null && x is Tallenex.Dock.Api.Model.Apps.AppDescription &&
@@ -448,7 +448,7 @@ namespace Dalsara.plus4revitDock16.Views
                 }
 
                 // The item is accepted only when the activated check above rejected it and its
-                // status is Installed or TobeUpdated.
+                // status is Installed or UpdateAvailable.
                 e.Accepted = e.Accepted ? false : isInstallable;
             }
         }

@@ -358,15 +358,15 @@ namespace Dalsara.plus4revitDock16.Views
                 //
                 //Agregamos descripción e información general del plug-in
                 //
-                var plugIndesc = new MenuHeader();
-                plugIndesc.DataContext = oSmartRevitAppModel;
-                plugIndesc.HorizontalAlignment = HorizontalAlignment.Stretch;
-                plugIndesc.HorizontalContentAlignment = System.Windows.HorizontalAlignment.Stretch;
-                plugIndesc.toolNameLabel.Text = oSmartRevitAppModel.AppName;
+                var menuHeader = new MenuHeader();
+                menuHeader.DataContext = oSmartRevitAppModel;
+                menuHeader.HorizontalAlignment = HorizontalAlignment.Stretch;
+                menuHeader.HorizontalContentAlignment = System.Windows.HorizontalAlignment.Stretch;
+                menuHeader.toolNameLabel.Text = oSmartRevitAppModel.AppName;
                 if (!string.IsNullOrWhiteSpace(oSmartRevitAppModel.HelpUrl))
                 {
-                    plugIndesc.helpButton.Click += ((object sender, RoutedEventArgs e) => { System.Diagnostics.Process.Start(oSmartRevitAppModel.HelpUrl); });
-                    plugIndesc.aboutButton.Click += ((object sender, RoutedEventArgs e) => { System.Diagnostics.Process.Start(oSmartRevitAppModel.HelpUrl); });
+                    menuHeader.helpButton.Click += ((object sender, RoutedEventArgs e) => { System.Diagnostics.Process.Start(oSmartRevitAppModel.HelpUrl); });
+                    menuHeader.aboutButton.Click += ((object sender, RoutedEventArgs e) => { System.Diagnostics.Process.Start(oSmartRevitAppModel.HelpUrl); });
                 }
 
                 //
@@ -383,7 +383,7 @@ namespace Dalsara.plus4revitDock16.Views
                 ZonaTools.XPlorerBar.ThemeManager.SetTheme(explorerBar, "AgaLunaBased");
                 explorerBar.AllowMultipleExpands = false;
 
-                explorerBar.Items.Add(plugIndesc);
+                explorerBar.Items.Add(menuHeader);
 
                 //
                 //Verificamos si la app está activa, de ser así cargamos su menú.
@@ -447,8 +447,8 @@ namespace Dalsara.plus4revitDock16.Views
                 }
                 else
                 {
-                    plugIndesc.toolNameLabel.Text = plugIndesc.toolNameLabel.Text.ToString();
-                    plugIndesc.helpButton.Visibility = Visibility.Collapsed;
+                    menuHeader.toolNameLabel.Text = menuHeader.toolNameLabel.Text.ToString();
+                    menuHeader.helpButton.Visibility = Visibility.Collapsed;
                 }
 
                 appBorder.Child = explorerBar;

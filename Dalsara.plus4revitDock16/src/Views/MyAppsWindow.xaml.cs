@@ -189,7 +189,7 @@ namespace Dalsara.plus4revitDock16.Views
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void AppStoremainWindow_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        private void MyAppsWindow_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             try
             {
@@ -355,7 +355,7 @@ namespace Dalsara.plus4revitDock16.Views
                 }
             }
 
-            // Accepts only apps that are installed (Installed or InstallThenUpgrade) and not
+            // Accepts only apps that are installed (Installed or UpdateAvailable) and not
             // accepted by IsActivatedApp, so installed tools that are neither trial nor activated
             // end up here.
             e.Accepted = (e.Accepted == true) ? false : (IsInstalled == true);

@@ -193,7 +193,7 @@ namespace Dalsara.plus4revitDock16.Views
         /// </summary>
         void IDockablePaneProvider.SetupDockablePane(DockablePaneProviderData data)
         {
-            data.FrameworkElement = this as System.Windows.FrameworkElement;
+            data.FrameworkElement = this;
             data.InitialState = new DockablePaneState();
             data.InitialState.DockPosition = DockPosition.Right;
             data.InitialState.TabBehind = DockablePanes.BuiltInDockablePanes.PropertiesPalette;

@@ -68,32 +68,32 @@ namespace Dalsara.plus4revitDock16.Views
     {
       try
       {
-        var _viewModelSmartRevitDock = System.Windows.Media.VisualTreeHelper.GetParent(this);
-        if (_viewModelSmartRevitDock != null)
+        var ancestor = VisualTreeHelper.GetParent(this);
+        if (ancestor != null)
         {
-          _viewModelSmartRevitDock = System.Windows.Media.VisualTreeHelper.GetParent(_viewModelSmartRevitDock);
-          if (_viewModelSmartRevitDock != null)
+          ancestor = VisualTreeHelper.GetParent(ancestor);
+          if (ancestor != null)
           {
-            _viewModelSmartRevitDock = System.Windows.Media.VisualTreeHelper.GetParent(_viewModelSmartRevitDock);
-            if (_viewModelSmartRevitDock != null)
+            ancestor = VisualTreeHelper.GetParent(ancestor);
+            if (ancestor != null)
             {
-              _viewModelSmartRevitDock = System.Windows.Media.VisualTreeHelper.GetParent(_viewModelSmartRevitDock);
-              if (_viewModelSmartRevitDock != null)
+              ancestor = VisualTreeHelper.GetParent(ancestor);
+              if (ancestor != null)
               {
-                int childrenCount = System.Windows.Media.VisualTreeHelper.GetChildrenCount(_viewModelSmartRevitDock);
+                int childrenCount = VisualTreeHelper.GetChildrenCount(ancestor);
                 for (int i = 0; i < childrenCount; i++)
                 {
-                  var child = System.Windows.Media.VisualTreeHelper.GetChild(_viewModelSmartRevitDock, i);
+                  var child = VisualTreeHelper.GetChild(ancestor, i);
                   if (child is Grid)
                   {
                     var fe = child as System.Windows.FrameworkElement;
                     if (fe != null)
                     {
-                      var mysrd = fe.DataContext as SmartRevitDock;
-                      if (mysrd != null)
+                      var dock = fe.DataContext as SmartRevitDock;
+                      if (dock != null)
                       {
                         // Only store-tab visibility is pushed to the dock here.
-                        mysrd.BtnStoreVisible = Models.SettingsModel.User.StoreTabVisible;
+                        dock.BtnStoreVisible = Models.SettingsModel.User.StoreTabVisible;
                       }
                     }
                   }

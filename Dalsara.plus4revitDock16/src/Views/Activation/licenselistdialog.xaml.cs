@@ -46,9 +46,9 @@ namespace Dalsara.plus4revitDock16.Views.Activation
         public static T CloneXamlElement<T>(object xamlElement)
         {
             string output = XamlWriter.Save(xamlElement);
-            System.IO.StringReader StringReader = new System.IO.StringReader(output);
-            System.Xml.XmlReader XmlReader = System.Xml.XmlReader.Create(StringReader);
-            return (T)XamlReader.Load(XmlReader);
+            StringReader stringReader = new StringReader(output);
+            XmlReader xmlReader = XmlReader.Create(stringReader);
+            return (T)XamlReader.Load(xmlReader);
         }
 
         public FixedDocument ReturnFixedDoc(FrameworkElement elementToExport)
@@ -76,23 +76,21 @@ namespace Dalsara.plus4revitDock16.Views.Activation
 
                 page.LayoutTransform = new System.Windows.Media.ScaleTransform(scale, scale);
 
-                FrameworkElement ukElement = elementToExport;
+                Label titleLabel = new Label();
+                titleLabel.Content = this.Title;
+                titleLabel.HorizontalContentAlignment = HorizontalAlignment.Center;
+                titleLabel.HorizontalAlignment = HorizontalAlignment.Center;
+                titleLabel.FontWeight = FontWeights.Bold;
+                titleLabel.FontSize = 20.0;
+                titleLabel.Margin = new Thickness(0.0, 50.0, 0.0, 20.0);
 
-                Label ukTitleLbl = new Label();
-                ukTitleLbl.Content = this.Title;
-                ukTitleLbl.HorizontalContentAlignment = HorizontalAlignment.Center;
-                ukTitleLbl.HorizontalAlignment = HorizontalAlignment.Center;
-                ukTitleLbl.FontWeight = FontWeights.Bold;
-                ukTitleLbl.FontSize = 20.0;
-                ukTitleLbl.Margin = new Thickness(0.0, 50.0, 0.0, 20.0);
-
-                ukTitleLbl.UpdateLayout();
+                titleLabel.UpdateLayout();
 
                 StackPanel stackPanel = new StackPanel();
-                stackPanel.Children.Add(ukTitleLbl);
+                stackPanel.Children.Add(titleLabel);
                 // A visual can have only one parent, so the element passed in must not already be
                 // in another tree.
-                stackPanel.Children.Add(ukElement);
+                stackPanel.Children.Add(elementToExport);
 
                 page.Children.Add(stackPanel);
 

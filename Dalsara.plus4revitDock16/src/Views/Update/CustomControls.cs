@@ -58,7 +58,7 @@ namespace Dalsara.plus4revitDock16.Views.Update
           DependencyObject d, object value)
     {
       int promptCount = (int)value;
-      promptCount = (int)Math.Max(0, promptCount);
+      promptCount = Math.Max(0, promptCount);
       return promptCount;
     }
 

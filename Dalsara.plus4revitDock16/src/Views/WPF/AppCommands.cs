@@ -558,17 +558,17 @@ namespace Dalsara.plus4revitDock16.Views.WPF
                     AppDescription app = parameters as AppDescription;
                     if (app != null)
                     {
-                        Action a = null;
-                        a = () =>
+                        Action activateOnStoreTabLoaded = null;
+                        activateOnStoreTabLoaded = () =>
                         {
-                            ApplicationControllers.StoreTabLoaded -= a;
+                            ApplicationControllers.StoreTabLoaded -= activateOnStoreTabLoaded;
                             ApplicationControllers.RaiseActivateAppClick(app);
                         };
 
                         // The handler is attached before OpenMyToolsTab, so a StoreTabLoaded
                         // raised while the tab opens still triggers activation of this app. It
                         // detaches itself, so it runs on the next StoreTabLoaded only.
-                        ApplicationControllers.StoreTabLoaded += a;
+                        ApplicationControllers.StoreTabLoaded += activateOnStoreTabLoaded;
 
                         ApplicationControllers.OpenMyToolsTab();
 
