@@ -151,9 +151,9 @@ namespace Dalsara.plus4revitDock16.Controllers
                             // Only the file name of the Assembly path is kept. For example,
                             // ".\bin\Tool.dll" becomes "Tool.dll". The name is then used as a
                             // search pattern below the manifest's folder.
-                            string assemblyPath = AppsController.RetrieveXmlElementValue(reader, "Assembly").Split('\\').Last();
+                            string assemblyFileName = AppsController.RetrieveXmlElementValue(reader, "Assembly").Split('\\').Last();
                             string parentDir = Path.GetDirectoryName(item);
-                            string[] parentDirFiles = Directory.GetFiles(parentDir, assemblyPath, SearchOption.AllDirectories);
+                            string[] parentDirFiles = Directory.GetFiles(parentDir, assemblyFileName, SearchOption.AllDirectories);
                             if (parentDirFiles != null && parentDirFiles.Length > 0)
                             {
                                 // When the name matches in several subfolders, the shortest full
@@ -172,7 +172,7 @@ namespace Dalsara.plus4revitDock16.Controllers
                             {
                                 // A missing assembly for one manifest does not stop the loop. The
                                 // next .addin is still tried.
-                                ModalContentMessageBoxUtils.ShowMessage(string.Format(Localization.GetString("messageAppDllFileNotFound", "Application's \"{0}\" install error.\nAssembly file \"{1}\" was not found."), appFolderName, assemblyPath));
+                                ModalContentMessageBoxUtils.ShowMessage(string.Format(Localization.GetString("messageAppDllFileNotFound", "Application's \"{0}\" install error.\nAssembly file \"{1}\" was not found."), appFolderName, assemblyFileName));
                             }
 
                         }
@@ -352,9 +352,9 @@ namespace Dalsara.plus4revitDock16.Controllers
                                     {
                                         using XmlReader reader = XmlReader.Create(item);
 
-                                        string assemblyPath = AppsController.RetrieveXmlElementValue(reader, "Assembly").Split('\\').Last();
+                                        string assemblyFileName = AppsController.RetrieveXmlElementValue(reader, "Assembly").Split('\\').Last();
                                         string parentDir = Path.GetDirectoryName(item);
-                                        string[] parentDirFiles = Directory.GetFiles(parentDir, assemblyPath, SearchOption.AllDirectories);
+                                        string[] parentDirFiles = Directory.GetFiles(parentDir, assemblyFileName, SearchOption.AllDirectories);
                                         if (parentDirFiles != null && parentDirFiles.Length > 0)
                                         {
                                             string dllAssemblyPath = parentDirFiles.OrderBy(x => x.Length).First();
@@ -371,7 +371,7 @@ namespace Dalsara.plus4revitDock16.Controllers
                                         }
                                         else
                                         {
-                                            ModalContentMessageBoxUtils.ShowMessage(string.Format(Localization.GetString("messageAppDllFileNotFound", "Application's \"{0}\" install error.\nAssembly file \"{1}\" was not found."), appName, assemblyPath));
+                                            ModalContentMessageBoxUtils.ShowMessage(string.Format(Localization.GetString("messageAppDllFileNotFound", "Application's \"{0}\" install error.\nAssembly file \"{1}\" was not found."), appName, assemblyFileName));
                                         }
                                     }
                                 }
@@ -474,9 +474,9 @@ namespace Dalsara.plus4revitDock16.Controllers
                                     {
                                         using XmlReader reader = XmlReader.Create(item);
 
-                                        string assemblyPath = AppsController.RetrieveXmlElementValue(reader, "Assembly").Split('\\').Last();
+                                        string assemblyFileName = AppsController.RetrieveXmlElementValue(reader, "Assembly").Split('\\').Last();
                                         string parentDir = Path.GetDirectoryName(item);
-                                        string[] parentDirFiles = Directory.GetFiles(parentDir, assemblyPath, SearchOption.AllDirectories);
+                                        string[] parentDirFiles = Directory.GetFiles(parentDir, assemblyFileName, SearchOption.AllDirectories);
                                         if (parentDirFiles != null && parentDirFiles.Length > 0)
                                         {
                                             string dllAssemblyPath = parentDirFiles.OrderBy(x => x.Length).First();
@@ -500,7 +500,7 @@ namespace Dalsara.plus4revitDock16.Controllers
                                                 Progress.Hide();
                                             }
 
-                                            MessageBox.Show(string.Format(Localization.GetString("messageAppDllFileNotFound", "Application's \"{0}\" install error.\nAssembly file \"{1}\" was not found."), appName, assemblyPath),
+                                            MessageBox.Show(string.Format(Localization.GetString("messageAppDllFileNotFound", "Application's \"{0}\" install error.\nAssembly file \"{1}\" was not found."), appName, assemblyFileName),
                                                 Localization.GetString("labelTOOLS4BIMDock"),
                                                 MessageBoxButtons.OK,
                                                 MessageBoxIcon.Asterisk);
@@ -798,9 +798,9 @@ namespace Dalsara.plus4revitDock16.Controllers
 
                                                 using XmlReader reader = XmlReader.Create(file);
 
-                                                string assemblyPath = AppsController.RetrieveXmlElementValue(reader, "Assembly").Split('\\').Last();
+                                                string assemblyFileName = AppsController.RetrieveXmlElementValue(reader, "Assembly").Split('\\').Last();
                                                 string parentDir = Path.GetDirectoryName(file);
-                                                string[] parentDirFiles = Directory.GetFiles(parentDir, assemblyPath, SearchOption.AllDirectories);
+                                                string[] parentDirFiles = Directory.GetFiles(parentDir, assemblyFileName, SearchOption.AllDirectories);
 
                                                 if (parentDirFiles != null && parentDirFiles.Length > 0)
                                                 {
@@ -844,7 +844,7 @@ namespace Dalsara.plus4revitDock16.Controllers
                                                 {
                                                     if (session != null)
                                                     {
-                                                        session.Log($"TOOlS4BIM DOCK : Application's \"{item.Item1.File}\" install error.\nAssembly file \"{assemblyPath}\" was not found.");
+                                                        session.Log($"TOOlS4BIM DOCK : Application's \"{item.Item1.File}\" install error.\nAssembly file \"{assemblyFileName}\" was not found.");
                                                     }
                                                 }
                                             }

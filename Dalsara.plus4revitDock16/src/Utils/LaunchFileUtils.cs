@@ -45,11 +45,11 @@ namespace Dalsara.plus4revitDock16.Utils
         }
 
         /// <summary>
-        /// Determines whether this instance is process active at the specified path to executable.
+        /// Finds the running process whose main module is the executable at the given path.
         /// </summary>
         /// <param name="pathToExecutable">The path to executable.</param>
         /// <returns></returns>
-        private static Process IsProcessActive(string pathToExecutable)
+        private static Process FindActiveProcess(string pathToExecutable)
         {
             try
             {

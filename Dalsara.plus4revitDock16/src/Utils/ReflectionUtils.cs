@@ -16,7 +16,7 @@ namespace Dalsara.plus4revitDock16.Utils
       /// Returns only the first type assignable to T, or null. T itself counts if it is declared in
       /// the assembly. GetTypes throws if some types cannot be loaded.
       /// </summary>
-      public static Type GetInterfaceImplementations<T>( Assembly assembly )
+      public static Type GetInterfaceImplementation<T>( Assembly assembly )
       {
          var types = from type in assembly.GetTypes()
                      where typeof( T ).IsAssignableFrom( type )

@@ -62,7 +62,7 @@ namespace Dalsara.plus4revitDock16.Models.Revit
             IRevitToolbar revitToolbarCreator = null;
             try
             {
-                var type = ReflectionUtils.GetInterfaceImplementations<IRevitToolbar>(appAssembly);
+                var type = ReflectionUtils.GetInterfaceImplementation<IRevitToolbar>(appAssembly);
                 if (type != null)
                 {
                     revitToolbarCreator = (IRevitToolbar)Activator.CreateInstance(type);
