@@ -332,8 +332,8 @@ namespace Dalsara.plus4revitDock16.Models.MyApps
                             Version shopVersion;
 
                             // Comparison is numeric per part, so installed "1.2.0" against store
-                            // "1.10.0" gives UpdateAvailable. If either version does not parse, the status
-                            // stays Installed.
+                            // "1.10.0" gives UpdateAvailable. If either version does not parse, the
+                            // status stays Installed.
                             if (Version.TryParse(installedApp.Version, out installVersion) && Version.TryParse(app.Version, out shopVersion))
                             {
                                 // Comparing versions
